@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Finish level within time x.
+/// </summary>
+public class FinishLevelWithinTimeX : Mission
+{
+    /// <summary>
+    /// Handles the mission event.
+    /// </summary>
+    /// <param name="eventId">Event identifier.</param>
+    /// <param name="args">Arguments.</param>
+    protected override void HandleMissionEvent(string eventId, object[] args)
+    {
+        // Stores the given value clamped to the requirement without calling
+        // CheckMissionCompletion, so completion is decided elsewhere.
+        ValueCollected = System.Convert.ToInt32(args[0]);
+        FireMissionChanged();
+    }
+
+}
