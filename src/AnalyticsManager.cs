@@ -57,7 +57,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>, ISaveable
 		FlurryAndroid.onStartSession(apiKeyAndroid, false, false);
 	}
 	
-	public void TrackEvent(string eventId, bool isTimed)
+	public void TrackEvent(string eventId, bool isTimed = false)
 	{
 		FlurryAndroid.logEvent(eventId);
 	}

@@ -34,7 +34,7 @@ public class FlyOnAsteroidForXTime : Mission
     /// <param name="args">Arguments.</param>
     private void HandleRocketDestroyed(string eventId, object[] args)
     {
-        if((Pursuer.CauseOfDeath)args[0]==Pursuer.CauseOfDeath.Freeze)
+        if((Pursuer.CauseOfDeath)args[0]==Pursuer.CauseOfDeath.Froze)
         {
             ResetTimer();
         }

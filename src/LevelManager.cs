@@ -3,15 +3,16 @@ using System.Collections.Generic;
 
 public class LevelManager : MonoSingleton<LevelManager>, ISaveable 
 {
+	public enum Level { Tutorial = 0, BossLevel = 11 }
 	
     [SerializeField]
-	private List<Level> levelsPrefabs;
+	private List<global::Level> levelsPrefabs;
 
-    private List<Level> levels;
+    private List<global::Level> levels;
     
 	private int currentLevelIndex;
     
-    public List<Level> Levels
+    public List<global::Level> Levels
     {
         get
         {
@@ -46,7 +47,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
         }
     }
 
-    public Level CurrentLevel
+    public global::Level CurrentLevel
     {
         get
         {
@@ -76,7 +77,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
 		get
 		{
 			int completed = 0;
-			foreach (Level current in levels) {
+			foreach (global::Level current in levels) {
 				completed += current.MissionsCompleted;
 			}
 
@@ -124,7 +125,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
 	// Use this for initialization
 	void Start () 
 	{
-		levels = new List<Level> ();
+		levels = new List<global::Level> ();
 		CreateLevels ();
 
 		MonoSingleton<EventManager>.Instance.AddHandler("LevelComplete", HandleLevelCompleted);
@@ -138,22 +139,22 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
 	void CreateLevels()
 	{
 		for (int i = 0; i < levelsPrefabs.Count; i++) {
-				Level level = (Level) Instantiate(levelsPrefabs[i]);
+				global::Level level = (global::Level) Instantiate(levelsPrefabs[i]);
 				level.transform.parent = transform;
 				levels.Add(level);
 		}
 
 		// Sort the levels after the LevelIndex property.
-		levels.Sort(delegate(Level l1, Level l2) {
+		levels.Sort(delegate(global::Level l1, global::Level l2) {
 			return l1.LevelIndex.CompareTo(l2.LevelIndex);
 		});
 	}
 
-    public Level GetLevel(int levelIndex)
+    public global::Level GetLevel(int levelIndex)
     {
-        Level level = null;
+        global::Level level = null;
         // Searches by LevelIndex and returns the last match, or null if none has that index.
-        foreach (Level current in levels)
+        foreach (global::Level current in levels)
         {
             if (current.LevelIndex == levelIndex)
                 level = current;
@@ -191,7 +192,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
         PlayerPrefs.SetInt("CurrentLevelIndex", this.CurrentLevelIndex);
         
 		// Save all levels.
-		foreach (Level current in levels)
+		foreach (global::Level current in levels)
 		{
 			current.Save();
 		}
@@ -211,7 +212,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
 		}
 		
 		// Load all levels.
-		foreach (Level current in levels)
+		foreach (global::Level current in levels)
 		{
 			current.Load();
 		}
@@ -223,7 +224,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
 	public void ResetData()
 	{
 		// Reset all levels.
-		foreach (Level current in levels)
+		foreach (global::Level current in levels)
 		{
 			current.ResetData();
 		}

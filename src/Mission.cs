@@ -226,7 +226,7 @@ public class Mission : MonoBehaviour, ISaveable
     protected void CheckMissionCompletion()
     {
         // && binds tighter than ||, so this reads (First and reached) or (LessThan and under).
-        if (missionType == MissionType.First && ValueCollected >= valueRequired || missionType == MissionType.LessThan && ValueCollected < valueRequired)
+        if (missionType == MissionType.MoreThan && ValueCollected >= valueRequired || missionType == MissionType.LessThan && ValueCollected < valueRequired)
         {
             // hasCompleted marks a completion made in this session; a mission already completed in
             // saved data still enqueues the event but does not set it again.

@@ -88,10 +88,10 @@ public class ScoreController : MonoSingleton<ScoreController> {
     
     private void HandleRocketDestroyed(string eventId, params object[] args) {
 			int temp = 0;
-			// Rockets destroyed by the player or by simulation score nothing, and unlisted causes
+			// Rockets cleared at game over or that hit the hero score nothing, and unlisted causes
 			// return without a bubble.
-			if ((int)args[0] != (int)Pursuer.CauseOfDeath.Simulated 
-			    && (int)args[0] != (int)Pursuer.CauseOfDeath.Player) {
+			if ((int)args[0] != (int)Pursuer.CauseOfDeath.GameOver 
+			    && (int)args[0] != (int)default(Pursuer.CauseOfDeath)) {
 		        switch ((Pursuer.CauseOfDeath)((int)args[0])) {
 		          case Pursuer.CauseOfDeath.Mine: 	
 		            temp += rocketHitMineBonus;

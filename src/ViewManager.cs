@@ -21,7 +21,7 @@ public class ViewManager : MonoSingleton<ViewManager>
     /// The pause view. (Be careful if changed.)
     /// </summary>
     [SerializeField]
-    private View pauseView;
+    private PauseView pauseView;
 
     /// <summary>
     /// The missions view. (May be unexpected behaviour in missions buttons if changed.)
@@ -118,7 +118,7 @@ public class ViewManager : MonoSingleton<ViewManager>
     /// Gets the pause view.
     /// </summary>
     /// <value>The pause view.</value>
-    public View PauseView
+    public PauseView PauseView
     {
         get
         { 
