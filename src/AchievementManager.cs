@@ -35,6 +35,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>, ISaveable {
 
     public void PostAchievement(string achievementId, float completionPercentage)
     {
+        Social.ReportProgress(achievementId, completionPercentage, ProcessReportAchievement);
     }
 
     /// <summary>

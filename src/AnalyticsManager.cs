@@ -26,6 +26,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>, ISaveable
 	
 	private void Start()
 	{
+		MonoSingleton<PersistanceManager>.Instance.RegisterPersistence(this);
 		StartTrackingSession();
 
 		// track some events straight away
@@ -54,6 +55,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>, ISaveable
 	
 	public void StartTrackingSession()
 	{
+		numOfSessions++;
 		FlurryAndroid.onStartSession(apiKeyAndroid, false, false);
 	}
 	
@@ -113,10 +115,11 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>, ISaveable
 	
 	public void Load()
 	{
-		// With no saved count, numOfSessions keeps its current value.
+		// The saved count adds to the session counted at start; with none, numOfSessions keeps its
+		// current value.
 		if (PlayerPrefs.HasKey("NumberOfSessions"))
 		{
-			numOfSessions = PlayerPrefs.GetInt("NumberOfSessions");
+			numOfSessions += PlayerPrefs.GetInt("NumberOfSessions");
 		}
 	}
 	

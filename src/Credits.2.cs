@@ -44,6 +44,8 @@ public class Credits : Level {
 	{
 		// The coroutine restarts itself to add one credits entry per interval.
 		StartCoroutine("ListCredits");
+		creditsStarted = true;
+		InvokeRepeating("SelectPlanet", orbitDuration, orbitDuration);
 		MonoSingleton<GameController>.Instance.Hero.DetachFromPlanet();
 		MonoSingleton<GameController>.Instance.Hero.IsControllable = false;
 	}

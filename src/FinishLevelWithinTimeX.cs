@@ -12,10 +12,9 @@ public class FinishLevelWithinTimeX : Mission
     /// <param name="args">Arguments.</param>
     protected override void HandleMissionEvent(string eventId, object[] args)
     {
-        // Stores the given value clamped to the requirement without calling
-        // CheckMissionCompletion, so completion is decided elsewhere.
+        // Stores the given value clamped to the requirement, then checks completion.
         ValueCollected = System.Convert.ToInt32(args[0]);
-        FireMissionChanged();
+        CheckMissionCompletion();
     }
 
 }

@@ -12,8 +12,9 @@ public class FinishWithXPursuers : Mission
     /// <param name="args">Arguments.</param>
     protected override void HandleMissionEvent(string eventId, object[] args)
     {
-        // Samples pursuers on screen when the event fires and clamps it to the requirement; no
-        // completion check runs here.
-        ValueCollected = GameController.Instance.CalcNumOfPursuersOnScreen();
+        // Takes the pursuers on screen that CompleteLevel counted before clearing them, clamped to
+        // the requirement, then checks completion.
+        ValueCollected = System.Convert.ToInt32(args[1]);
+        CheckMissionCompletion();
     }
 }

@@ -487,7 +487,7 @@ public class GameController : MonoSingleton<GameController>
 		// Set first so Update stops passing input and SpawnAIOnlyPursuer stops adding rockets.
 		isGameOver = true;
 
-		MonoSingleton<EventManager>.Instance.Enqueue("LevelComplete", TimePlayed);
+		MonoSingleton<EventManager>.Instance.Enqueue("LevelComplete", TimePlayed, CalcNumOfPursuersOnScreen());
 
 		if (!MonoSingleton<LevelManager>.Instance.IsTutorial) {
 			CleanUpScene ();

@@ -43,8 +43,9 @@ public class LeaderboardManager : MonoSingleton<LeaderboardManager>
 	//-------Engine Inters---------
 	public void AuthenticateUser()
 	{
-		if(Application.internetReachability == NetworkReachability.NotReachable)
+		if(Application.internetReachability != NetworkReachability.NotReachable)
 		{
+			Social.localUser.Authenticate(ProcessAuthentication);
 		}
 	}
 	
@@ -64,6 +65,7 @@ public class LeaderboardManager : MonoSingleton<LeaderboardManager>
 	{
 		if(!LevelManager.Instance.IsTutorial && !LevelManager.Instance.IsCreditsLevel)
 		{
+			Social.ReportScore(LevelManager.Instance.CurrentLevel.BestScore.Data, HighScoreLeaderboardId, ProcessReportScore);
 		}
 	}
 	

@@ -205,7 +205,7 @@ public class LevelCompleteView : View {
         // viewAnalyticsParams is shared across calls. It is cleared after sending, otherwise the
         // next Add with the same key would throw.
         viewAnalyticsParams.Add("Completed Missions", MonoSingleton<LevelManager>.Instance.CurrentLevel.MissionsCompleted.ToString());
-        viewAnalyticsParams.Add("Score", MonoSingleton<LevelManager>.Instance.CurrentLevel.CurrentScore.ToString());
+        viewAnalyticsParams.Add("Score", MonoSingleton<LevelManager>.Instance.CurrentLevel.CurrentScore.Data.ToString());
         MonoSingleton<AnalyticsManager>.Instance.TrackEventWithParams("Level " + MonoSingleton<LevelManager>.Instance.CurrentLevelIndex + " : Complete", viewAnalyticsParams, false);
 
         viewAnalyticsParams.Clear();

@@ -225,7 +225,7 @@ public class Mission : MonoBehaviour, ISaveable
     /// </summary>
     protected void CheckMissionCompletion()
     {
-        // && binds tighter than ||, so this reads (First and reached) or (LessThan and under).
+        // && binds tighter than ||, so this reads (MoreThan and reached) or (LessThan and under).
         if (missionType == MissionType.MoreThan && ValueCollected >= valueRequired || missionType == MissionType.LessThan && ValueCollected < valueRequired)
         {
             // hasCompleted marks a completion made in this session; a mission already completed in

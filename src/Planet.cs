@@ -669,7 +669,7 @@ public class Planet : MonoBehaviour
         // alpha is reset to 0.
         if(deadLyPlanetAnimation || !GameController.Instance.Hero.IsAlive)
         {
-            StopCoroutine("ReverDeadlyPlanetAnimation");
+            StopCoroutine("RevertDeadlyPlanetAnimation");
             ResetDeadlyPlanetColor();
         }
         else

@@ -169,8 +169,11 @@ public class SettingsPauseMenu : MonoBehaviour
                 settingsMenuOpen = true;
 
                 // Disable the scrolling of the map
-                MonoSingleton<MapController>.Instance.IsScrollable = false;
-                MonoSingleton<MapController>.Instance.DisableButtons(false);
+                if (MonoSingleton<MapController>.IsInitialized)
+                {
+                    MonoSingleton<MapController>.Instance.IsScrollable = false;
+                    MonoSingleton<MapController>.Instance.DisableButtons(false);
+                }
 
                 // The labels and icon are refreshed before the show starts. They are refreshed
                 // again when the sound button's step begins.
@@ -190,8 +193,11 @@ public class SettingsPauseMenu : MonoBehaviour
                 settingsMenuOpen = false;
 
                 // Enable the scrolling of the map
-                MonoSingleton<MapController>.Instance.IsScrollable = true;
-                MonoSingleton<MapController>.Instance.DisableButtons(true);
+                if (MonoSingleton<MapController>.IsInitialized)
+                {
+                    MonoSingleton<MapController>.Instance.IsScrollable = true;
+                    MonoSingleton<MapController>.Instance.DisableButtons(true);
+                }
                 
                 HideMenu();
                 

@@ -169,8 +169,11 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 			{
 
 				settingsMenuOpen = true;
-				MonoSingleton<MapController>.Instance.IsScrollable = false;
-				MonoSingleton<MapController>.Instance.DisableButtons(false);
+				if (MonoSingleton<MapController>.IsInitialized)
+				{
+					MonoSingleton<MapController>.Instance.IsScrollable = false;
+					MonoSingleton<MapController>.Instance.DisableButtons(false);
+				}
 				UpdateButtonsState();
 				ShowMenu();
 	
@@ -186,8 +189,11 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 			else
 			{
 				settingsMenuOpen = false;
-				MonoSingleton<MapController>.Instance.IsScrollable = true;		
-				MonoSingleton<MapController>.Instance.DisableButtons(true);	
+				if (MonoSingleton<MapController>.IsInitialized)
+				{
+					MonoSingleton<MapController>.Instance.IsScrollable = true;
+					MonoSingleton<MapController>.Instance.DisableButtons(true);
+				}
 				HideMenu();
 	
 				if (OnSettingsMenuClosing != null)

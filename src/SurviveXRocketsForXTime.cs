@@ -56,12 +56,12 @@ public class SurviveXRocketsForXTime : Mission {
 	}
 	
 	/// <summary>
-	/// Reports a change rather than checking completion, and resets the rocket count after scoring.
+	/// Checks completion, and resets the rocket count after scoring.
 	/// </summary>
 	private void RocketsTimeMission() {
 		countDownTimer = null;
 		ValueCollected ++;
-		FireMissionChanged ();
+		CheckMissionCompletion ();
 		nrOfRockets = 0;
 	}
 	
