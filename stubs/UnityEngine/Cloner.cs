@@ -29,7 +29,7 @@ namespace UnityEngine
 				}
 				foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 				{
-					if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
 				}
 			}
 			finally
