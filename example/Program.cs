@@ -41,7 +41,7 @@ public static class Program
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
-	static void Run(string[] a)
+	public static void Run(string[] a)
 	{
 		switch (a[0])
 		{
@@ -71,7 +71,7 @@ public static class Program
 	}
 
 	/// <summary>Taps the active EZ GUI button named NAME (or Parent/NAME), a shown one first.</summary>
-	static void Press(string name)
+	public static bool Press(string name)
 	{
 		for (int pass = 0; pass < 2; pass++)
 		{
@@ -79,12 +79,12 @@ public static class Program
 			{
 				if ((b.name == name || Path(b) == name) && (pass == 1 || Shown(b)))
 				{
-					b.Tap();
-					return;
+					return b.Tap();
 				}
 			}
 		}
 		Console.WriteLine("no active button " + name);
+		return false;
 	}
 
 	static bool Shown(Component c)

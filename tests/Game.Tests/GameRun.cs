@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Starts the game as the example does, over the example's own scenes, and drives it with the
+	/// example's commands. A new start is a restart of the program: the engine is emptied and the
+	/// game's static flags are cleared.
+	/// </summary>
+	static class GameRun
+	{
+		public static readonly List<string> Log = new List<string>();
+
+		static GameRun()
+		{
+			Host.LogWritten += line => Log.Add(line);
+		}
+
+		/// <summary>Load scene, then the map after <paramref name="seconds"/>; saved progress is wiped unless kept.</summary>
+		public static void Start(bool keepSaves = false, float seconds = 3f)
+		{
+			Host.Reset();
+			if (!keepSaves)
+			{
+				PlayerPrefs.DeleteAll();
+				PlayerPrefs.Save();
+			}
+			typeof(Boot).GetField("hasBooted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			typeof(GameController).GetField("isRestart", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			Log.Clear();
+			Host.SetScreen(960, 640);
+			Scenes.Register();
+			Host.LoadScene("Load");
+			Host.RunSeconds(seconds);
+		}
+
+		/// <summary>Runs one of the example's commands, e.g. "press Level0" or "wait 2".</summary>
+		public static void Do(string command)
+		{
+			Program.Run(command.Split(' '));
+		}
+
+		public static bool Press(string name)
+		{
+			return Program.Press(name);
+		}
+
+		public static void Wait(float seconds)
+		{
+			Host.RunSeconds(seconds);
+		}
+
+		public static bool Logged(string text)
+		{
+			return Log.Exists(line => line.Contains(text));
+		}
+	}
+}
