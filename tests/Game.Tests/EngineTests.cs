@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>What the game's jobs rest on in the engine stand-in, seen through the game's own classes.</summary>
+	public class EngineTests
+	{
+		/// <summary>Level 1 unlocked and current, played from its missions screen.</summary>
+		static GameController PlayLevelOne()
+		{
+			GameRun.Start();
+			PlayerPrefs.SetInt("WasReset", 1);
+			PlayerPrefs.SetInt("CurrentLevelIndex", 1);
+			PlayerPrefs.SetInt("1IsUnlocked", 1);
+			GameRun.Start(keepSaves: true);
+			GameRun.Press("Level1");
+			GameRun.Wait(4f);
+			GameRun.Press("startButton");
+			GameRun.Wait(1f);
+			return GameController.Instance;
+		}
+
+		[Fact]
+		public void EachLevelCopyKeepsItsOwnScore()
+		{
+			GameRun.Start();
+			List<Level> levels = LevelManager.Instance.Levels;
+			Assert.Equal(13, levels.Count);
+
+			levels[1].CurrentScore.Data = 5;
+
+			Assert.Equal(0, levels[2].CurrentScore.Data);
+			Assert.NotSame(levels[1].CurrentScore, levels[2].CurrentScore);
+			Assert.EndsWith("(Clone)", levels[1].name);
+		}
+
+		[Fact]
+		public void SavedUnlocksAndBestScoresLoadAfterStartAndSurviveARestart()
+		{
+			GameRun.Start();
+			LevelManager.Instance.Levels[3].IsUnlocked = true;
+			LevelManager.Instance.Levels[3].BestScore.Data = 1234;
+			PersistanceManager.Instance.SaveData();
+
+			GameRun.Start(keepSaves: true, seconds: 0.05f);
+			Level third = LevelManager.Instance.Levels[3];
+			Assert.False(third.IsUnlocked);
+
+			GameRun.Wait(0.1f);
+			Assert.True(third.IsUnlocked);
+			Assert.Equal(1234, third.BestScore.Data);
+		}
+
+		[Fact]
+		public void PauseHoldsTheLevelTimerUntilResumed()
+		{
+			GameController game = PlayLevelOne();
+			Assert.True(game.Hero);
+			float played = game.TimePlayed;
+
+			game.Pause();
+			GameRun.Wait(2f);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(played, game.TimePlayed);
+
+			game.Pause();
+			GameRun.Wait(1f);
+			Assert.True(game.TimePlayed > played + 0.5f);
+		}
+
+		[Fact]
+		public void DestroyedRocketReadsAsNullAfterTheFrameAndIsSkipped()
+		{
+			GameController game = PlayLevelOne();
+			game.SpawnAIOnlyPursuer();
+			List<Pursuer> pursuers = (List<Pursuer>)Placeholders.Get(game, "pursuers");
+			Pursuer rocket = pursuers[pursuers.Count - 1];
+
+			Object.Destroy(rocket.gameObject);
+			Assert.True(rocket != null);
+			Host.Step();
+			Assert.True(rocket == null);
+			Assert.False(rocket);
+
+			game.DestroyActors();
+			Assert.Empty(pursuers);
+			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
+		}
+	}
+}
