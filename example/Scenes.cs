@@ -84,6 +84,10 @@ public static class Scenes
 	/// <summary>The level being played: game controller, views, score, cameras and background quads.</summary>
 	static void BuildMain()
 	{
+		// The game controller starts before the views (the scene's script order): its Start shows the
+		// missions view before that view's own Start would hide it and its missions.
+		GameObject managers = new GameObject("GameManagers");
+		GameController game = Add<GameController>("GameController", managers.transform);
 		Camera cam = GameCamera();
 		Camera hud = HudCamera();
 		Transform ui = hud.transform.parent;
@@ -114,14 +118,13 @@ public static class Scenes
 		EventFeedbackView feedback = Add<EventFeedbackView>("EventFeedbackView", ui);
 		feedback.Set("eventFeedBackBox", Sprite("FeedbackBox", feedback.transform, 40, 8));
 
-		GameObject managers = new GameObject("GameManagers");
 		Add<ViewManager>("ViewManager", managers.transform).Set("mainView", main, "pauseView", pause, "missionsView", missions,
 			"completeLevelView", complete, "gameOverView", gameOver, "creditsView", credits, "tutorialView", tutorial,
 			"background", background.gameObject, "solidBackground", solid.gameObject, "backgroundMask", mask.gameObject,
 			"backgroundQuad", background, "starsBackgroundQuad", stars, "solidBackgroundQuad", solid, "backgroundMaskQuad", mask, "endingScreenQuad", ending);
 		Add<ScoreController>("ScoreController", managers.transform).Set("mainScorePos", mainScore.transform);
 		Add<CameraUtil>("CameraUtil", managers.transform).Set("viewCamera", hud);
-		Add<GameController>("GameController", managers.transform).Set("gameCamera", cam, "hudCamera", hud, "heroPrefab", Prefabs.Hero(),
+		game.Set("gameCamera", cam, "hudCamera", hud, "heroPrefab", Prefabs.Hero(),
 			"pursuerPrefab", new Pursuer[] { Prefabs.Rocket() }, "universePrefab", Prefabs.Universe(), "cometPrefab", Prefabs.Comet(),
 			"explosionPrefab", Prefabs.Explosion(), "targetViewPrefab", Prefabs.TargetView(), "bossRocketPrefab", Prefabs.BossRocket());
 		Fill(ui.gameObject);
