@@ -33,13 +33,14 @@ namespace Game.Tests
 			return GameObject.Find(view).GetComponent<View>().CurrentDisplayState;
 		}
 
-		static bool Active(string name)
+		/// <summary>Whether the view's object in the named field (a button, say) is active.</summary>
+		static bool Active(Object view, string field)
 		{
-			GameObject go = GameObject.Find(name);
-			return go != null && go.activeInHierarchy;
+			return ((Component)Placeholders.Get(view, field)).gameObject.activeInHierarchy;
 		}
 
-		static void Relaunch(string scene)
+		/// <summary>Waits out a scene load (and the start of its level) and checks the scene.</summary>
+		static void WaitForScene(string scene)
 		{
 			GameRun.Wait(2.5f);
 			Assert.Equal(scene, Application.loadedLevelName);
@@ -59,17 +60,17 @@ namespace Game.Tests
 			Assert.True(missions.gameObject.activeInHierarchy);
 			Assert.Equal("Smash 5 planets", missions.MissionItems[0].MissionText.Text);
 			Assert.False(missions.MissionItems[2].MissionText.renderer.enabled);
-			Assert.False(Active("startButton") || Active("quitButton"));
+			Assert.False(Active(view, "startButton") || Active(view, "quitButton"));
 			GameRun.Wait(1);
 			Assert.True(missions.MissionItems[2].MissionText.renderer.enabled);
-			Assert.True(Active("startButton") && Active("quitButton"));
+			Assert.True(Active(view, "startButton") && Active(view, "quitButton"));
 
 			Assert.True(GameRun.Press("quitButton"));
-			Relaunch("Map");
+			WaitForScene("Map");
 			GameRun.Press("Level1");
 			GameRun.Wait(2);
 			GameRun.Do("key escape");
-			Relaunch("Map");
+			WaitForScene("Map");
 
 			GameRun.Press("Level1");
 			GameRun.Wait(2);
@@ -79,8 +80,191 @@ namespace Game.Tests
 			GameRun.Wait(0.5f);
 			Assert.Equal(View.DisplayState.Hidden, DisplayState("MissionsView"));
 			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
-			Assert.True(Active("pauseButton"));
+			Assert.True(Active(Object.FindObjectOfType<MainView>(), "pauseButton"));
 			Assert.NotNull(GameController.Instance.Hero);
+		}
+
+		[Fact]
+		public void PauseShowsTheMissionsAndResumesReplaysOrGoesToTheMenu()
+		{
+			PlayLevel1();
+			PauseView pause = Object.FindObjectOfType<PauseView>();
+			MissionsContainer missions = (MissionsContainer)Placeholders.Get(pause, "missionsContainer");
+			Assert.True(GameRun.Press("pauseButton"));
+			GameRun.Wait(1);
+			Assert.True(GameController.Instance.IsPaused);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(View.DisplayState.Displayed, pause.CurrentDisplayState);
+			Assert.Equal(View.DisplayState.Hidden, DisplayState("MainView"));
+			Assert.True(missions.MissionItems[2].MissionText.renderer.enabled);
+			Assert.Equal("Smash 0/5 planets", missions.MissionItems[0].MissionText.Text);
+			Assert.True(Active(pause, "resumeButton") && Active(pause, "replayButton") && Active(pause, "mainMenuButton"));
+
+			Assert.True(GameRun.Press("resumeButton"));
+			GameRun.Wait(0.5f);
+			Assert.False(GameController.Instance.IsPaused);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
+
+			GameRun.Do("key escape");
+			GameRun.Wait(1);
+			Assert.True(GameController.Instance.IsPaused);
+			Assert.True(GameRun.Press("PauseView/SettingsButton"));
+			GameRun.Wait(1);
+			Assert.True(pause.SettingsAndroidMenu.SettingsMenuOpen);
+			Assert.True(Active(pause.SettingsAndroidMenu, "soundButton"));
+			GameRun.Do("key escape");
+			GameRun.Wait(1);
+			Assert.False(pause.SettingsAndroidMenu.SettingsMenuOpen);
+			Assert.False(Active(pause.SettingsAndroidMenu, "soundButton"));
+			Assert.True(GameController.Instance.IsPaused);
+			GameRun.Do("key escape");
+			GameRun.Wait(0.5f);
+			Assert.False(GameController.Instance.IsPaused);
+			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
+
+			GameRun.Do("background");
+			GameRun.Do("foreground");
+			GameRun.Wait(1);
+			Assert.True(GameController.Instance.IsPaused);
+			Assert.Equal(View.DisplayState.Displayed, pause.CurrentDisplayState);
+			Assert.True(GameRun.Press("replayButton"));
+			WaitForScene("Main");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(GameController.Instance.IsPaused);
+			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
+			Assert.NotNull(GameController.Instance.Hero);
+
+			Assert.True(GameRun.Press("pauseButton"));
+			GameRun.Wait(1);
+			Assert.True(GameRun.Press("mainMenuButton"));
+			WaitForScene("Map");
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void GameOverViewReplaysOrQuits()
+		{
+			PlayLevel1();
+			GameController.Instance.Hero.Die(Astro.CauseOfDeath.Pursuer);
+			GameRun.Wait(1.5f);
+			GameOverView view = Object.FindObjectOfType<GameOverView>();
+			Assert.Equal(View.DisplayState.Displayed, view.CurrentDisplayState);
+			Assert.Equal(View.DisplayState.Hidden, DisplayState("MainView"));
+			Assert.False(Active(view, "replayButton") || Active(view, "quitButton"));
+			GameRun.Wait(1.5f);
+			Assert.True(Active(view, "replayButton") && Active(view, "quitButton"));
+
+			Assert.True(GameRun.Press("replayButton"));
+			WaitForScene("Main");
+			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
+			Assert.True(GameController.Instance.Hero.IsAlive);
+
+			GameController.Instance.Hero.Die(Astro.CauseOfDeath.Pursuer);
+			GameRun.Wait(3);
+			Assert.True(GameRun.Press("quitButton"));
+			WaitForScene("Map");
+		}
+
+		[Fact]
+		public void LevelCompleteViewReplaysGoesOnOrGoesToTheMenu()
+		{
+			PlayLevel1();
+			GameRun.Do("debug-complete");
+			GameRun.Wait(8);
+			LevelCompleteView view = Object.FindObjectOfType<LevelCompleteView>();
+			Assert.Equal(View.DisplayState.Displayed, view.CurrentDisplayState);
+			Assert.False(Active(view, "nextLevelButton"));
+			GameRun.Wait(5);
+			Assert.True(Active(view, "nextLevelButton") && Active(view, "replayButton") && Active(view, "mainMenuButton"));
+			Assert.True(LevelManager.Instance.GetLevel(2).IsUnlocked);
+
+			Assert.True(GameRun.Press("replayButton"));
+			WaitForScene("Main");
+			Assert.Equal(1, LevelManager.Instance.CurrentLevelIndex);
+			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
+
+			GameRun.Do("debug-complete");
+			GameRun.Wait(13);
+			Assert.True(GameRun.Press("nextLevelButton"));
+			WaitForScene("Main");
+			Assert.Equal(2, LevelManager.Instance.CurrentLevelIndex);
+			Assert.Equal(View.DisplayState.Displayed, DisplayState("MissionsView"));
+
+			Assert.True(GameRun.Press("startButton"));
+			GameRun.Wait(1);
+			GameRun.Do("debug-complete");
+			GameRun.Wait(13);
+			Assert.True(GameRun.Press("mainMenuButton"));
+			WaitForScene("Map");
+		}
+
+		[Fact]
+		public void MapSettingsMenuOpensWithItsButtonsAndClosesAndTheBackKeyClosesItThenQuits()
+		{
+			GameRun.Start();
+			SettingsMenuAndroid menu = Object.FindObjectOfType<MapView>().SettingsAndroidMenu;
+			UIButton[] items = (UIButton[])Placeholders.Get(menu, "buttons");
+			AudioSource music = (AudioSource)Placeholders.Get(SoundManager.Instance, "mainSource");
+			Assert.True(GameRun.Press("SettingsButton"));
+			GameRun.Wait(1);
+			Assert.True(menu.SettingsMenuOpen);
+			Assert.True(System.Array.TrueForAll(items, b => b == null || b.gameObject.activeInHierarchy));
+			Assert.False(GameRun.Press("Level0"));
+
+			Assert.True(GameRun.Press("SettingsSound"));
+			Assert.False(SoundManager.Instance.AudioEnabled);
+			Assert.Equal(0f, music.volume);
+			Assert.True(GameRun.Press("SettingsSound"));
+			Assert.True(SoundManager.Instance.AudioEnabled);
+			Assert.Equal(0.5f, music.volume);
+			Assert.True(GameRun.Press("SettingsFacebook"));
+			GameRun.Wait(0.5f);
+			Assert.True(SocialPlatformsManager.Instance.LoggedInToFacebook);
+			Assert.True(GameRun.Press("SettingsStudio"));
+			GameRun.Wait(1.1f);
+			Assert.True(GameRun.Logged("Opening URL: https://www.facebook.com/"));
+
+			Assert.True(GameRun.Press("SettingsButton"));
+			GameRun.Wait(1);
+			Assert.False(menu.SettingsMenuOpen);
+			Assert.True(System.Array.TrueForAll(items, b => b == null || !b.gameObject.activeInHierarchy));
+			Assert.True(((UIScrollList)Placeholders.Get(MapController.Instance, "mapList")).touchScroll);
+
+			Assert.True(GameRun.Press("SettingsButton"));
+			GameRun.Wait(1);
+			GameRun.Do("key escape");
+			GameRun.Wait(1);
+			Assert.False(menu.SettingsMenuOpen);
+			Assert.False(Host.QuitRequested);
+			GameRun.Do("key escape");
+			GameRun.Wait(0.1f);
+			Assert.True(Host.QuitRequested);
+		}
+
+		[Fact]
+		public void FeedbackPopupShowsAndItsButtonsOpenPagesAndClose()
+		{
+			GameRun.Start();
+			DonationView popup = Object.FindObjectOfType<DonationView>();
+			Component exit = (Component)Placeholders.Get(popup, "exitButton");
+			Assert.Equal(View.DisplayState.Hidden, popup.CurrentDisplayState);
+			Assert.False(exit.renderer.enabled);
+			MapController.Instance.IsScrollable = false;
+
+			popup.GetDisplayTransition().BeginTransition();
+			Assert.Equal(View.DisplayState.Displayed, popup.CurrentDisplayState);
+			Assert.True(exit.renderer.enabled);
+			Assert.StartsWith("SEND US YOUR FEEDBACK", ((SpriteText)Placeholders.Get(popup, "messageText")).Text);
+			Assert.True(GameRun.Press("DonationView/facebookButton"));
+			Assert.True(GameRun.Logged("Opening URL: http://www.facebook.com/"));
+			Assert.True(GameRun.Press("DonationView/twitterButton"));
+			Assert.True(GameRun.Logged("Opening URL: https://twitter.com/"));
+			Assert.True(GameRun.Press("DonationView/exitButton"));
+			GameRun.Wait(0.6f);
+			Assert.Equal(View.DisplayState.Hidden, popup.CurrentDisplayState);
+			Assert.False(exit.renderer.enabled);
+			Assert.True(((UIScrollList)Placeholders.Get(MapController.Instance, "mapList")).touchScroll);
 		}
 	}
 }
