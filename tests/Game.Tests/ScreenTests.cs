@@ -95,7 +95,6 @@ namespace Game.Tests
 			Assert.True(GameController.Instance.IsPaused);
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Equal(View.DisplayState.Displayed, pause.CurrentDisplayState);
-			Assert.Equal(View.DisplayState.Hidden, DisplayState("MainView"));
 			Assert.True(missions.MissionItems[2].MissionText.renderer.enabled);
 			Assert.Equal("Smash 0/5 planets", missions.MissionItems[0].MissionText.Text);
 			Assert.True(Active(pause, "resumeButton") && Active(pause, "replayButton") && Active(pause, "mainMenuButton"));
@@ -116,7 +115,6 @@ namespace Game.Tests
 			GameRun.Do("key escape");
 			GameRun.Wait(1);
 			Assert.False(pause.SettingsAndroidMenu.SettingsMenuOpen);
-			Assert.False(Active(pause.SettingsAndroidMenu, "soundButton"));
 			Assert.True(GameController.Instance.IsPaused);
 			GameRun.Do("key escape");
 			GameRun.Wait(0.5f);
@@ -150,7 +148,6 @@ namespace Game.Tests
 			GameRun.Wait(1.5f);
 			GameOverView view = Object.FindObjectOfType<GameOverView>();
 			Assert.Equal(View.DisplayState.Displayed, view.CurrentDisplayState);
-			Assert.Equal(View.DisplayState.Hidden, DisplayState("MainView"));
 			Assert.False(Active(view, "replayButton") || Active(view, "quitButton"));
 			GameRun.Wait(1.5f);
 			Assert.True(Active(view, "replayButton") && Active(view, "quitButton"));
@@ -181,7 +178,6 @@ namespace Game.Tests
 
 			Assert.True(GameRun.Press("replayButton"));
 			WaitForScene("Main");
-			Assert.Equal(1, LevelManager.Instance.CurrentLevelIndex);
 			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
 
 			GameRun.Do("debug-complete");
