@@ -146,10 +146,6 @@ public class Facebook
 			}
 			return "Unknown path: /" + path;
 		}
-		if (!permissions.Contains("publish_actions"))
-		{
-			return "(#200) Requires extended permission: publish_actions";
-		}
 		Dictionary<string, object> fields = new Dictionary<string, object>(request.Parameters);
 		fields.Remove("access_token");
 		object verb;
