@@ -139,6 +139,8 @@ public static class Program
 		{
 			views.Add("settings " + (map.SettingsAndroidMenu.SettingsMenuOpen ? "open" : "closed"));
 			views.Add("locked notice " + (map.LevelLockedMessage.gameObject.activeSelf ? "shown" : "hidden"));
+			float promptZ = ((Component)Placeholders.Get(map, "fbLoginButton")).transform.position.z;
+			views.Add("facebook prompt " + (promptZ < (float)Placeholders.Get(map, "socialShownPositionZ") - 0.5f ? "hidden" : "shown"));
 		}
 		if (MonoSingleton<GameController>.IsInitialized)
 		{
@@ -150,7 +152,8 @@ public static class Program
 		{
 			if (Shown(b))
 			{
-				buttons.Add(Path(b));
+				ButtonWithFadingText label = b.GetComponent<ButtonWithFadingText>();
+				buttons.Add(Path(b) + (label != null && label.Text.Length > 0 ? " \"" + label.Text + "\"" : ""));
 			}
 		}
 		Console.WriteLine("buttons: " + string.Join(", ", buttons));
