@@ -6,8 +6,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Starts the game as the example does, over the example's own scenes, and drives it with the
-	/// example's commands. A new start is a restart of the program: the engine is emptied and the
-	/// game's static flags are cleared.
+	/// example's commands. A new start is a restart of the program: the engine is emptied, the
+	/// game's static flags are cleared and the plug-ins start signed out with nothing recorded.
 	/// </summary>
 	static class GameRun
 	{
@@ -27,6 +27,9 @@ namespace Game.Tests
 				PlayerPrefs.DeleteAll();
 				PlayerPrefs.Save();
 			}
+			FacebookAndroid.logout();
+			Facebook.instance.Requests.Clear();
+			FlurryAndroid.Events.Clear();
 			typeof(Boot).GetField("hasBooted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			typeof(GameController).GetField("isRestart", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			Log.Clear();
