@@ -23,10 +23,17 @@ public static class Prefabs
 		return go;
 	}
 
+	/// <summary>A steered body as big as its collider and light enough to turn as sharply as the hero, whose pull is 8 times its top speed.</summary>
+	static void Agile(GameObject go, float radius)
+	{
+		go.GetComponent<Rigidbody>().mass = 0.125f;
+		go.AddComponent<AutonomousVehicle>().Set("radius", radius);
+	}
+
 	public static Astro Hero()
 	{
 		GameObject go = Body("Astro", "Astro", "Default", 3);
-		go.AddComponent<Vehicle>();
+		go.AddComponent<Vehicle>().Set("radius", 3f);
 		PackedSprite sprite = Sprite("AstroSprite", go.transform, 10, 14);
 		go.AddComponent<Astro>().Set("astroSprite", sprite, "astroSpriteRender", sprite.renderer, "hookPrefab", Hook());
 		return Fill(go).GetComponent<Astro>();
@@ -43,7 +50,7 @@ public static class Prefabs
 	public static Pursuer Rocket()
 	{
 		GameObject go = Body("Rocket", "Rocket", "Rocket", 2.5f);
-		go.AddComponent<AutonomousVehicle>();
+		Agile(go, 2.5f);
 		go.AddComponent<PursuerAI>();
 		Sprite("RocketSprite", go.transform, 6, 12);
 		go.AddComponent<Pursuer>().Set("trailColors", new int[] { 0, 60, 120, 180, 240, 300 }, "rocketBrokenIceSound", new AudioClip[] { Clip("IceBroken") });
@@ -53,7 +60,7 @@ public static class Prefabs
 	public static GameObject BossRocket()
 	{
 		GameObject go = Body("BossRocket", "BossRocket", "Rocket", 6);
-		go.AddComponent<AutonomousVehicle>();
+		Agile(go, 6);
 		go.AddComponent<PursuerAI>();
 		Sprite("BossSprite", go.transform, 16, 30);
 		GameObject shieldGo = Child("Shield", go.transform);

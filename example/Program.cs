@@ -114,7 +114,26 @@ public static class Program
 		}
 		Astro hero = MonoSingleton<GameController>.IsInitialized ? MonoSingleton<GameController>.Instance.Hero : MonoSingleton<MapController>.IsInitialized ? MonoSingleton<MapController>.Instance.Hero : null;
 		Console.WriteLine(hero == null ? "hero: none" : "hero: at " + P(new Vector3(hero.transform.position.x, hero.transform.position.z, 0))
-			+ (hero.IsAlive ? " alive" : " dead") + (hero.OrbitFocus != null ? ", orbiting " + hero.OrbitFocus.name : ""));
+			+ (hero.IsAlive ? " alive" : " dead") + (hero.OrbitFocus != null ? ", orbiting " + hero.OrbitFocus.name : "") + (hero.IsAutoPiloting ? ", autopilot" : ""));
+		List<string> rockets = new List<string>();
+		foreach (Pursuer r in Object.FindObjectsOfType<Pursuer>())
+		{
+			rockets.Add(P(new Vector3(r.transform.position.x, r.transform.position.z, 0)) + (r.IsFrozen ? " frozen" : ""));
+		}
+		foreach (BossRocket b in Object.FindObjectsOfType<BossRocket>())
+		{
+			rockets.Add("boss " + P(new Vector3(b.transform.position.x, b.transform.position.z, 0)));
+		}
+		if (rockets.Count > 0)
+		{
+			Console.WriteLine("rockets: " + string.Join(", ", rockets));
+		}
+		UniverseGenerator universe = MonoSingleton<GameController>.IsInitialized ? MonoSingleton<GameController>.Instance.Universe : null;
+		if (universe != null && universe.PointsOfInterest.Count > 0 && universe.TargetPlanet != null)
+		{
+			Vector3 t = universe.TargetPlanet.transform.position;
+			Console.WriteLine("target planet: at " + P(new Vector3(t.x, t.z, 0)) + (hero != null ? string.Format(CultureInfo.InvariantCulture, ", {0:0} away", Vector3.Distance(t, hero.transform.position)) : ""));
+		}
 		Camera cam = Camera.main;
 		List<string> planets = new List<string>();
 		foreach (Planet p in Object.FindObjectsOfType<Planet>())
@@ -122,7 +141,7 @@ public static class Program
 			Vector3 s = cam != null ? cam.WorldToScreenPoint(p.transform.position) : Vector3.zero;
 			if (cam != null && p.renderer.enabled && s.x >= 0 && s.x <= Screen.width && s.y >= 0 && s.y <= Screen.height)
 			{
-				planets.Add(p.name + " " + P(s));
+				planets.Add(p.name + " " + P(s) + (p.IsTutorialTarget ? " marked" : ""));
 			}
 		}
 		Console.WriteLine("planets on screen: " + string.Join(", ", planets) + (cam != null ? "; camera at " + P(new Vector3(cam.transform.position.x, cam.transform.position.z, 0)) : ""));
@@ -133,6 +152,15 @@ public static class Program
 			{
 				views.Add(v.name + " " + v.CurrentDisplayState);
 			}
+		}
+		TutorialView tutorial = Object.FindObjectOfType<TutorialView>();
+		if (tutorial != null && tutorial.IsDisplaying)
+		{
+			views.Add("tutorial message \"" + ((SpriteText)Placeholders.Get(tutorial, "message")).Text + "\"");
+		}
+		if (Object.FindObjectOfType<TargetAnimalView>() != null)
+		{
+			views.Add("TargetAnimalView");
 		}
 		MapView map = Object.FindObjectOfType<MapView>();
 		if (map != null)

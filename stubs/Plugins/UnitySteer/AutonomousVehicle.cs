@@ -1,4 +1,4 @@
-// Stand-in for the UnitySteer AutonomousVehicle: each fixed step it accelerates by the summed force of its enabled steerings and faces its heading.
+// Stand-in for the UnitySteer AutonomousVehicle: each fixed step it accelerates by the summed force of its enabled steerings (limited to MaxSpeed, over its rigidbody's mass) and faces its heading.
 using UnityEngine;
 
 public class AutonomousVehicle : Vehicle
@@ -11,7 +11,7 @@ public class AutonomousVehicle : Vehicle
 		{
 			if (steering.enabled)
 			{
-				force += steering.CalculateForce();
+				force += steering.Force;
 				steered = true;
 			}
 		}
@@ -20,7 +20,8 @@ public class AutonomousVehicle : Vehicle
 			return;
 		}
 		float dt = Time.fixedDeltaTime;
-		Vector3 velocity = Velocity + Vector3.ClampMagnitude(force, MaxSpeed) * dt;
+		float mass = UsesPhysics ? rigidbody.mass : 1f;
+		Vector3 velocity = Velocity + Vector3.ClampMagnitude(force, MaxSpeed) / mass * dt;
 		velocity = Vector3.ClampMagnitude(velocity, MaxSpeed);
 		if (UsesPhysics)
 		{
