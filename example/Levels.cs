@@ -148,9 +148,14 @@ public static class Levels
 		return M<CountdownMission>(id, "GameStarted", 1, "countDownTime", seconds);
 	}
 
+	/// <summary>A credits entry. A name faces the interface camera, which looks down, so its local up (the way it scrolls) is up the screen; the icon scrolls along its forward, which already is.</summary>
 	static CreditsNameView CreditsLine<T>(string name) where T : CreditsNameView
 	{
 		GameObject go = Host.CreatePrefab(name);
+		if (typeof(T) == typeof(CreditsNameView))
+		{
+			go.transform.rotation = Quaternion.Euler(90, 0, 0);
+		}
 		go.AddComponent<T>();
 		return Fill(go).GetComponent<CreditsNameView>();
 	}

@@ -128,6 +128,16 @@ public static class Program
 		{
 			Console.WriteLine("rockets: " + string.Join(", ", rockets));
 		}
+		List<string> credits = new List<string>();
+		foreach (CreditsNameView line in Object.FindObjectsOfType<CreditsNameView>())
+		{
+			Vector3 s = MonoSingleton<GameController>.Instance.HudCamera.WorldToScreenPoint(line.transform.position);
+			credits.Add((line is CreditsUnit9Icon ? "icon " : "") + line.Index + " " + P(s));
+		}
+		if (credits.Count > 0)
+		{
+			Console.WriteLine("credits on the interface camera: " + string.Join(", ", credits));
+		}
 		UniverseGenerator universe = MonoSingleton<GameController>.IsInitialized ? MonoSingleton<GameController>.Instance.Universe : null;
 		if (universe != null && universe.PointsOfInterest.Count > 0 && universe.TargetPlanet != null)
 		{

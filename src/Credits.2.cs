@@ -110,7 +110,7 @@ public class Credits : Level {
 				
 				orbitFocus = MonoSingleton<GameController>.Instance.Hero.OrbitFocus;
 				if(orbitFocus != null){
-					Vector3 deltaFocus = orbitFocus.transform.position - this.transform.position;
+					Vector3 deltaFocus = orbitFocus.transform.position - hero.transform.position;
 					float distance = deltaFocus.magnitude;
 					
 					// Tangent of the orbit in the horizontal plane, used to find the two exit
@@ -121,8 +121,8 @@ public class Credits : Level {
 					
 					Vector3 farExit = orbitFocus.transform.position - orbitTangent1 * orbitFocus.Radius * 2;
 					
-					Vector3 exitVector = nearExit - this.transform.position;
-					Vector3 farExitVector = farExit - this.transform.position;
+					Vector3 exitVector = nearExit - hero.transform.position;
+					Vector3 farExitVector = farExit - hero.transform.position;
 					
 					// Picks the exit that lies more along the hero's current velocity.
 					if(Vector3.Dot (exitVector, hero.velocity) > Vector3.Dot (farExitVector, hero.velocity)) {
@@ -144,7 +144,7 @@ public class Credits : Level {
 				}
 				
 				if(hero.velocity != Vector3.zero) {
-					this.transform.forward = hero.velocity.normalized;
+					hero.transform.forward = hero.velocity.normalized;
 				}
 				
 				// Keeps the hero's speed at exactly 70, since the lower and upper limits are
