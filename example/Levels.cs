@@ -90,8 +90,8 @@ public static class Levels
 			M<DestroyRockets>("l10_destroy", "RocketDestroyed", 10, "noSpecificDeathReq", true),
 			M<FinishLevelWithinTimeX>("l10_fast", "LevelComplete", 180, "missionType", MissionType.LessThan)));
 
-		// The boss level spawns extra planets by index ranges per boss phase: [0], [1..3], [4].
-		Level boss = Level<FinalLevel>(Begin(11), target, animal, common, new[] { asteroid, asteroid, ice, pulsar, asteroid }, 3, true, 3000,
+		// The boss level spawns extra planets by index ranges per boss phase: [0] a pulsar, whose pull hurts the boss; [1..3] the ghosts, whose blasts break a shield of their colour; [4] ice, which freezes it.
+		Level boss = Level<FinalLevel>(Begin(11), target, animal, common, new[] { pulsar, ghosts[0], ghosts[1], ghosts[2], ice }, 3, true, 3000,
 			M<Mission>("l11_hit", "BossRocketHit", 5),
 			M<DestroyRockets>("l11_destroy", "RocketDestroyed", 5, "noSpecificDeathReq", true),
 			Survive("l11_survive", 90));

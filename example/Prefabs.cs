@@ -23,10 +23,10 @@ public static class Prefabs
 		return go;
 	}
 
-	/// <summary>A steered body as big as its collider and light enough to turn as sharply as the hero, whose pull is 8 times its top speed.</summary>
-	static void Agile(GameObject go, float radius)
+	/// <summary>A steered body as big as its collider; its mass sets how sharply it turns (a rocket of 0.125 as sharply as the hero, whose pull is 8 times its top speed).</summary>
+	static void Steered(GameObject go, float radius, float mass)
 	{
-		go.GetComponent<Rigidbody>().mass = 0.125f;
+		go.GetComponent<Rigidbody>().mass = mass;
 		go.AddComponent<AutonomousVehicle>().Set("radius", radius);
 	}
 
@@ -50,7 +50,7 @@ public static class Prefabs
 	public static Pursuer Rocket()
 	{
 		GameObject go = Body("Rocket", "Rocket", "Rocket", 2.5f);
-		Agile(go, 2.5f);
+		Steered(go, 2.5f, 0.125f);
 		go.AddComponent<PursuerAI>();
 		Sprite("RocketSprite", go.transform, 6, 12);
 		go.AddComponent<Pursuer>().Set("trailColors", new int[] { 0, 60, 120, 180, 240, 300 }, "rocketBrokenIceSound", new AudioClip[] { Clip("IceBroken") });
@@ -60,7 +60,7 @@ public static class Prefabs
 	public static GameObject BossRocket()
 	{
 		GameObject go = Body("BossRocket", "BossRocket", "Rocket", 6);
-		Agile(go, 6);
+		Steered(go, 6, 1);
 		go.AddComponent<PursuerAI>();
 		Sprite("BossSprite", go.transform, 16, 30);
 		GameObject shieldGo = Child("Shield", go.transform);

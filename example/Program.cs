@@ -122,11 +122,18 @@ public static class Program
 		}
 		foreach (BossRocket b in Object.FindObjectsOfType<BossRocket>())
 		{
-			rockets.Add("boss " + P(new Vector3(b.transform.position.x, b.transform.position.z, 0)));
+			Shield shield = (Shield)Placeholders.Get(b, "shield");
+			rockets.Add("boss " + P(new Vector3(b.transform.position.x, b.transform.position.z, 0)) + " " + b.RocketState + ", life " + b.CurrentLife + (b.IsFrozen ? ", frozen" : "")
+				+ (shield != null && shield.gameObject.activeSelf ? ", shield colour " + Placeholders.Get(shield, "colorIndex") : ""));
 		}
 		if (rockets.Count > 0)
 		{
 			Console.WriteLine("rockets: " + string.Join(", ", rockets));
+		}
+		HealthBar bar = Object.FindObjectOfType<HealthBar>();
+		if (bar != null)
+		{
+			Console.WriteLine("health bar: " + bar.CurrentLife + " dots");
 		}
 		List<string> credits = new List<string>();
 		foreach (CreditsNameView line in Object.FindObjectsOfType<CreditsNameView>())
@@ -177,6 +184,10 @@ public static class Program
 		{
 			views.Add("settings " + (map.SettingsAndroidMenu.SettingsMenuOpen ? "open" : "closed"));
 			views.Add("locked notice " + (map.LevelLockedMessage.gameObject.activeSelf ? "shown" : "hidden"));
+		}
+		if (MonoSingleton<ViewManager>.IsInitialized && MonoSingleton<ViewManager>.Instance.EndingScreenQuad.Color.a > 0.5f)
+		{
+			views.Add("ending screen");
 		}
 		if (MonoSingleton<GameController>.IsInitialized)
 		{
