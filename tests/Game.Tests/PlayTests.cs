@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	/// <summary>Playing levels through the example's scenes: orbit, death, completion, tutorial, boss and credits.</summary>
+	public class PlayTests
+	{
+		/// <summary>Saves the level as current and unlocked, restarts, and opens it from the map (pressing Start unless told not to).</summary>
+		static void Play(int level, bool start = true)
+		{
+			GameRun.Start();
+			PlayerPrefs.SetInt("CurrentLevelIndex", level);
+			PlayerPrefs.SetInt(level + "IsUnlocked", 1);
+			PlayerPrefs.Save();
+			GameRun.Start(true);
+			GameRun.Do("scroll " + level);
+			// The game seeds its random numbers from the clock; a fixed seed makes the level repeatable.
+			Random.seed = 7;
+			Assert.True(GameRun.Press("Level" + level));
+			GameRun.Wait(2);
+			if (start)
+			{
+				Assert.True(GameRun.Press("startButton"));
+				GameRun.Wait(1);
+			}
+		}
+
+		static Astro Hero
+		{
+			get { return GameController.Instance.Hero; }
+		}
+
+		static void Hold(Component c)
+		{
+			Vector3 s = Camera.main.WorldToScreenPoint(c.transform.position);
+			Host.PointerDown(s.x, s.y);
+		}
+
+		[Fact]
+		public void HoldingAPlanetHooksTheHeroWhichOrbitsItAndReleasingFliesOn()
+		{
+			Play(1);
+			Planet home = GameController.Instance.StartingPlanet;
+			Assert.Same(home, Hero.OrbitFocus);
+
+			GameRun.Do("hold 5 5");
+			GameRun.Wait(0.1f);
+			GameRun.Do("release");
+			GameRun.Wait(0.4f);
+			Assert.Null(Hero.OrbitFocus);
+			float away = Vector3.Distance(Hero.transform.position, home.transform.position);
+
+			Hold(home);
+			GameRun.Wait(0.2f);
+			Assert.Same(home, Hero.OrbitFocus);
+			List<Vector3> path = new List<Vector3>();
+			for (int i = 0; i < 15; i++)
+			{
+				GameRun.Wait(0.1f);
+				path.Add(Hero.transform.position - home.transform.position);
+			}
+			// Around the planet: close by, and the heading turns through more than half a circle.
+			Assert.All(path, p => Assert.InRange(p.magnitude, 10f, away + 20f));
+			Assert.True(Vector3.Angle(path[0], path[14]) > 90f || Vector3.Angle(path[0], path[7]) > 90f);
+
+			GameRun.Do("release");
+			GameRun.Wait(1.5f);
+			Assert.Null(Hero.OrbitFocus);
+			Assert.True(Vector3.Distance(Hero.transform.position, home.transform.position) > 100f);
+		}
+
+		[Fact]
+		public void ARocketThatReachesTheHeroKillsItAndTheGameOverViewFollowsASecondLater()
+		{
+			Play(1);
+			string cause = null;
+			EventManager.Instance.AddHandler("GameOver", (id, args) => cause = args[0].ToString());
+			GameController.Instance.SpawnAIOnlyPursuer();
+			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
+			rocket.transform.position = Hero.transform.position + new Vector3(120, 0, 0);
+
+			for (int i = 0; i < 50 && cause == null; i++)
+			{
+				GameRun.Wait(0.1f);
+			}
+			Assert.Equal("Pursuer", cause);
+			Assert.False(ViewManager.Instance.GameOverView.IsDisplaying);
+			GameRun.Wait(1.2f);
+			Assert.True(ViewManager.Instance.GameOverView.IsDisplaying);
+			Assert.True(Hero == null);
+		}
+
+		[Fact]
+		public void ArrivalAtTheQuarryIsReportedOnceAndKillsTheHeroOnlyOutsideTheTutorial()
+		{
+			// Without its collider a rocket can only kill by arriving: its pursuit force falls to zero
+			// inside the two radii and the steering reports arrival to Pursuer.HitPlayer.
+			Play(1);
+			GameController.Instance.SpawnAIOnlyPursuer();
+			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
+			rocket.collider.enabled = false;
+			int arrivals = 0;
+			rocket.GetComponent<PursuerAI>().OnArrival += e => arrivals++;
+			rocket.transform.position = Hero.transform.position;
+			GameRun.Wait(0.1f);
+			Assert.Equal(1, arrivals);
+			Assert.False(Hero.IsAlive);
+
+			Play(0, false);
+			GameRun.Wait(0.5f);
+			GameObject prefab = (GameObject)Placeholders.Get(LevelManager.Instance.CurrentLevel, "rocketPrefab");
+			GameObject tutorialRocket = (GameObject)Object.Instantiate(prefab, Hero.transform.position, Quaternion.identity);
+			PursuerAI pursuit = tutorialRocket.GetComponent<PursuerAI>();
+			pursuit.Quarry = Hero.GetComponent<Vehicle>();
+			tutorialRocket.collider.enabled = false;
+			arrivals = 0;
+			pursuit.OnArrival += e => arrivals++;
+			GameRun.Wait(0.05f);
+			Assert.Equal(1, arrivals);
+			Assert.True(pursuit.ReportedArrival);
+			Assert.True(Hero.IsAlive);
+			// Another quarry clears the report, so arriving there is reported again.
+			pursuit.Quarry = GameController.Instance.DummyTarget;
+			Assert.False(pursuit.ReportedArrival);
+		}
+
+		[Fact]
+		public void ReachingTheTargetPlanetCompletesTheLevelShowsTheScoreAndUnlocksTheNextLevel()
+		{
+			Play(1);
+			Planet target = GameController.Instance.Universe.TargetPlanet;
+			Hero.transform.position = target.transform.position;
+			GameRun.Wait(0.1f);
+			Assert.True(Hero.IsAutoPiloting);
+			Assert.True(GameController.Instance.IsGameOver);
+
+			bool animalShown = false;
+			for (int i = 0; i < 140 && !ViewManager.Instance.CompleteLevelView.IsDisplaying; i++)
+			{
+				GameRun.Wait(0.1f);
+				animalShown |= Object.FindObjectOfType<TargetAnimalView>() != null;
+			}
+			Assert.True(animalShown);
+			Assert.True(ViewManager.Instance.CompleteLevelView.IsDisplaying);
+			GameRun.Wait(8);
+			Level level = LevelManager.Instance.CurrentLevel;
+			Assert.Equal(level.CurrentScore.Data, level.BestScore.Data);
+			Assert.True(LevelManager.Instance.Levels[2].IsUnlocked);
+			Assert.Equal(1, PlayerPrefs.GetInt("2IsUnlocked"));
+			Assert.True(GameRun.Press("nextLevelButton"));
+		}
+	}
+}
