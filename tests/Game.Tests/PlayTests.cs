@@ -80,9 +80,9 @@ namespace Game.Tests
 			EventManager.Instance.AddHandler("GameOver", (id, args) => cause = args[0].ToString());
 			GameController.Instance.SpawnAIOnlyPursuer();
 			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
-			rocket.transform.position = Hero.transform.position + new Vector3(120, 0, 0);
+			rocket.transform.position = Hero.transform.position + Hero.transform.forward * 40;
 
-			for (int i = 0; i < 50 && cause == null; i++)
+			for (int i = 0; i < 20 && cause == null; i++)
 			{
 				GameRun.Wait(0.1f);
 			}
@@ -125,6 +125,118 @@ namespace Game.Tests
 			// Another quarry clears the report, so arriving there is reported again.
 			pursuit.Quarry = GameController.Instance.DummyTarget;
 			Assert.False(pursuit.ReportedArrival);
+		}
+
+		static string TutorialText()
+		{
+			return ((SpriteText)Placeholders.Get(ViewManager.Instance.TutorialView, "message")).Text;
+		}
+
+		static string Step(int n)
+		{
+			return LocalisationManager.Instance.GetLocalisedText("tutorial_Message" + n).ToUpper();
+		}
+
+		/// <summary>Holds the nearest planet on screen that passes the test, at least 40 units from the hero.</summary>
+		static Planet HoldNearest(System.Func<Planet, bool> test)
+		{
+			Planet best = null;
+			foreach (Planet p in Object.FindObjectsOfType<Planet>())
+			{
+				float d = Vector3.Distance(p.transform.position, Hero.transform.position);
+				if (p.collider.enabled && p.renderer.isVisible && d > 40 && test(p) && (best == null || d < Vector3.Distance(best.transform.position, Hero.transform.position)))
+				{
+					best = p;
+				}
+			}
+			if (best != null)
+			{
+				Hold(best);
+			}
+			return best;
+		}
+
+		static void Until(System.Func<bool> done, float seconds, System.Action each)
+		{
+			for (float t = 0; t < seconds && !done(); t += 0.1f)
+			{
+				each();
+				GameRun.Wait(0.1f);
+			}
+			Assert.True(done());
+		}
+
+		[Fact]
+		public void TheTutorialAdvancesOnTapsOrbitAndDirectionsAndMovesOnToLevelOne()
+		{
+			Play(0, false);
+			Assert.True(GameRun.Press("startButton"));
+			GameRun.Wait(0.7f);
+			Assert.Equal(Step(1), TutorialText());
+
+			// Three planets tapped, then one held for a full orbit.
+			for (int n = 2; n <= 4; n++)
+			{
+				Planet last = Hero.OrbitFocus;
+				Until(() => TutorialText() == Step(n), 8, () =>
+				{
+					GameRun.Do("release");
+					GameRun.Wait(0.2f);
+					HoldNearest(p => p != last);
+					GameRun.Wait(0.4f);
+				});
+			}
+			Planet third = Hero.OrbitFocus;
+			Until(() => TutorialText() == Step(5), 12, () =>
+			{
+				if (Hero.OrbitFocus == null || Hero.OrbitFocus == third)
+				{
+					GameRun.Do("release");
+					GameRun.Wait(0.2f);
+					HoldNearest(p => p != third);
+				}
+			});
+			GameRun.Do("release");
+
+			// Right, up and left: each marked planet is flown to and hooked; without one the hero hops on.
+			Planet hop = null;
+			Until(() => TutorialText() == Step(9), 40, () =>
+			{
+				GameRun.Do("release");
+				GameRun.Wait(0.1f);
+				Planet marked = System.Array.Find(Object.FindObjectsOfType<Planet>(), p => p.IsTutorialTarget);
+				if (marked != null)
+				{
+					Vector3 back = (Hero.transform.position - marked.transform.position).normalized;
+					Hero.transform.position = marked.transform.position + back * 70;
+					GameRun.Wait(0.3f);
+					Hold(marked);
+				}
+				else
+				{
+					hop = HoldNearest(p => p != hop) ?? hop;
+					GameRun.Wait(0.6f);
+				}
+				GameRun.Wait(0.3f);
+			});
+
+			// The target planet with the animal: flown to, then hooked.
+			GameRun.Do("release");
+			Planet target = GameController.Instance.Universe.TargetPlanet;
+			Hero.transform.position = target.transform.position + new Vector3(100, 0, 0);
+			GameRun.Wait(0.5f);
+			Until(() => TutorialText() == Step(10), 5, () =>
+			{
+				GameRun.Do("release");
+				GameRun.Wait(0.1f);
+				Hold(target);
+				GameRun.Wait(0.3f);
+			});
+			GameRun.Wait(5);
+			Assert.Equal("Main", Application.loadedLevelName);
+			Assert.Equal(1, LevelManager.Instance.CurrentLevelIndex);
+			Assert.True(ViewManager.Instance.MissionsView.IsDisplaying);
+			Assert.True(LevelManager.Instance.Levels[1].IsUnlocked);
 		}
 
 		[Fact]
