@@ -71,7 +71,7 @@ public static class Prefabs
 		Shield shield = shieldGo.AddComponent<Shield>().Set("shieldSprite", shieldSprite, "cachedCollider", shieldCollider,
 			"tintColors", new Color[] { Color.cyan, Color.yellow, Color.red });
 		go.AddComponent<BossRocket>().Set("shield", shield, "hookPrefab", Hook(), "trails", new System.Collections.Generic.List<TrailRenderer> {
-			Add<TrailRenderer>("TrailLeft", go.transform), Add<TrailRenderer>("TrailRight", go.transform) });
+			Add<TrailRenderer>("TrailLeft", go.transform), Add<TrailRenderer>("TrailMiddle", go.transform), Add<TrailRenderer>("TrailRight", go.transform) });
 		return Fill(go);
 	}
 

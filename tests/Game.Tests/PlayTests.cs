@@ -239,6 +239,112 @@ namespace Game.Tests
 			Assert.True(LevelManager.Instance.Levels[1].IsUnlocked);
 		}
 
+		/// <summary>Puts a planet of the level's extra type at the boss, where they meet.</summary>
+		static void PlanetAtBoss(BossRocket boss, int type)
+		{
+			Object.Instantiate(LevelManager.Instance.CurrentLevel.ExtraPlanetTypes[type], boss.transform.position, Quaternion.identity);
+			GameRun.Wait(0.1f);
+		}
+
+		[Fact]
+		public void TheBossIsBeatenThroughItsThreePhasesThenTheEndingScreenLeadsToTheCredits()
+		{
+			Play(11);
+			GameRun.Wait(1);
+			BossRocket boss = ((FinalLevel)LevelManager.Instance.CurrentLevel).BossRocket;
+			HealthBar bar = Object.FindObjectOfType<HealthBar>();
+			Assert.Equal(BossRocket.ROCKETSTATE.Phase1, boss.RocketState);
+			// Kept clear of rockets and of the boss's touch, which kills in the first two phases.
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Hero.collider.enabled = false;
+
+			// Phase 1: it crashes into pulsars in sight.
+			for (int hit = 0; hit < 3; hit++)
+			{
+				boss.transform.position = Hero.transform.position + new Vector3(0, 1, 50);
+				GameRun.Wait(0.05f);
+				PlanetAtBoss(boss, 0);
+				GameRun.Wait(2.1f);
+			}
+			Assert.Equal(BossRocket.ROCKETSTATE.Phase2, boss.RocketState);
+			Assert.Equal(6, bar.CurrentLife);
+
+			// Phase 2: ghost blasts of the shield's colour, with the boss held still as after a hit.
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			boss.GetComponent<PursuerAI>().enabled = false;
+			boss.rigidbody.velocity = Vector3.zero;
+			Shield shield = (Shield)Placeholders.Get(boss, "shield");
+			for (int hit = 0; hit < 3; hit++)
+			{
+				PlanetGhost ghost = (PlanetGhost)LevelManager.Instance.CurrentLevel.ExtraPlanetTypes[1 + (int)Placeholders.Get(shield, "colorIndex")];
+				GameObject blast = (GameObject)Object.Instantiate((GameObject)Placeholders.Get(ghost, "deadlyExplosion"), boss.transform.position, Quaternion.identity);
+				blast.GetComponent<DeadlyExplosion>().SetColor(Color.white, (int)Placeholders.Get(ghost, "colourID"));
+				GameRun.Wait(0.6f);
+			}
+			Assert.Equal(BossRocket.ROCKETSTATE.Phase3, boss.RocketState);
+			Assert.Equal(3, bar.CurrentLife);
+
+			// Phase 3: frozen by ice, then rammed by the hero.
+			Hero.collider.enabled = true;
+			for (int hit = 0; hit < 3; hit++)
+			{
+				Hero.transform.position = boss.transform.position + new Vector3(0, 0, -60);
+				PlanetAtBoss(boss, 4);
+				Assert.True(boss.IsFrozen);
+				Hero.transform.position = boss.transform.position;
+				GameRun.Wait(0.1f);
+				Assert.False(boss.IsFrozen);
+				GameRun.Wait(hit < 2 ? 4 : 0.5f);
+			}
+			Assert.Equal(0, boss.CurrentLife);
+			Assert.Equal(0, bar.CurrentLife);
+
+			GameRun.Wait(4);
+			Assert.True(boss == null);
+			Assert.True(ViewManager.Instance.EndingScreenQuad.Color.a > 0.5f);
+			GameRun.Wait(9);
+			Assert.Equal(12, LevelManager.Instance.CurrentLevelIndex);
+			Assert.True(Object.FindObjectOfType<CreditsView>().IsDisplaying);
+			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
+		}
+
+		[Fact]
+		public void TheCreditsScrollUpWhileTheHeroHopsPlanetsThenReturnToTheMapAsDoesQuit()
+		{
+			Play(12, false);
+			Assert.True(Object.FindObjectOfType<CreditsView>().IsDisplaying);
+			GameRun.Wait(1);
+			CreditsNameView first = Object.FindObjectOfType<CreditsNameView>();
+			Vector3 from = GameController.Instance.HudCamera.WorldToScreenPoint(first.transform.position);
+			HashSet<Planet> hopped = new HashSet<Planet>();
+			for (int i = 0; i < 10; i++)
+			{
+				GameRun.Wait(0.1f);
+				if (Hero.OrbitFocus != null)
+				{
+					hopped.Add(Hero.OrbitFocus);
+				}
+			}
+			Vector3 to = GameController.Instance.HudCamera.WorldToScreenPoint(first.transform.position);
+			Assert.Equal(from.x, to.x, 1);
+			Assert.True(to.y > from.y + 100);
+			for (int i = 0; i < 200 && Application.loadedLevelName == "Main"; i++)
+			{
+				GameRun.Wait(0.1f);
+				if (MonoSingleton<GameController>.IsInitialized && Hero != null && Hero.OrbitFocus != null)
+				{
+					hopped.Add(Hero.OrbitFocus);
+				}
+			}
+			Assert.True(hopped.Count >= 3);
+			Assert.Equal("Map", Application.loadedLevelName);
+
+			Play(12, false);
+			Assert.True(GameRun.Press("CreditsView/quitButton"));
+			GameRun.Wait(1);
+			Assert.Equal("Map", Application.loadedLevelName);
+		}
+
 		[Fact]
 		public void ReachingTheTargetPlanetCompletesTheLevelShowsTheScoreAndUnlocksTheNextLevel()
 		{
