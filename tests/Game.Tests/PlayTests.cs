@@ -346,6 +346,81 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScoreBubblesAddTheirPointsByCauseAndCombosPayForThreeRocketsOrMore()
+		{
+			Play(1);
+			Level level = LevelManager.Instance.CurrentLevel;
+			level.NrOfRockets = 0;
+			EventManager events = EventManager.Instance;
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Mine, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Froze, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.GameOver, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Astroshark, Vector3.zero);
+			events.Enqueue("HitPlanet", Vector3.zero);
+			events.Enqueue("RocketNearMiss");
+			GameRun.Wait(0.5f);
+			// Points land when a bubble reaches the main score.
+			Assert.Equal(0, level.CurrentScore.Data);
+			GameRun.Wait(2);
+			Assert.Equal(200 + 100 + 50 + 400, level.CurrentScore.Data);
+
+			// Three rockets in pursuit: 3 x 10 every five seconds.
+			level.NrOfRockets = 3;
+			for (int i = 0; i < 3; i++)
+			{
+				GameController.Instance.SpawnAIOnlyPursuer();
+			}
+			foreach (Pursuer rocket in Object.FindObjectsOfType<Pursuer>())
+			{
+				rocket.transform.position += rocket.transform.position - Hero.transform.position;
+			}
+			GameRun.Wait(6.5f);
+			Assert.Equal(750 + 30, level.CurrentScore.Data);
+		}
+
+		[Fact]
+		public void MissionsCountTheirOwnEventsAndFinishOnTheirRule()
+		{
+			Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			List<Mission> missions = LevelManager.Instance.CurrentLevel.Missions;
+			EventManager events = EventManager.Instance;
+			// Smash 5 planets: each HitPlanet counts, and the count stops at the requirement.
+			for (int i = 0; i < 6; i++)
+			{
+				events.Enqueue("HitPlanet", Vector3.zero);
+			}
+			// Lure 2 rockets into mines: other causes do not count.
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Mine, Vector3.zero);
+			GameRun.Wait(0.2f);
+			Assert.Equal(5, missions[0].ValueCollected);
+			Assert.True(missions[0].HasCompleted);
+			Assert.False(missions[0].IsActive);
+			Assert.Equal(1, missions[2].ValueCollected);
+			Assert.False(missions[2].HasCompleted);
+			// The survival countdown finishes only when its time runs out.
+			Assert.False(missions[1].HasCompleted);
+			GameRun.Wait(45);
+			Assert.True(missions[1].HasCompleted);
+
+			// Finish with 2 rockets on your tail (level 3) reads the rockets on screen at the finish;
+			// finish within 180 seconds (level 10) the time played.
+			foreach (int index in new[] { 3, 10 })
+			{
+				Play(index);
+				LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+				Mission last = LevelManager.Instance.CurrentLevel.Missions[2];
+				EventManager.Instance.Enqueue("LevelComplete", 200f, 1);
+				GameRun.Wait(0.1f);
+				Assert.False(last.HasCompleted);
+				EventManager.Instance.Enqueue("LevelComplete", 12f, 2);
+				GameRun.Wait(0.1f);
+				Assert.True(last.HasCompleted);
+			}
+		}
+
+		[Fact]
 		public void ReachingTheTargetPlanetCompletesTheLevelShowsTheScoreAndUnlocksTheNextLevel()
 		{
 			Play(1);
