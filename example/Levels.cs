@@ -90,8 +90,8 @@ public static class Levels
 			M<DestroyRockets>("l10_destroy", "RocketDestroyed", 10, "noSpecificDeathReq", true),
 			M<FinishLevelWithinTimeX>("l10_fast", "LevelComplete", 180, "missionType", MissionType.LessThan)));
 
-		// The boss level spawns extra planets by index ranges per boss phase: [0], [1..3], [4].
-		Level boss = Level<FinalLevel>(Begin(11), target, animal, common, new[] { asteroid, asteroid, ice, pulsar, asteroid }, 3, true, 3000,
+		// The boss level spawns extra planets by index ranges per boss phase: [0] a pulsar, whose pull hurts the boss; [1..3] the ghosts, whose blasts break a shield of their colour; [4] ice, which freezes it.
+		Level boss = Level<FinalLevel>(Begin(11), target, animal, common, new[] { pulsar, ghosts[0], ghosts[1], ghosts[2], ice }, 3, true, 3000,
 			M<Mission>("l11_hit", "BossRocketHit", 5),
 			M<DestroyRockets>("l11_destroy", "RocketDestroyed", 5, "noSpecificDeathReq", true),
 			Survive("l11_survive", 90));
@@ -148,9 +148,14 @@ public static class Levels
 		return M<CountdownMission>(id, "GameStarted", 1, "countDownTime", seconds);
 	}
 
+	/// <summary>A credits entry. A name faces the interface camera, which looks down, so its local up (the way it scrolls) is up the screen; the icon scrolls along its forward, which already is.</summary>
 	static CreditsNameView CreditsLine<T>(string name) where T : CreditsNameView
 	{
 		GameObject go = Host.CreatePrefab(name);
+		if (typeof(T) == typeof(CreditsNameView))
+		{
+			go.transform.rotation = Quaternion.Euler(90, 0, 0);
+		}
 		go.AddComponent<T>();
 		return Fill(go).GetComponent<CreditsNameView>();
 	}

@@ -1,0 +1,449 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	/// <summary>Playing levels through the example's scenes: orbit, death, completion, tutorial, boss and credits.</summary>
+	public class PlayTests
+	{
+		/// <summary>Saves the level as current and unlocked, restarts, and opens it from the map (pressing Start unless told not to).</summary>
+		static void Play(int level, bool start = true)
+		{
+			GameRun.Start();
+			PlayerPrefs.SetInt("CurrentLevelIndex", level);
+			PlayerPrefs.SetInt(level + "IsUnlocked", 1);
+			PlayerPrefs.Save();
+			GameRun.Start(true);
+			GameRun.Do("scroll " + level);
+			// The game seeds its random numbers from the clock; a fixed seed makes the level repeatable.
+			Random.seed = 7;
+			Assert.True(GameRun.Press("Level" + level));
+			GameRun.Wait(2);
+			if (start)
+			{
+				Assert.True(GameRun.Press("startButton"));
+				GameRun.Wait(1);
+			}
+		}
+
+		static Astro Hero
+		{
+			get { return GameController.Instance.Hero; }
+		}
+
+		static void Hold(Component c)
+		{
+			Vector3 s = Camera.main.WorldToScreenPoint(c.transform.position);
+			Host.PointerDown(s.x, s.y);
+		}
+
+		[Fact]
+		public void HoldingAPlanetHooksTheHeroWhichOrbitsItAndReleasingFliesOn()
+		{
+			Play(1);
+			Planet home = GameController.Instance.StartingPlanet;
+			Assert.Same(home, Hero.OrbitFocus);
+
+			GameRun.Do("hold 5 5");
+			GameRun.Wait(0.1f);
+			GameRun.Do("release");
+			GameRun.Wait(0.4f);
+			Assert.Null(Hero.OrbitFocus);
+			float away = Vector3.Distance(Hero.transform.position, home.transform.position);
+
+			Hold(home);
+			GameRun.Wait(0.2f);
+			Assert.Same(home, Hero.OrbitFocus);
+			List<Vector3> path = new List<Vector3>();
+			for (int i = 0; i < 15; i++)
+			{
+				GameRun.Wait(0.1f);
+				path.Add(Hero.transform.position - home.transform.position);
+			}
+			// Around the planet: close by, and the heading turns through more than half a circle.
+			Assert.All(path, p => Assert.InRange(p.magnitude, 10f, away + 20f));
+			Assert.True(Vector3.Angle(path[0], path[14]) > 90f || Vector3.Angle(path[0], path[7]) > 90f);
+
+			GameRun.Do("release");
+			GameRun.Wait(1.5f);
+			Assert.Null(Hero.OrbitFocus);
+			Assert.True(Vector3.Distance(Hero.transform.position, home.transform.position) > 100f);
+		}
+
+		[Fact]
+		public void ARocketThatReachesTheHeroKillsItAndTheGameOverViewFollowsASecondLater()
+		{
+			Play(1);
+			string cause = null;
+			EventManager.Instance.AddHandler("GameOver", (id, args) => cause = args[0].ToString());
+			GameController.Instance.SpawnAIOnlyPursuer();
+			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
+			rocket.transform.position = Hero.transform.position + Hero.transform.forward * 40;
+
+			for (int i = 0; i < 20 && cause == null; i++)
+			{
+				GameRun.Wait(0.1f);
+			}
+			Assert.Equal("Pursuer", cause);
+			Assert.False(ViewManager.Instance.GameOverView.IsDisplaying);
+			GameRun.Wait(1.2f);
+			Assert.True(ViewManager.Instance.GameOverView.IsDisplaying);
+			Assert.True(Hero == null);
+		}
+
+		[Fact]
+		public void ArrivalAtTheQuarryIsReportedOnceAndKillsTheHeroOnlyOutsideTheTutorial()
+		{
+			// Without its collider a rocket can only kill by arriving: its pursuit force falls to zero
+			// inside the two radii and the steering reports arrival to Pursuer.HitPlayer.
+			Play(1);
+			GameController.Instance.SpawnAIOnlyPursuer();
+			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
+			rocket.collider.enabled = false;
+			int arrivals = 0;
+			rocket.GetComponent<PursuerAI>().OnArrival += e => arrivals++;
+			rocket.transform.position = Hero.transform.position;
+			GameRun.Wait(0.1f);
+			Assert.Equal(1, arrivals);
+			Assert.False(Hero.IsAlive);
+
+			Play(0, false);
+			GameRun.Wait(0.5f);
+			GameObject prefab = (GameObject)Placeholders.Get(LevelManager.Instance.CurrentLevel, "rocketPrefab");
+			GameObject tutorialRocket = (GameObject)Object.Instantiate(prefab, Hero.transform.position, Quaternion.identity);
+			PursuerAI pursuit = tutorialRocket.GetComponent<PursuerAI>();
+			pursuit.Quarry = Hero.GetComponent<Vehicle>();
+			tutorialRocket.collider.enabled = false;
+			arrivals = 0;
+			pursuit.OnArrival += e => arrivals++;
+			GameRun.Wait(0.05f);
+			Assert.Equal(1, arrivals);
+			Assert.True(pursuit.ReportedArrival);
+			Assert.True(Hero.IsAlive);
+			// Another quarry clears the report, so arriving there is reported again.
+			pursuit.Quarry = GameController.Instance.DummyTarget;
+			Assert.False(pursuit.ReportedArrival);
+		}
+
+		static string TutorialText()
+		{
+			return ((SpriteText)Placeholders.Get(ViewManager.Instance.TutorialView, "message")).Text;
+		}
+
+		static string Step(int n)
+		{
+			return LocalisationManager.Instance.GetLocalisedText("tutorial_Message" + n).ToUpper();
+		}
+
+		/// <summary>Holds the nearest planet on screen that passes the test, at least 40 units from the hero.</summary>
+		static Planet HoldNearest(System.Func<Planet, bool> test)
+		{
+			Planet best = null;
+			foreach (Planet p in Object.FindObjectsOfType<Planet>())
+			{
+				float d = Vector3.Distance(p.transform.position, Hero.transform.position);
+				if (p.collider.enabled && p.renderer.isVisible && d > 40 && test(p) && (best == null || d < Vector3.Distance(best.transform.position, Hero.transform.position)))
+				{
+					best = p;
+				}
+			}
+			if (best != null)
+			{
+				Hold(best);
+			}
+			return best;
+		}
+
+		static void Until(System.Func<bool> done, float seconds, System.Action each)
+		{
+			for (float t = 0; t < seconds && !done(); t += 0.1f)
+			{
+				each();
+				GameRun.Wait(0.1f);
+			}
+			Assert.True(done());
+		}
+
+		[Fact]
+		public void TheTutorialAdvancesOnTapsOrbitAndDirectionsAndMovesOnToLevelOne()
+		{
+			Play(0, false);
+			Assert.True(GameRun.Press("startButton"));
+			GameRun.Wait(0.7f);
+			Assert.Equal(Step(1), TutorialText());
+
+			// Three planets tapped, then one held for a full orbit.
+			for (int n = 2; n <= 4; n++)
+			{
+				Planet last = Hero.OrbitFocus;
+				Until(() => TutorialText() == Step(n), 8, () =>
+				{
+					GameRun.Do("release");
+					GameRun.Wait(0.2f);
+					HoldNearest(p => p != last);
+					GameRun.Wait(0.4f);
+				});
+			}
+			Planet third = Hero.OrbitFocus;
+			Until(() => TutorialText() == Step(5), 12, () =>
+			{
+				if (Hero.OrbitFocus == null || Hero.OrbitFocus == third)
+				{
+					GameRun.Do("release");
+					GameRun.Wait(0.2f);
+					HoldNearest(p => p != third);
+				}
+			});
+			GameRun.Do("release");
+
+			// Right, up and left: each marked planet is flown to and hooked; without one the hero hops on.
+			Planet hop = null;
+			Until(() => TutorialText() == Step(9), 40, () =>
+			{
+				GameRun.Do("release");
+				GameRun.Wait(0.1f);
+				Planet marked = System.Array.Find(Object.FindObjectsOfType<Planet>(), p => p.IsTutorialTarget);
+				if (marked != null)
+				{
+					Vector3 back = (Hero.transform.position - marked.transform.position).normalized;
+					Hero.transform.position = marked.transform.position + back * 70;
+					GameRun.Wait(0.3f);
+					Hold(marked);
+				}
+				else
+				{
+					hop = HoldNearest(p => p != hop) ?? hop;
+					GameRun.Wait(0.6f);
+				}
+				GameRun.Wait(0.3f);
+			});
+
+			// The target planet with the animal: flown to, then hooked.
+			GameRun.Do("release");
+			Planet target = GameController.Instance.Universe.TargetPlanet;
+			Hero.transform.position = target.transform.position + new Vector3(100, 0, 0);
+			GameRun.Wait(0.5f);
+			Until(() => TutorialText() == Step(10), 5, () =>
+			{
+				GameRun.Do("release");
+				GameRun.Wait(0.1f);
+				Hold(target);
+				GameRun.Wait(0.3f);
+			});
+			GameRun.Wait(5);
+			Assert.Equal("Main", Application.loadedLevelName);
+			Assert.Equal(1, LevelManager.Instance.CurrentLevelIndex);
+			Assert.True(ViewManager.Instance.MissionsView.IsDisplaying);
+			Assert.True(LevelManager.Instance.Levels[1].IsUnlocked);
+		}
+
+		/// <summary>Puts a planet of the level's extra type at the boss, where they meet.</summary>
+		static void PlanetAtBoss(BossRocket boss, int type)
+		{
+			Object.Instantiate(LevelManager.Instance.CurrentLevel.ExtraPlanetTypes[type], boss.transform.position, Quaternion.identity);
+			GameRun.Wait(0.1f);
+		}
+
+		[Fact]
+		public void TheBossIsBeatenThroughItsThreePhasesThenTheEndingScreenLeadsToTheCredits()
+		{
+			Play(11);
+			GameRun.Wait(1);
+			BossRocket boss = ((FinalLevel)LevelManager.Instance.CurrentLevel).BossRocket;
+			HealthBar bar = Object.FindObjectOfType<HealthBar>();
+			Assert.Equal(BossRocket.ROCKETSTATE.Phase1, boss.RocketState);
+			// Kept clear of rockets and of the boss's touch, which kills in the first two phases.
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Hero.collider.enabled = false;
+
+			// Phase 1: it crashes into pulsars in sight.
+			for (int hit = 0; hit < 3; hit++)
+			{
+				boss.transform.position = Hero.transform.position + new Vector3(0, 1, 50);
+				GameRun.Wait(0.05f);
+				PlanetAtBoss(boss, 0);
+				GameRun.Wait(2.1f);
+			}
+			Assert.Equal(BossRocket.ROCKETSTATE.Phase2, boss.RocketState);
+			Assert.Equal(6, bar.CurrentLife);
+
+			// Phase 2: ghost blasts of the shield's colour, with the boss held still as after a hit.
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			boss.GetComponent<PursuerAI>().enabled = false;
+			boss.rigidbody.velocity = Vector3.zero;
+			Shield shield = (Shield)Placeholders.Get(boss, "shield");
+			for (int hit = 0; hit < 3; hit++)
+			{
+				PlanetGhost ghost = (PlanetGhost)LevelManager.Instance.CurrentLevel.ExtraPlanetTypes[1 + (int)Placeholders.Get(shield, "colorIndex")];
+				GameObject blast = (GameObject)Object.Instantiate((GameObject)Placeholders.Get(ghost, "deadlyExplosion"), boss.transform.position, Quaternion.identity);
+				blast.GetComponent<DeadlyExplosion>().SetColor(Color.white, (int)Placeholders.Get(ghost, "colourID"));
+				GameRun.Wait(0.6f);
+			}
+			Assert.Equal(BossRocket.ROCKETSTATE.Phase3, boss.RocketState);
+			Assert.Equal(3, bar.CurrentLife);
+
+			// Phase 3: frozen by ice, then rammed by the hero.
+			Hero.collider.enabled = true;
+			for (int hit = 0; hit < 3; hit++)
+			{
+				Hero.transform.position = boss.transform.position + new Vector3(0, 0, -60);
+				PlanetAtBoss(boss, 4);
+				Assert.True(boss.IsFrozen);
+				Hero.transform.position = boss.transform.position;
+				GameRun.Wait(0.1f);
+				Assert.False(boss.IsFrozen);
+				GameRun.Wait(hit < 2 ? 4 : 0.5f);
+			}
+			Assert.Equal(0, boss.CurrentLife);
+			Assert.Equal(0, bar.CurrentLife);
+
+			GameRun.Wait(4);
+			Assert.True(boss == null);
+			Assert.True(ViewManager.Instance.EndingScreenQuad.Color.a > 0.5f);
+			GameRun.Wait(9);
+			Assert.Equal(12, LevelManager.Instance.CurrentLevelIndex);
+			Assert.True(Object.FindObjectOfType<CreditsView>().IsDisplaying);
+			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
+		}
+
+		[Fact]
+		public void TheCreditsScrollUpWhileTheHeroHopsPlanetsThenReturnToTheMapAsDoesQuit()
+		{
+			Play(12, false);
+			Assert.True(Object.FindObjectOfType<CreditsView>().IsDisplaying);
+			GameRun.Wait(1);
+			CreditsNameView first = Object.FindObjectOfType<CreditsNameView>();
+			Vector3 from = GameController.Instance.HudCamera.WorldToScreenPoint(first.transform.position);
+			HashSet<Planet> hopped = new HashSet<Planet>();
+			for (int i = 0; i < 10; i++)
+			{
+				GameRun.Wait(0.1f);
+				if (Hero.OrbitFocus != null)
+				{
+					hopped.Add(Hero.OrbitFocus);
+				}
+			}
+			Vector3 to = GameController.Instance.HudCamera.WorldToScreenPoint(first.transform.position);
+			Assert.Equal(from.x, to.x, 1);
+			Assert.True(to.y > from.y + 100);
+			for (int i = 0; i < 200 && Application.loadedLevelName == "Main"; i++)
+			{
+				GameRun.Wait(0.1f);
+				if (MonoSingleton<GameController>.IsInitialized && Hero != null && Hero.OrbitFocus != null)
+				{
+					hopped.Add(Hero.OrbitFocus);
+				}
+			}
+			Assert.True(hopped.Count >= 3);
+			Assert.Equal("Map", Application.loadedLevelName);
+
+			Play(12, false);
+			Assert.True(GameRun.Press("CreditsView/quitButton"));
+			GameRun.Wait(1);
+			Assert.Equal("Map", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void ScoreBubblesAddTheirPointsByCauseAndCombosPayForThreeRocketsOrMore()
+		{
+			Play(1);
+			Level level = LevelManager.Instance.CurrentLevel;
+			level.NrOfRockets = 0;
+			EventManager events = EventManager.Instance;
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Mine, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Froze, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.GameOver, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Astroshark, Vector3.zero);
+			events.Enqueue("HitPlanet", Vector3.zero);
+			events.Enqueue("RocketNearMiss");
+			GameRun.Wait(0.5f);
+			// Points land when a bubble reaches the main score.
+			Assert.Equal(0, level.CurrentScore.Data);
+			GameRun.Wait(2);
+			Assert.Equal(200 + 100 + 50 + 400, level.CurrentScore.Data);
+
+			// Three rockets in pursuit: 3 x 10 every five seconds.
+			level.NrOfRockets = 3;
+			for (int i = 0; i < 3; i++)
+			{
+				GameController.Instance.SpawnAIOnlyPursuer();
+			}
+			foreach (Pursuer rocket in Object.FindObjectsOfType<Pursuer>())
+			{
+				rocket.transform.position += rocket.transform.position - Hero.transform.position;
+			}
+			GameRun.Wait(6.5f);
+			Assert.Equal(750 + 30, level.CurrentScore.Data);
+		}
+
+		[Fact]
+		public void MissionsCountTheirOwnEventsAndFinishOnTheirRule()
+		{
+			Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			List<Mission> missions = LevelManager.Instance.CurrentLevel.Missions;
+			EventManager events = EventManager.Instance;
+			// Smash 5 planets: each HitPlanet counts, and the count stops at the requirement.
+			for (int i = 0; i < 6; i++)
+			{
+				events.Enqueue("HitPlanet", Vector3.zero);
+			}
+			// Lure 2 rockets into mines: other causes do not count.
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Mine, Vector3.zero);
+			GameRun.Wait(0.2f);
+			Assert.Equal(5, missions[0].ValueCollected);
+			Assert.True(missions[0].HasCompleted);
+			Assert.False(missions[0].IsActive);
+			Assert.Equal(1, missions[2].ValueCollected);
+			Assert.False(missions[2].HasCompleted);
+			// The survival countdown finishes only when its time runs out.
+			Assert.False(missions[1].HasCompleted);
+			GameRun.Wait(45);
+			Assert.True(missions[1].HasCompleted);
+
+			// Finish with 2 rockets on your tail (level 3) reads the rockets on screen at the finish;
+			// finish within 180 seconds (level 10) the time played.
+			foreach (int index in new[] { 3, 10 })
+			{
+				Play(index);
+				LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+				Mission last = LevelManager.Instance.CurrentLevel.Missions[2];
+				EventManager.Instance.Enqueue("LevelComplete", 200f, 1);
+				GameRun.Wait(0.1f);
+				Assert.False(last.HasCompleted);
+				EventManager.Instance.Enqueue("LevelComplete", 12f, 2);
+				GameRun.Wait(0.1f);
+				Assert.True(last.HasCompleted);
+			}
+		}
+
+		[Fact]
+		public void ReachingTheTargetPlanetCompletesTheLevelShowsTheScoreAndUnlocksTheNextLevel()
+		{
+			Play(1);
+			Planet target = GameController.Instance.Universe.TargetPlanet;
+			Hero.transform.position = target.transform.position;
+			GameRun.Wait(0.1f);
+			Assert.True(Hero.IsAutoPiloting);
+			Assert.True(GameController.Instance.IsGameOver);
+
+			bool animalShown = false;
+			for (int i = 0; i < 140 && !ViewManager.Instance.CompleteLevelView.IsDisplaying; i++)
+			{
+				GameRun.Wait(0.1f);
+				animalShown |= Object.FindObjectOfType<TargetAnimalView>() != null;
+			}
+			Assert.True(animalShown);
+			Assert.True(ViewManager.Instance.CompleteLevelView.IsDisplaying);
+			GameRun.Wait(8);
+			Level level = LevelManager.Instance.CurrentLevel;
+			Assert.Equal(level.CurrentScore.Data, level.BestScore.Data);
+			Assert.True(LevelManager.Instance.Levels[2].IsUnlocked);
+			Assert.Equal(1, PlayerPrefs.GetInt("2IsUnlocked"));
+			Assert.True(GameRun.Press("nextLevelButton"));
+		}
+	}
+}
