@@ -15,7 +15,7 @@ namespace UnityEngine
 	{
 		[SerializeField] AudioClip m_Clip;
 		[SerializeField] float m_Volume = 1f, m_Pitch = 1f, m_MinDistance = 1f;
-		[SerializeField] bool m_Loop, m_PlayOnAwake = true, m_Mute;
+		[SerializeField] bool m_Loop, m_PlayOnAwake = true;
 		bool playing;
 		float startedAt;
 
@@ -25,7 +25,6 @@ namespace UnityEngine
 		public float minDistance { get { return m_MinDistance; } set { m_MinDistance = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 
 		/// <summary>Playing until the clip's length has passed in real time, unless it loops.</summary>
 		public bool isPlaying
@@ -60,8 +59,7 @@ namespace UnityEngine
 
 	public class AudioHighPassFilter : Behaviour
 	{
-		[SerializeField] float m_CutoffFrequency = 5000f, m_HighpassResonaceQ = 1f;
-		public float cutoffFrequency { get { return m_CutoffFrequency; } set { m_CutoffFrequency = value; } }
+		[SerializeField] float m_HighpassResonaceQ = 1f;
 		public float highpassResonaceQ { get { return m_HighpassResonaceQ; } set { m_HighpassResonaceQ = value; } }
 	}
 }

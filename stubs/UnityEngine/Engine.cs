@@ -344,7 +344,6 @@ namespace UnityEngine
 				object current = top.Current;
 				if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
 				else if (current is WaitForEndOfFrame) co.waitEndOfFrame = true;
-				else if (current is WaitForFixedUpdate) co.waitFixed = true;
 				else if (current is Coroutine) co.waitFor = (Coroutine)current;
 				else if (current is IEnumerator)
 				{

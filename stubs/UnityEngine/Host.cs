@@ -38,7 +38,6 @@ namespace UnityEngine
 		public static void ApplicationPause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
 
 		public static bool QuitRequested { get { return Engine.QuitRequested; } }
-		public static List<GameObject> LiveObjects { get { return new List<GameObject>(Engine.Live); } }
 
 		/// <summary>Everything goes, as when the program quits and starts again; saved preferences are reread.</summary>
 		public static void Reset()

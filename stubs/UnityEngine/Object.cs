@@ -7,7 +7,6 @@ using System.Reflection;
 namespace UnityEngine
 {
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
@@ -17,8 +16,6 @@ namespace UnityEngine
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
-	public enum HideFlags { None = 0, HideAndDontSave = 13 }
 
 	public class Object
 	{
@@ -28,7 +25,6 @@ namespace UnityEngine
 		[SerializeField] string m_Name = string.Empty;
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return id; }
 
 		static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
@@ -234,18 +230,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.Live)
-			{
-				if (go.tag == tag && go.activeInHierarchy) return go;
-			}
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.Live.FindAll(go => go.tag == tag && go.activeInHierarchy).ToArray();
-		}
 	}
 
 	public class Component : Object
@@ -290,7 +274,6 @@ namespace UnityEngine
 				Engine.EnabledChanged(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_Enabled && go.activeInHierarchy; } }
 	}
 
 	public class YieldInstruction { }
@@ -302,7 +285,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -338,7 +320,6 @@ namespace UnityEngine
 			IEnumerator routine = result as IEnumerator;
 			return routine != null ? Engine.StartCoroutine(this, routine, methodName) : null;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
@@ -347,6 +328,5 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 		public static void print(object message) { Debug.Log(message); }
-		public bool useGUILayout { get; set; }
 	}
 }

@@ -17,16 +17,13 @@ namespace UnityEngine
 	/// <summary>Integrates its forces, torques and velocity each fixed step, honouring its constraints.</summary>
 	public class Rigidbody : Component
 	{
-		[SerializeField] float m_Mass = 1f, m_Drag, m_AngularDrag = 0.05f;
+		[SerializeField] float m_Mass = 1f, m_AngularDrag = 0.05f;
 		[SerializeField] bool m_IsKinematic;
 		[SerializeField] RigidbodyConstraints m_Constraints;
 		Vector3 force, torque, angular;
 
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get { return angular; } set { angular = value; } }
 		public float mass { get { return m_Mass; } set { m_Mass = Mathf.Max(1e-7f, value); } }
-		public float drag { get { return m_Drag; } set { m_Drag = value; } }
-		public float angularDrag { get { return m_AngularDrag; } set { m_AngularDrag = value; } }
 		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
 		public RigidbodyConstraints constraints { get { return m_Constraints; } set { m_Constraints = value; } }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
@@ -43,7 +40,6 @@ namespace UnityEngine
 			}
 		}
 		public void AddTorque(Vector3 t) { torque += t / m_Mass; }
-		public void AddRelativeForce(Vector3 f) { AddForce(transform.rotation * f); }
 
 		internal void Integrate(float dt)
 		{
@@ -52,7 +48,7 @@ namespace UnityEngine
 				force = torque = Vector3.zero;
 				return;
 			}
-			Vector3 v = (velocity + force * dt) * Mathf.Clamp01(1f - m_Drag * dt);
+			Vector3 v = velocity + force * dt;
 			if ((m_Constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
 			if ((m_Constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
 			if ((m_Constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;

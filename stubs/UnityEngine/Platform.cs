@@ -67,13 +67,9 @@ namespace UnityEngine
 			keyFrames.Clear();
 		}
 
-		public static Vector3 mousePosition { get { return pointer; } }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && downFrame == Time.frameCount; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && upFrame == Time.frameCount; }
 		public static bool GetKeyDown(KeyCode key) { int f; return keyFrames.TryGetValue(key, out f) && f == Time.frameCount; }
-		public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
-		public static int touchCount { get { return touches.Length; } }
 		public static Touch[] touches
 		{
 			get
@@ -91,7 +87,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Host.Write(message == null ? "Null" : message.ToString()); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Host.Write("Warning: " + message); }
@@ -111,9 +106,7 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		/// <summary>Nothing here vouches for the build.</summary>
 		public static bool genuine { get { return false; } }
-		public static bool genuineCheckAvailable { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return Engine.LoadedLevel; } }
 		/// <summary>Like Unity's, the new scene replaces the old at the end of the frame.</summary>
 		public static void LoadLevel(string name) { Engine.PendingLevel = name; }
@@ -174,15 +167,12 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
-		public static void SetString(string key, string value) { Values[key] = value; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 
 		static PlayerPrefs()
 		{

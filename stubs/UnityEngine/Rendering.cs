@@ -48,7 +48,6 @@ namespace UnityEngine
 		internal override Object CloneAsset() { return new Material(this); }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get; set; }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
@@ -59,7 +58,6 @@ namespace UnityEngine
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { scales[propertyName] = scale; }
 		public Vector2 GetTextureScale(string propertyName) { Vector2 v; return scales.TryGetValue(propertyName, out v) ? v : Vector2.one; }
-		public bool HasProperty(string propertyName) { return floats.ContainsKey(propertyName) || colors.ContainsKey(propertyName); }
 	}
 
 	public class Renderer : Component
@@ -122,10 +120,8 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer
 	{
-		[SerializeField] float m_Time = 5f, m_StartWidth = 1f, m_EndWidth = 1f;
+		[SerializeField] float m_Time = 5f;
 		public float time { get { return m_Time; } set { m_Time = value; } }
-		public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
-		public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
 	}
 
 	public class LineRenderer : Renderer
@@ -134,8 +130,6 @@ namespace UnityEngine
 		[SerializeField] float m_StartWidth = 1f, m_EndWidth = 1f;
 		public void SetVertexCount(int count) { Array.Resize(ref m_Positions, count); }
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_Positions[index]; }
-		public int positionCount { get { return m_Positions.Length; } }
 		public void SetWidth(float start, float end)
 		{
 			m_StartWidth = start;
@@ -276,16 +270,12 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_Orthographic;
 		[SerializeField] float m_OrthographicSize = 5f, m_FieldOfView = 60f, m_NearClipPlane = 0.3f, m_FarClipPlane = 1000f, m_Depth;
-		[SerializeField] int m_CullingMask = -1;
 		[SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
 		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
-		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
 		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public float pixelWidth { get { return Screen.width; } }
@@ -345,12 +335,9 @@ namespace UnityEngine
 		{
 			return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z); }
 
 		internal bool Sees(Vector3 position, float extent, int layer)
 		{
-			if ((m_CullingMask & (1 << layer)) == 0) return false;
 			Vector3 v = WorldToViewportPoint(position);
 			if (v.z < m_NearClipPlane - extent || v.z > m_FarClipPlane + extent) return false;
 			float h = HalfHeight(Mathf.Max(v.z, m_NearClipPlane));

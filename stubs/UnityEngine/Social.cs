@@ -71,7 +71,6 @@ namespace UnityEngine
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
 		public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
 		public static void ShowAchievementsUI() { Debug.Log("Game Center: achievements shown, " + Active.Achievements.Count + " reported"); }
-		public static void ShowLeaderboardUI() { Debug.Log("Game Center: leaderboard shown, " + Active.Scores.Count + " scores"); }
 		internal static void Reset() { Active = new GameCenterPlatform(); }
 	}
 }
