@@ -7,21 +7,6 @@ namespace Game.Tests
 	/// <summary>What the game's jobs rest on in the engine stand-in, seen through the game's own classes.</summary>
 	public class EngineTests
 	{
-		/// <summary>Level 1 unlocked and current, played from its missions screen.</summary>
-		static GameController PlayLevelOne()
-		{
-			GameRun.Start();
-			PlayerPrefs.SetInt("WasReset", 1);
-			PlayerPrefs.SetInt("CurrentLevelIndex", 1);
-			PlayerPrefs.SetInt("1IsUnlocked", 1);
-			GameRun.Start(keepSaves: true);
-			GameRun.Press("Level1");
-			GameRun.Wait(4f);
-			GameRun.Press("startButton");
-			GameRun.Wait(1f);
-			return GameController.Instance;
-		}
-
 		[Fact]
 		public void EachLevelCopyKeepsItsOwnScore()
 		{
@@ -56,7 +41,8 @@ namespace Game.Tests
 		[Fact]
 		public void PauseHoldsTheLevelTimerUntilResumed()
 		{
-			GameController game = PlayLevelOne();
+			GameRun.Play(1);
+			GameController game = GameController.Instance;
 			Assert.True(game.Hero);
 			float played = game.TimePlayed;
 
@@ -73,7 +59,8 @@ namespace Game.Tests
 		[Fact]
 		public void DestroyedRocketReadsAsNullAfterTheFrameAndIsSkipped()
 		{
-			GameController game = PlayLevelOne();
+			GameRun.Play(1);
+			GameController game = GameController.Instance;
 			game.SpawnAIOnlyPursuer();
 			List<Pursuer> pursuers = (List<Pursuer>)Placeholders.Get(game, "pursuers");
 			Pursuer rocket = pursuers[pursuers.Count - 1];

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -37,6 +38,32 @@ namespace Game.Tests
 			Scenes.Register();
 			Host.LoadScene("Load");
 			Host.RunSeconds(seconds);
+		}
+
+		/// <summary>Saves the level as current and unlocked, restarts, and scrolls the map to it.</summary>
+		public static void StartOnLevel(int level)
+		{
+			Start();
+			PlayerPrefs.SetInt("CurrentLevelIndex", level);
+			PlayerPrefs.SetInt(level + "IsUnlocked", 1);
+			PlayerPrefs.Save();
+			Start(true);
+			Do("scroll " + level);
+			// The game seeds its random numbers from the clock; a fixed seed makes the level repeatable.
+			Random.seed = 7;
+		}
+
+		/// <summary>Opens the level from the map, pressing its missions screen's Start unless told not to.</summary>
+		public static void Play(int level, bool start = true)
+		{
+			StartOnLevel(level);
+			Assert.True(Press("Level" + level));
+			Wait(2);
+			if (start)
+			{
+				Assert.True(Press("startButton"));
+				Wait(1);
+			}
 		}
 
 		/// <summary>Runs one of the example's commands, e.g. "press Level0" or "wait 2".</summary>

@@ -8,26 +8,6 @@ namespace Game.Tests
 	/// <summary>Playing levels through the example's scenes: orbit, death, completion, tutorial, boss and credits.</summary>
 	public class PlayTests
 	{
-		/// <summary>Saves the level as current and unlocked, restarts, and opens it from the map (pressing Start unless told not to).</summary>
-		static void Play(int level, bool start = true)
-		{
-			GameRun.Start();
-			PlayerPrefs.SetInt("CurrentLevelIndex", level);
-			PlayerPrefs.SetInt(level + "IsUnlocked", 1);
-			PlayerPrefs.Save();
-			GameRun.Start(true);
-			GameRun.Do("scroll " + level);
-			// The game seeds its random numbers from the clock; a fixed seed makes the level repeatable.
-			Random.seed = 7;
-			Assert.True(GameRun.Press("Level" + level));
-			GameRun.Wait(2);
-			if (start)
-			{
-				Assert.True(GameRun.Press("startButton"));
-				GameRun.Wait(1);
-			}
-		}
-
 		static Astro Hero
 		{
 			get { return GameController.Instance.Hero; }
@@ -42,7 +22,7 @@ namespace Game.Tests
 		[Fact]
 		public void HoldingAPlanetHooksTheHeroWhichOrbitsItAndReleasingFliesOn()
 		{
-			Play(1);
+			GameRun.Play(1);
 			Planet home = GameController.Instance.StartingPlanet;
 			Assert.Same(home, Hero.OrbitFocus);
 
@@ -75,7 +55,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARocketThatReachesTheHeroKillsItAndTheGameOverViewFollowsASecondLater()
 		{
-			Play(1);
+			GameRun.Play(1);
 			string cause = null;
 			EventManager.Instance.AddHandler("GameOver", (id, args) => cause = args[0].ToString());
 			GameController.Instance.SpawnAIOnlyPursuer();
@@ -98,7 +78,7 @@ namespace Game.Tests
 		{
 			// Without its collider a rocket can only kill by arriving: its pursuit force falls to zero
 			// inside the two radii and the steering reports arrival to Pursuer.HitPlayer.
-			Play(1);
+			GameRun.Play(1);
 			GameController.Instance.SpawnAIOnlyPursuer();
 			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
 			rocket.collider.enabled = false;
@@ -109,7 +89,7 @@ namespace Game.Tests
 			Assert.Equal(1, arrivals);
 			Assert.False(Hero.IsAlive);
 
-			Play(0, false);
+			GameRun.Play(0, false);
 			GameRun.Wait(0.5f);
 			GameObject prefab = (GameObject)Placeholders.Get(LevelManager.Instance.CurrentLevel, "rocketPrefab");
 			GameObject tutorialRocket = (GameObject)Object.Instantiate(prefab, Hero.transform.position, Quaternion.identity);
@@ -169,7 +149,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheTutorialAdvancesOnTapsOrbitAndDirectionsAndMovesOnToLevelOne()
 		{
-			Play(0, false);
+			GameRun.Play(0, false);
 			Assert.True(GameRun.Press("startButton"));
 			GameRun.Wait(0.7f);
 			Assert.Equal(Step(1), TutorialText());
@@ -249,7 +229,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheBossIsBeatenThroughItsThreePhasesThenTheEndingScreenLeadsToTheCredits()
 		{
-			Play(11);
+			GameRun.Play(11);
 			GameRun.Wait(1);
 			BossRocket boss = ((FinalLevel)LevelManager.Instance.CurrentLevel).BossRocket;
 			HealthBar bar = Object.FindObjectOfType<HealthBar>();
@@ -311,7 +291,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheCreditsScrollUpWhileTheHeroHopsPlanetsThenReturnToTheMapAsDoesQuit()
 		{
-			Play(12, false);
+			GameRun.Play(12, false);
 			Assert.True(Object.FindObjectOfType<CreditsView>().IsDisplaying);
 			GameRun.Wait(1);
 			CreditsNameView first = Object.FindObjectOfType<CreditsNameView>();
@@ -339,7 +319,7 @@ namespace Game.Tests
 			Assert.True(hopped.Count >= 3);
 			Assert.Equal("Map", Application.loadedLevelName);
 
-			Play(12, false);
+			GameRun.Play(12, false);
 			Assert.True(GameRun.Press("CreditsView/quitButton"));
 			GameRun.Wait(1);
 			Assert.Equal("Map", Application.loadedLevelName);
@@ -348,7 +328,7 @@ namespace Game.Tests
 		[Fact]
 		public void ScoreBubblesAddTheirPointsByCauseAndCombosPayForThreeRocketsOrMore()
 		{
-			Play(1);
+			GameRun.Play(1);
 			Level level = LevelManager.Instance.CurrentLevel;
 			level.NrOfRockets = 0;
 			EventManager events = EventManager.Instance;
@@ -381,7 +361,7 @@ namespace Game.Tests
 		[Fact]
 		public void MissionsCountTheirOwnEventsAndFinishOnTheirRule()
 		{
-			Play(1);
+			GameRun.Play(1);
 			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
 			List<Mission> missions = LevelManager.Instance.CurrentLevel.Missions;
 			EventManager events = EventManager.Instance;
@@ -408,7 +388,7 @@ namespace Game.Tests
 			// finish within 180 seconds (level 10) the time played.
 			foreach (int index in new[] { 3, 10 })
 			{
-				Play(index);
+				GameRun.Play(index);
 				LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
 				Mission last = LevelManager.Instance.CurrentLevel.Missions[2];
 				EventManager.Instance.Enqueue("LevelComplete", 200f, 1);
@@ -423,7 +403,7 @@ namespace Game.Tests
 		[Fact]
 		public void ReachingTheTargetPlanetCompletesTheLevelShowsTheScoreAndUnlocksTheNextLevel()
 		{
-			Play(1);
+			GameRun.Play(1);
 			Planet target = GameController.Instance.Universe.TargetPlanet;
 			Hero.transform.position = target.transform.position;
 			GameRun.Wait(0.1f);

@@ -6,25 +6,10 @@ namespace Game.Tests
 {
 	public class ScreenTests
 	{
-		/// <summary>A fresh start to the map with level 1 unlocked and chosen in the saved preferences.</summary>
-		static void StartOnLevel1()
-		{
-			PlayerPrefs.DeleteAll();
-			PlayerPrefs.SetInt("WasReset", 1);
-			PlayerPrefs.SetInt("1IsUnlocked", 1);
-			PlayerPrefs.SetInt("CurrentLevelIndex", 1);
-			PlayerPrefs.Save();
-			GameRun.Start(true);
-		}
-
 		/// <summary>From the map: level 1's missions screen, then Start, on to the level being played.</summary>
 		static void PlayLevel1()
 		{
-			StartOnLevel1();
-			GameRun.Press("Level1");
-			GameRun.Wait(2);
-			Assert.True(GameRun.Press("startButton"));
-			GameRun.Wait(1);
+			GameRun.Play(1);
 			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
 		}
 
@@ -49,7 +34,7 @@ namespace Game.Tests
 		[Fact]
 		public void MissionsScreenAnimatesInThenQuitReturnsToTheMapAndStartPlays()
 		{
-			StartOnLevel1();
+			GameRun.StartOnLevel(1);
 			GameRun.Press("Level1");
 			GameRun.Wait(0.95f);
 
