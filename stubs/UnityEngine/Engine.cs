@@ -36,6 +36,22 @@ namespace UnityEngine
 			Live.Add(go);
 		}
 
+		/// <summary>The live components of a type on active objects, in creation order.</summary>
+		internal static List<T> Active<T>() where T : Component
+		{
+			List<T> list = new List<T>();
+			foreach (GameObject go in Live)
+			{
+				if (!go.activeInHierarchy) continue;
+				foreach (Component c in go.components)
+				{
+					T t = c as T;
+					if (t != null && !t.destroyed) list.Add(t);
+				}
+			}
+			return list;
+		}
+
 		internal static bool IsDormant(GameObject go) { return go.isTemplate || Suspended > 0 || go.destroyed; }
 
 		internal static void ComponentAdded(Component c)

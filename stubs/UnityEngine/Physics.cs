@@ -167,20 +167,7 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		static List<Collider> Colliders()
-		{
-			List<Collider> list = new List<Collider>();
-			foreach (GameObject go in Engine.Live)
-			{
-				if (!go.activeInHierarchy) continue;
-				foreach (Component c in go.components)
-				{
-					Collider col = c as Collider;
-					if (col != null && col.enabled && !col.destroyed) list.Add(col);
-				}
-			}
-			return list;
-		}
+		static List<Collider> Colliders() { return Engine.Active<Collider>().FindAll(c => c.enabled); }
 
 		internal static void Forget(Collider c)
 		{

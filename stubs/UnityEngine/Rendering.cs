@@ -281,23 +281,7 @@ namespace UnityEngine
 		public float pixelWidth { get { return Screen.width; } }
 		public float pixelHeight { get { return Screen.height; } }
 
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (GameObject go in Engine.Live)
-				{
-					if (!go.activeInHierarchy) continue;
-					foreach (Component c in go.components)
-					{
-						Camera cam = c as Camera;
-						if (cam != null && cam.enabled && !cam.destroyed) list.Add(cam);
-					}
-				}
-				return list.ToArray();
-			}
-		}
+		public static Camera[] allCameras { get { return Engine.Active<Camera>().FindAll(c => c.enabled).ToArray(); } }
 		public static Camera main
 		{
 			get
