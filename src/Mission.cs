@@ -62,7 +62,7 @@ public class Mission : MonoBehaviour, ISaveable
     /// <value>The type of the mission.</value>
     public MissionType MissionType
     {
-        // First completes once the value reaches the requirement; LessThan counts as complete
+        // MoreThan completes once the value reaches the requirement; LessThan counts as complete
         // while the value is below it.
         get { return missionType; }
     }

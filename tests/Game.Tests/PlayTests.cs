@@ -383,6 +383,20 @@ namespace Game.Tests
 			Assert.False(missions[1].HasCompleted);
 			GameRun.Wait(45);
 			Assert.True(missions[1].HasCompleted);
+			// Survive 2 rockets for 3 seconds: the countdown starts with the second rocket, and a
+			// rocket lost on the way stops it.
+			Mission survive = new GameObject("survive").AddComponent<SurviveXRocketsForXTime>().Set("eventId", "SurviveRockets",
+				"missionId", "survive", "valueRequired", 1, "rocketsRequired", 2, "countDownTime", 3f);
+			survive.IsActive = true;
+			Host.Step();
+			events.Enqueue("SurviveRockets");
+			events.Enqueue("SurviveRockets");
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
+			GameRun.Wait(4);
+			Assert.False(survive.HasCompleted);
+			events.Enqueue("SurviveRockets");
+			GameRun.Wait(4);
+			Assert.True(survive.HasCompleted);
 
 			// Finish with 2 rockets on your tail (level 3) reads the rockets on screen at the finish;
 			// finish within 180 seconds (level 10) the time played.
