@@ -78,13 +78,12 @@ public static class Placeholders
 		return s;
 	}
 
-	/// <summary>Gives the object a renderer with its own material if it has none.</summary>
+	/// <summary>Gives the object a renderer if it has none.</summary>
 	public static GameObject Look(GameObject go)
 	{
-		Renderer r = go.GetComponent<Renderer>() ?? go.AddComponent<MeshRenderer>();
-		if (r.sharedMaterial == null)
+		if (go.GetComponent<Renderer>() == null)
 		{
-			r.sharedMaterial = Mat();
+			go.AddComponent<MeshRenderer>();
 		}
 		return go;
 	}
@@ -157,7 +156,7 @@ public static class Placeholders
 		}
 		if (type == typeof(AnimationCurve))
 		{
-			return new AnimationCurve();
+			return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 		}
 		if (depth > 3 || type == typeof(Camera))
 		{

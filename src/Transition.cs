@@ -63,8 +63,8 @@ public class Transition : UnityEngine.Object
 	}
 
 	/// <summary>
-	/// Runs the tween on target when begun and completes when the tween does. A looping tween
-	/// counts as complete at the end of its first cycle.
+	/// Runs the tween on target when begun and completes when the tween does (a looping tween at
+	/// the end of its first cycle).
 	/// </summary>
 	public static Transition T(TweenFunction tween, GameObject target, Hashtable args)
 	{
@@ -204,8 +204,14 @@ public class Transition : UnityEngine.Object
 			return;
 		}
 		isRunning = true;
-		Raise(TransitionBegan, false);
-		Raise(TransitionBeganWithData, true);
+		if (TransitionBegan != null)
+		{
+			TransitionBegan();
+		}
+		if (TransitionBeganWithData != null)
+		{
+			TransitionBeganWithData(Data);
+		}
 		Run();
 	}
 
@@ -237,12 +243,6 @@ public class Transition : UnityEngine.Object
 			args = new Hashtable();
 		}
 		args["oncompleteaction"] = (Action)Complete;
-		bool ignoreTimeScale = args["ignoretimescale"] is bool && (bool)args["ignoretimescale"];
-		float loopEnd = float.MaxValue;
-		if (args["looptype"] != null && args["looptype"].ToString() != "none")
-		{
-			loopEnd = Now(ignoreTimeScale) + Seconds(args["delay"], 0f) + Seconds(args["time"], 1f);
-		}
 		iTween[] before = target.GetComponents<iTween>();
 		tween(target, args);
 		iTween tweenComponent = null;
@@ -259,10 +259,6 @@ public class Transition : UnityEngine.Object
 			{
 				Interrupt();
 			}
-			else if (Now(ignoreTimeScale) >= loopEnd)
-			{
-				Complete();
-			}
 		});
 	}
 
@@ -273,8 +269,14 @@ public class Transition : UnityEngine.Object
 			return;
 		}
 		isRunning = false;
-		Raise(TransitionComplete, false);
-		Raise(TransitionCompleteWithData, true);
+		if (TransitionComplete != null)
+		{
+			TransitionComplete();
+		}
+		if (TransitionCompleteWithData != null)
+		{
+			TransitionCompleteWithData(Data);
+		}
 	}
 
 	protected void Interrupt()
@@ -284,7 +286,10 @@ public class Transition : UnityEngine.Object
 			return;
 		}
 		isRunning = false;
-		Raise(TransitionInterrupted, false);
+		if (TransitionInterrupted != null)
+		{
+			TransitionInterrupted();
+		}
 	}
 
 	private void Watch(Action check)
@@ -304,43 +309,9 @@ public class Transition : UnityEngine.Object
 		}
 	}
 
-	/// <summary>
-	/// Calls each handler on its own, so one failing handler does not stop a chain.
-	/// </summary>
-	private void Raise(Delegate handlers, bool withData)
-	{
-		if (handlers == null)
-		{
-			return;
-		}
-		foreach (Delegate handler in handlers.GetInvocationList())
-		{
-			try
-			{
-				if (withData)
-				{
-					((Action<object>)handler)(Data);
-				}
-				else
-				{
-					((Action)handler)();
-				}
-			}
-			catch (Exception e)
-			{
-				Debug.LogError(e.ToString());
-			}
-		}
-	}
-
 	private static float Now(bool ignoreTimeScale)
 	{
 		return ignoreTimeScale ? Time.realtimeSinceStartup : Time.time;
-	}
-
-	private static float Seconds(object value, float fallback)
-	{
-		return value == null ? fallback : Convert.ToSingle(value);
 	}
 
 	private static List<Transition> NonNull(Transition[] transitions)

@@ -30,7 +30,6 @@ public class WelvavelCircleMesh : MonoBehaviour
 				filter = gameObject.AddComponent<MeshFilter>();
 			}
 			mesh = new Mesh();
-			mesh.name = "Ring";
 			filter.mesh = mesh;
 		}
 
@@ -64,11 +63,9 @@ public class WelvavelCircleMesh : MonoBehaviour
 			triangles[i * 6 + 5] = v + 3;
 		}
 
-		mesh.Clear();
 		mesh.vertices = vertices;
 		mesh.uv = uv;
 		mesh.triangles = triangles;
-		mesh.RecalculateNormals();
 		mesh.RecalculateBounds();
 	}
 }

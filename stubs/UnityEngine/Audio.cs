@@ -24,7 +24,6 @@ namespace UnityEngine
 		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public float minDistance { get { return m_MinDistance; } set { m_MinDistance = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
 		/// <summary>Playing until the clip's length has passed in real time, unless it loops.</summary>
 		public bool isPlaying

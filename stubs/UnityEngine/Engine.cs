@@ -67,10 +67,10 @@ namespace UnityEngine
 				c.awoken = true;
 				c.EngineAwake();
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null) Call(mb, "Awake", null, false);
+				if (mb != null) Call(mb, "Awake", null);
 			}
 			Behaviour b = c as Behaviour;
-			if (b != null && b.enabled && !b.destroyed && b is MonoBehaviour) Call((MonoBehaviour)b, "OnEnable", null, false);
+			if (b != null && b.enabled && !b.destroyed && b is MonoBehaviour) Call((MonoBehaviour)b, "OnEnable", null);
 		}
 
 		/// <summary>Awake and OnEnable for every component not yet awake of the given live objects, in order.</summary>
@@ -98,7 +98,7 @@ namespace UnityEngine
 				else if (c.awoken && c is MonoBehaviour)
 				{
 					MonoBehaviour mb = (MonoBehaviour)c;
-					if (mb.enabled) Call(mb, "OnDisable", null, false);
+					if (mb.enabled) Call(mb, "OnDisable", null);
 					StopCoroutines(mb, null);
 				}
 			}
@@ -107,7 +107,7 @@ namespace UnityEngine
 		internal static void EnabledChanged(Behaviour b)
 		{
 			if (b.go == null || IsDormant(b.go) || !b.awoken || !b.go.activeInHierarchy || !(b is MonoBehaviour)) return;
-			Call((MonoBehaviour)b, b.enabled ? "OnEnable" : "OnDisable", null, false);
+			Call((MonoBehaviour)b, b.enabled ? "OnEnable" : "OnDisable", null);
 		}
 
 		internal static void ParentChanged(Transform t, bool wasActive)
@@ -185,8 +185,8 @@ namespace UnityEngine
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null && c.awoken && !c.go.isTemplate)
 			{
-				if (active && mb.enabled) Call(mb, "OnDisable", null, false);
-				Call(mb, "OnDestroy", null, false);
+				if (active && mb.enabled) Call(mb, "OnDisable", null);
+				Call(mb, "OnDestroy", null);
 				StopCoroutines(mb, null);
 				invokes.RemoveAll(i => i.target == (object)mb);
 			}
@@ -219,7 +219,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls a method by name, as Unity's messages do; an exception is logged and play goes on.</summary>
-		internal static bool Call(MonoBehaviour mb, string name, object arg, bool message)
+		internal static bool Call(MonoBehaviour mb, string name, object arg)
 		{
 			MethodInfo m = FindMethod(mb.GetType(), name);
 			if (m == null) return false;
@@ -234,10 +234,6 @@ namespace UnityEngine
 			{
 				Debug.LogException(e.InnerException);
 			}
-			catch (ArgumentException e)
-			{
-				Debug.LogException(e);
-			}
 			return true;
 		}
 
@@ -249,7 +245,7 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.destroyed && mb.awoken && mb.enabled && !go.destroyed && go.activeInHierarchy && when(mb)) Call(mb, name, arg, false);
+					if (mb != null && !mb.destroyed && mb.awoken && mb.enabled && !go.destroyed && go.activeInHierarchy && when(mb)) Call(mb, name, arg);
 				}
 			}
 		}
@@ -302,7 +298,7 @@ namespace UnityEngine
 				}
 				if (inv.repeat > 0f) inv.at += inv.repeat;
 				else invokes.Remove(inv);
-				if (!Call(inv.target, inv.method, null, false))
+				if (!Call(inv.target, inv.method, null))
 				{
 					Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.method + " couldn't be called.");
 				}
@@ -333,7 +329,7 @@ namespace UnityEngine
 		static void Advance(Coroutine co)
 		{
 			co.resumeAt = -1f;
-			co.waitEndOfFrame = co.waitFixed = false;
+			co.waitEndOfFrame = false;
 			co.waitFor = null;
 			co.resumeFrame = Time.frameCount;
 			while (!co.done)
@@ -370,7 +366,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void RunCoroutines(int phase)
+		static void RunCoroutines(bool endOfFrame)
 		{
 			foreach (Coroutine co in coroutines.ToArray())
 			{
@@ -381,9 +377,8 @@ namespace UnityEngine
 					continue;
 				}
 				bool ready;
-				if (phase == 1) ready = co.waitFixed;
-				else if (phase == 2) ready = co.waitEndOfFrame;
-				else if (co.waitEndOfFrame || co.waitFixed || co.resumeFrame == Time.frameCount) ready = false;
+				if (endOfFrame) ready = co.waitEndOfFrame;
+				else if (co.waitEndOfFrame || co.resumeFrame == Time.frameCount) ready = false;
 				else if (co.waitFor != null) ready = co.waitFor.done;
 				else ready = co.resumeAt < 0f || Time.time >= co.resumeAt;
 				if (ready) Advance(co);
@@ -410,12 +405,11 @@ namespace UnityEngine
 				Time.deltaTime = Time.fixedDeltaTime;
 				Broadcast("FixedUpdate", mb => mb.started, null);
 				Physics.Step(Time.fixedDeltaTime);
-				RunCoroutines(1);
 			}
 			Time.deltaTime = frameDelta;
 			RunStarts();
 			Broadcast("Update", mb => mb.started, null);
-			RunCoroutines(0);
+			RunCoroutines(false);
 			RunInvokes();
 			Broadcast("LateUpdate", mb => mb.started, null);
 			foreach (GameObject go in Live.ToArray())
@@ -423,7 +417,7 @@ namespace UnityEngine
 				if (!go.activeInHierarchy) continue;
 				foreach (Component c in go.components.ToArray()) c.EngineUpdate(Time.deltaTime);
 			}
-			RunCoroutines(2);
+			RunCoroutines(true);
 			foreach (KeyValuePair<Object, float> d in pendingDestroys.ToArray())
 			{
 				if (Time.time >= d.Value)

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
 		public override bool Equals(object o) { return o is Object && this == (Object)o; }
 		public override int GetHashCode() { return id; }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.ScheduleDestroy(obj, t); }
@@ -80,7 +79,6 @@ namespace UnityEngine
 		[SerializeField] bool m_IsActive = true;
 		Transform m_Transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
 		internal GameObject(string name, bool register)
 		{
@@ -98,7 +96,6 @@ namespace UnityEngine
 		public string tag { get; set; }
 		public int layer { get; set; }
 		public bool activeSelf { get { return m_IsActive; } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool activeInHierarchy
 		{
 			get { return m_IsActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -159,23 +156,10 @@ namespace UnityEngine
 			}
 			return list.ToArray();
 		}
-		public Component[] GetComponents(Type type)
-		{
-			return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
-		}
 		public T GetComponentInChildren<T>() where T : class
 		{
 			T[] all = GetComponentsInChildren<T>();
 			return all.Length > 0 ? all[0] : null;
-		}
-		public Component GetComponentInChildren(Type type)
-		{
-			foreach (GameObject g in Subtree(false))
-			{
-				Component c = g.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
 		}
 		public T[] GetComponentsInChildren<T>() where T : class { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class
@@ -197,29 +181,19 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null && !mb.destroyed) received |= Engine.Call(mb, methodName, value, true);
+				if (mb != null && !mb.destroyed) received |= Engine.Call(mb, methodName, value);
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject g in Subtree(false)) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)
@@ -245,20 +219,13 @@ namespace UnityEngine
 		public Renderer renderer { get { return go.renderer; } }
 		public Collider collider { get { return go.collider; } }
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
-		public Camera camera { get { return go.camera; } }
-		public AudioSource audio { get { return go.audio; } }
-		public ParticleSystem particleSystem { get { return go.particleSystem; } }
 		public bool CompareTag(string t) { return go.tag == t; }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() where T : class { return go.GetComponent<T>(); }
-		public Component GetComponent(string type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() where T : class { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : class { return go.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() where T : class { return go.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return go.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -293,7 +260,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal float resumeAt = -1f;
-		internal bool waitEndOfFrame, waitFixed;
+		internal bool waitEndOfFrame;
 		internal int resumeFrame;
 		internal Coroutine waitFor;
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)

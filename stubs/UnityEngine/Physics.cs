@@ -26,7 +26,6 @@ namespace UnityEngine
 		public float mass { get { return m_Mass; } set { m_Mass = Mathf.Max(1e-7f, value); } }
 		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
 		public RigidbodyConstraints constraints { get { return m_Constraints; } set { m_Constraints = value; } }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
 		public void AddForce(Vector3 f, ForceMode mode)
@@ -131,8 +130,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 		public Vector3 relativeVelocity { get; internal set; }
 	}
 
@@ -240,7 +237,7 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.destroyed && mb.awoken && go.activeInHierarchy) Engine.Call(mb, message, arg, true);
+					if (mb != null && !mb.destroyed && mb.awoken && go.activeInHierarchy) Engine.Call(mb, message, arg);
 				}
 			}
 		}

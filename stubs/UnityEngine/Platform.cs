@@ -35,7 +35,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; internal set; }
 		public Vector2 position { get; internal set; }
 		public TouchPhase phase { get; internal set; }
 	}
@@ -70,18 +69,11 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && upFrame == Time.frameCount; }
 		public static bool GetKeyDown(KeyCode key) { int f; return keyFrames.TryGetValue(key, out f) && f == Time.frameCount; }
-		public static Touch[] touches
-		{
-			get
-			{
-				if (held) return new[] { GetTouch(0) };
-				return upFrame == Time.frameCount ? new[] { GetTouch(0) } : new Touch[0];
-			}
-		}
+		public static Touch[] touches { get { return held ? new[] { GetTouch(0) } : new Touch[0]; } }
 		public static Touch GetTouch(int index)
 		{
 			TouchPhase phase = !held ? TouchPhase.Ended : downFrame == Time.frameCount ? TouchPhase.Began : TouchPhase.Stationary;
-			return new Touch { fingerId = index, position = pointer, phase = phase };
+			return new Touch { position = pointer, phase = phase };
 		}
 	}
 
@@ -106,7 +98,6 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		/// <summary>Nothing here vouches for the build.</summary>
 		public static bool genuine { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static string loadedLevelName { get { return Engine.LoadedLevel; } }
 		/// <summary>Like Unity's, the new scene replaces the old at the end of the frame.</summary>
 		public static void LoadLevel(string name) { Engine.PendingLevel = name; }

@@ -9,18 +9,9 @@ namespace UnityEngine
 		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
-	public class Texture : Object
-	{
-		[SerializeField] int m_Width, m_Height;
-		public int width { get { return m_Width; } }
-		public int height { get { return m_Height; } }
-		internal void SetSize(int w, int h) { m_Width = w; m_Height = h; }
-	}
+	public class Texture : Object { }
 
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { SetSize(width, height); }
-	}
+	public class Texture2D : Texture { }
 
 	/// <summary>Holds its properties by name; a copy gets its own values.</summary>
 	public class Material : Object
@@ -57,7 +48,7 @@ namespace UnityEngine
 		public void SetTextureOffset(string propertyName, Vector2 offset) { offsets[propertyName] = offset; }
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { scales[propertyName] = scale; }
-		public Vector2 GetTextureScale(string propertyName) { Vector2 v; return scales.TryGetValue(propertyName, out v) ? v : Vector2.one; }
+		public Vector2 GetTextureScale(string propertyName) { Vector2 v; return scales.TryGetValue(propertyName, out v) ? v : new Vector2(1, 1); }
 	}
 
 	public class Renderer : Component
@@ -144,12 +135,6 @@ namespace UnityEngine
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Vector3 boundsSize { get; private set; }
-		public void Clear()
-		{
-			vertices = normals = new Vector3[0];
-			uv = new Vector2[0];
-			triangles = new int[0];
-		}
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0)
@@ -164,20 +149,6 @@ namespace UnityEngine
 				max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
 			}
 			boundsSize = max - min;
-		}
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				Vector3 a = vertices[triangles[i]], b = vertices[triangles[i + 1]], c = vertices[triangles[i + 2]];
-				Vector3 f = Vector3.Cross(b - a, c - a);
-				n[triangles[i]] += f;
-				n[triangles[i + 1]] += f;
-				n[triangles[i + 2]] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			normals = n;
 		}
 	}
 
@@ -217,8 +188,6 @@ namespace UnityEngine
 
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-		public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
-		public bool isPlaying { get { return playing; } }
 		public int particleCount { get { return particles.Count; } }
 
 		internal override void EngineAwake() { if (m_PlayOnAwake) playing = true; }
@@ -236,7 +205,6 @@ namespace UnityEngine
 
 		public void Play() { playing = true; }
 		public void Stop() { playing = false; }
-		public void Clear() { particles.Clear(); }
 		public void Emit(int count)
 		{
 			for (int i = 0; i < count; i++)
@@ -270,13 +238,11 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_Orthographic;
 		[SerializeField] float m_OrthographicSize = 5f, m_FieldOfView = 60f, m_NearClipPlane = 0.3f, m_FarClipPlane = 1000f, m_Depth;
-		[SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
-		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public float pixelWidth { get { return Screen.width; } }
 		public float pixelHeight { get { return Screen.height; } }

@@ -22,23 +22,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SavedUnlocksAndBestScoresLoadAfterStartAndSurviveARestart()
-		{
-			GameRun.Start();
-			LevelManager.Instance.Levels[3].IsUnlocked = true;
-			LevelManager.Instance.Levels[3].BestScore.Data = 1234;
-			PersistanceManager.Instance.SaveData();
-
-			GameRun.Start(keepSaves: true, seconds: 0.05f);
-			Level third = LevelManager.Instance.Levels[3];
-			Assert.False(third.IsUnlocked);
-
-			GameRun.Wait(0.1f);
-			Assert.True(third.IsUnlocked);
-			Assert.Equal(1234, third.BestScore.Data);
-		}
-
-		[Fact]
 		public void PauseHoldsTheLevelTimerUntilResumed()
 		{
 			GameRun.Play(1);

@@ -13,7 +13,7 @@ namespace Game.Tests
 			Host.RegisterScene("Events", () =>
 			{
 				EventManager manager = new GameObject("EventManager").AddComponent<EventManager>();
-				TestSupport.Set(manager, "possibleEventIds", new[] { "GameStarted" });
+				manager.Set("possibleEventIds", new[] { "GameStarted" });
 			});
 			Host.LoadScene("Events");
 			List<object[]> delivered = new List<object[]>();

@@ -154,7 +154,10 @@ namespace Game.Tests
 			Assert.True(best > 0);
 			int sessions = MonoSingleton<AnalyticsManager>.Instance.NumOfSessions;
 
-			GameRun.Start(keepSaves: true);
+			// Saved data loads 0.1 s after start, once the managers have registered.
+			GameRun.Start(keepSaves: true, seconds: 0.05f);
+			Assert.False(LevelManager.Instance.Levels[2].IsUnlocked);
+			GameRun.Wait(3);
 
 			Assert.Equal(1, LevelManager.Instance.CurrentLevelIndex);
 			Assert.True(LevelManager.Instance.Levels[2].IsUnlocked);

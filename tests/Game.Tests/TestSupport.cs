@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Xunit;
 
@@ -18,20 +17,6 @@ namespace Game.Tests
 		{
 			Directory.CreateDirectory(PrefsDir);
 			Environment.SetEnvironmentVariable("GAME_PREFS_DIR", PrefsDir);
-		}
-
-		public static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

@@ -136,14 +136,6 @@ public class Facebook
 				result = me;
 				return null;
 			}
-			foreach (Hashtable stored in objects)
-			{
-				if ((string)stored["id"] == path)
-				{
-					result = new Hashtable(stored);
-					return null;
-				}
-			}
 			return "Unknown path: /" + path;
 		}
 		Dictionary<string, object> fields = new Dictionary<string, object>(request.Parameters);

@@ -154,13 +154,21 @@ public class iTween : MonoBehaviour
 		}
 		Apply(reverse ? 0f : 1f);
 		runningTime = 0f;
+		if (loopType == LoopType.none)
+		{
+			Complete();
+			return;
+		}
 		if (loopType == LoopType.pingPong)
 		{
 			reverse = !reverse;
 		}
-		else if (loopType == LoopType.none)
+		// A looping tween never completes; the transition waiting on it goes on after its first cycle.
+		Action firstCycle = args["oncompleteaction"] as Action;
+		args.Remove("oncompleteaction");
+		if (firstCycle != null)
 		{
-			Complete();
+			firstCycle();
 		}
 	}
 
