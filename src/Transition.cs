@@ -11,7 +11,8 @@ public delegate void TweenFunction(GameObject target, Hashtable args);
 /// <summary>
 /// One step of a UI animation: a tween, a wait, or a group of steps run together (P), in order (S)
 /// or staggered. Nothing runs until BeginTransition; the events fire when it begins, completes, or
-/// is interrupted (its tween target destroyed or its tween stopped before the end).
+/// is interrupted (its tween target missing at the start or its tween stopped before the end). A
+/// tween whose target is destroyed while it runs ends silently, as transitions do with their scene.
 /// </summary>
 public class Transition : UnityEngine.Object
 {
@@ -229,7 +230,8 @@ public class Transition : UnityEngine.Object
 
 	/// <summary>
 	/// Starts the tween with an "oncompleteaction" that completes this transition, and watches the
-	/// target and the tween's component so a destroyed or stopped tween interrupts it.
+	/// target and the tween's component: a destroyed target ends it silently, a stopped tween
+	/// interrupts it.
 	/// </summary>
 	protected void RunTween(TweenFunction tween, GameObject target, Hashtable args)
 	{
@@ -255,7 +257,11 @@ public class Transition : UnityEngine.Object
 		}
 		Watch(() =>
 		{
-			if (target == null || ((object)tweenComponent != null && tweenComponent == null))
+			if (target == null)
+			{
+				isRunning = false;
+			}
+			else if ((object)tweenComponent != null && tweenComponent == null)
 			{
 				Interrupt();
 			}

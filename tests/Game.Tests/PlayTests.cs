@@ -359,6 +359,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABubbleStillInFlightWhenTheLevelCompletesAddsNoPoints()
+		{
+			GameRun.Play(1);
+			Level level = LevelManager.Instance.CurrentLevel;
+			level.NrOfRockets = 0;
+			EventManager.Instance.Enqueue("RocketNearMiss");
+			GameRun.Wait(2);
+			EventManager.Instance.Enqueue("RocketNearMiss");
+			GameRun.Wait(0.5f);
+			GameRun.Do("debug-complete");
+			GameRun.Wait(3);
+			Assert.Equal(400, level.CurrentScore.Data);
+			Assert.Equal(400, level.BestScore.Data);
+		}
+
+		[Fact]
 		public void MissionsCountTheirOwnEventsAndFinishOnTheirRule()
 		{
 			GameRun.Play(1);
