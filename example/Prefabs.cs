@@ -81,6 +81,7 @@ public static class Prefabs
 		go.tag = "Mine";
 		go.layer = Layer("Pickups");
 		go.AddComponent<SphereCollider>().isTrigger = true;
+		go.GetComponent<SphereCollider>().radius = 3;
 		go.AddComponent<PackedSprite>().SetSize(6, 6);
 		go.AddComponent<Mine>().Set("explosion", Sprite("Explosion", go.transform, 30, 30), "timeoutToDud", 3f);
 		return Fill(Look(go)).GetComponent<Mine>();

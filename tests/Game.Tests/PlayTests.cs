@@ -58,7 +58,9 @@ namespace Game.Tests
 			GameRun.Play(1);
 			string cause = null;
 			EventManager.Instance.AddHandler("GameOver", (id, args) => cause = args[0].ToString());
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 1;
 			GameController.Instance.SpawnAIOnlyPursuer();
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
 			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
 			rocket.transform.position = Hero.transform.position + Hero.transform.forward * 40;
 
@@ -395,6 +397,22 @@ namespace Game.Tests
 			Assert.False(missions[0].IsActive);
 			Assert.Equal(1, missions[2].ValueCollected);
 			Assert.False(missions[2].HasCompleted);
+			// A field mine (laid at y = 5, above the hero's plane) is armed as the hero passes over
+			// it, and then a rocket that reaches it dies by the mine.
+			Mine mine = System.Array.Find(Object.FindObjectsOfType<Mine>(), m => m.transform.position.y == 5);
+			Vector3 heroWas = Hero.transform.position;
+			Hero.transform.position = new Vector3(mine.transform.position.x, heroWas.y, mine.transform.position.z);
+			GameRun.Wait(0.1f);
+			Assert.Equal(LayerMask.NameToLayer("Mines"), mine.gameObject.layer);
+			Hero.transform.position = heroWas;
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 1;
+			GameController.Instance.SpawnAIOnlyPursuer();
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
+			rocket.transform.position = new Vector3(mine.transform.position.x, rocket.transform.position.y, mine.transform.position.z);
+			GameRun.Wait(0.1f);
+			Assert.Equal(2, missions[2].ValueCollected);
+			Assert.True(missions[2].HasCompleted);
 			// The survival countdown finishes only when its time runs out.
 			Assert.False(missions[1].HasCompleted);
 			GameRun.Wait(45);
