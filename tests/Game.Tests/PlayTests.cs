@@ -58,9 +58,7 @@ namespace Game.Tests
 			GameRun.Play(1);
 			string cause = null;
 			EventManager.Instance.AddHandler("GameOver", (id, args) => cause = args[0].ToString());
-			LevelManager.Instance.CurrentLevel.NrOfRockets = 1;
 			GameController.Instance.SpawnAIOnlyPursuer();
-			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
 			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
 			rocket.transform.position = Hero.transform.position + Hero.transform.forward * 40;
 
