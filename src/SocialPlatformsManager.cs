@@ -16,6 +16,8 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 	private string fb_userid;
 	private string[] permissionsToCheck = new string[] { "publish_actions" };
 	private bool lookingUpUser;
+	private bool loginPending;
+	private System.Action postsAwaitingPermission;
 	public PostCompletedHandler OnFacebookPostCompleted;
 	//----------------------------------------------------------
 
@@ -78,19 +80,27 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 	}
 	
 	private void OnFacebookLogin() {
+		loginPending = false;
 		Debug.Log("Successfully logged in to Facebook, session: " + FacebookAndroid.isSessionValid());
 	}
 	
 	private void OnFacebookLoginFailed(string error) {
+		loginPending = false;
 		Debug.Log("FACEBOOK>>>Could not log in" + error);
 	}
 	
 	private void OnFacebookReauthorizationFailed(string error) {
+		postsAwaitingPermission = null;
 		Debug.Log("FACEBOOK>>>Reauthorization failed" + error);
 	}
 	
 	private void OnFacebookReautorization() {
 		Debug.Log("FACEBOOK>>>Reauthorization successful");
+		System.Action posts = postsAwaitingPermission;
+		postsAwaitingPermission = null;
+		if(posts != null) {
+			posts();
+		}
 	}
 	
 	//------------------------------------------------------------------------
@@ -156,26 +166,27 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 		if(LoggedInToFacebook == false) {
 			
 			Debug.Log("Logging in with read permissions");
+			// Only the Android plug-in answers the login, with a success or a failure event.
+			loginPending = Application.platform == RuntimePlatform.Android;
 			FacebookAndroid.loginWithReadPermissions(permissions);
 			
 			// Tracked when the login is requested, before it is known whether it succeeds.
 			MonoSingleton<AnalyticsManager>.Instance.TrackEvent("FacebookSignedIn", false);
 			
 			WaitForSeconds wait = new WaitForSeconds(0.1f);
-			// Polls every 0.1s and continues only once the session becomes valid; there is no
-			// timeout.
-			while(LoggedInToFacebook == false) {
+			// Polls every 0.1s until the session becomes valid or the plug-in answers the login.
+			while(LoggedInToFacebook == false && loginPending) {
 				yield return wait;
 			}
 			
-			yield return StartCoroutine(RefreshFacebookUserName());
+			if(LoggedInToFacebook) {
+				yield return StartCoroutine(RefreshFacebookUserName());
+			}
 			
 		}
 		else {
 			
-			fb_username.Data = "FAKE USER";
-			
-			fb_userid = string.Empty;
+			yield return StartCoroutine(RefreshFacebookUserName());
 			
 			yield return new WaitForSeconds(0.1f);
 		}
@@ -192,7 +203,7 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 		}
 	}
 	
-	private void IssueWritePermissions() {
+	private void IssueWritePermissions(System.Action post) {
 		
 		List<object> sessionPermissions = new List<object>();
 		sessionPermissions = FacebookAndroid.getSessionPermissions();
@@ -204,6 +215,7 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 			if(cPerm.ToString() == permissionsToCheck[0])
 			{
 				//we have a publish_actions permission already, don't need to reauth...
+				post();
 				return;
 			}
 		}
@@ -216,11 +228,12 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 		}
 		
 		// Only publish_actions is requested, with the Everyone audience. The call returns before
-		// the user answers.
+		// the user answers, so the post waits for the grant.
+		postsAwaitingPermission += post;
 		FacebookAndroid.reauthorizeWithPublishPermissions(permissionsToCheck, FacebookSessionDefaultAudience.Everyone);
 		
-		//if our fb userId is null, retrieve again
-		if(LoggedInFacebookUserId == null) {
+		//if our fb userId is empty, retrieve again
+		if(string.IsNullOrEmpty(LoggedInFacebookUserId)) {
 			StartCoroutine(GetFacebookUserNameCoroutine());
 		}
 	}
@@ -366,18 +379,18 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 	public void PostScoreToActivityFeed(int score) {
 		if(LoggedInToFacebook) {
 			//make sure we have publish_actions permission
-			IssueWritePermissions();
-			
-			Facebook.instance.postScoreViaOG(LoggedInFacebookUserId, score, OnPostOGScoreComplete);
+			IssueWritePermissions(delegate() {
+				Facebook.instance.postScoreViaOG(LoggedInFacebookUserId, score, OnPostOGScoreComplete);
+			});
 		}
 	}
 	
 	public void PostScoreToActivityFeed(string level, int score) {
 		if(LoggedInToFacebook) {
 			//make sure we have publish_actions permission
-			IssueWritePermissions();
-			
-			Facebook.instance.postScoreViaOG(LoggedInFacebookUserId, level, score, OnPostOGScoreComplete);
+			IssueWritePermissions(delegate() {
+				Facebook.instance.postScoreViaOG(LoggedInFacebookUserId, level, score, OnPostOGScoreComplete);
+			});
 		}
 	}
 	
@@ -393,9 +406,9 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 	public void PlayGameViaOG() {
 		if(LoggedInToFacebook) {
 			//make sure we have publish_actions permission
-			IssueWritePermissions();
-			
-			Facebook.instance.playGame(LoggedInFacebookUserId, OnPlayGameComplete);
+			IssueWritePermissions(delegate() {
+				Facebook.instance.playGame(LoggedInFacebookUserId, OnPlayGameComplete);
+			});
 		}
 	}
 	
@@ -424,13 +437,15 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 		return HTTPRequestsParams;
 	}
 	/// <summary>
-	/// Unlike PlayGameViaOG, this checks neither login nor write permission.
+	/// Unlike PlayGameViaOG, this does not check write permission.
 	/// </summary>
 	public void PlayLevelViaOG(string level) {
 		
 		// NO PERMISSION REQUIRED
 		
-		Facebook.instance.playLevel(LoggedInFacebookUserId, level, OnPlayGameComplete);
+		if(LoggedInToFacebook) {
+			Facebook.instance.playLevel(LoggedInFacebookUserId, level, OnPlayGameComplete);
+		}
 	}
 	//-------------------------------------------------------------
 	#endregion

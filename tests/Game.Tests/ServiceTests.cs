@@ -87,6 +87,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FacebookLoginCancelledEndsAndALoginAskedForWhileSignedInKeepsTheUser()
+		{
+			Environment.SetEnvironmentVariable("FACEBOOK_USER_NAME", "Ada Lovelace");
+			try
+			{
+				GameRun.Start();
+				GameRun.Press("SettingsButton");
+				GameRun.Wait(2);
+				Environment.SetEnvironmentVariable("FACEBOOK_LOGIN", "cancel");
+				GameRun.Press("SettingsFacebook");
+				GameRun.Wait(1);
+				Environment.SetEnvironmentVariable("FACEBOOK_LOGIN", null);
+				GameRun.Press("SettingsFacebook");
+				GameRun.Wait(1);
+				// The cancelled attempt has ended, so only the second one looks the user up.
+				Assert.Single(Facebook.instance.Requests.FindAll(r => r.Path == "/me"));
+				Assert.Equal("ADA LOVELACE", FacebookLabel());
+
+				// The map's prompt is still shown; its login while signed in keeps the user.
+				GameRun.Press("SettingsButton");
+				GameRun.Wait(2);
+				Assert.True(GameRun.Press("fbLoginButton"));
+				GameRun.Wait(1);
+				Assert.Equal("ADA LOVELACE", FacebookLabel());
+				Assert.NotEmpty(MonoSingleton<SocialPlatformsManager>.Instance.FacebookUserId);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("FACEBOOK_USER_NAME", null);
+				Environment.SetEnvironmentVariable("FACEBOOK_LOGIN", null);
+			}
+		}
+
+		[Fact]
 		public void AchievementCompletedInALevelIsPostedToGameCenterAndFacebookOnce()
 		{
 			GameRun.Start();
@@ -132,6 +166,8 @@ namespace Game.Tests
 			FacebookRequest post = Assert.Single(Posts(":get"));
 			Assert.EndsWith("ns=" + score + "&ln=First Flight", (string)post.Parameters["newscore"]);
 			Assert.Null(post.Error);
+			// The score waits for the publish permission that it asks for.
+			Assert.True(GameRun.Log.FindIndex(line => line.Contains("granted publish_actions")) < GameRun.Log.FindIndex(line => line.Contains("astroshark:get")));
 
 			Assert.True(GameRun.Press("replayButton"));
 			GameRun.Wait(3);

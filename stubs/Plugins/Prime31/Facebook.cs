@@ -200,6 +200,11 @@ public static class FacebookAndroid
 			FacebookManager.LoginFailed("FacebookAndroid.init() was not called");
 			return;
 		}
+		if (Environment.GetEnvironmentVariable("FACEBOOK_LOGIN") == "cancel")
+		{
+			FacebookManager.LoginFailed("The user cancelled the login dialog");
+			return;
+		}
 		string name = Environment.GetEnvironmentVariable("FACEBOOK_USER_NAME");
 		fb.SignIn(string.IsNullOrEmpty(name) ? "Local Player" : name, permissions);
 		Debug.Log("FacebookAndroid: signed in " + fb.userName + " (" + fb.userId + ") with " + string.Join(", ", permissions));
@@ -219,15 +224,42 @@ public static class FacebookAndroid
 			FacebookManager.ReauthorizationFailed("No open Facebook session");
 			return;
 		}
-		fb.Grant(permissions);
-		Debug.Log("FacebookAndroid: granted " + string.Join(", ", permissions) + " (audience " + defaultAudience + ")");
-		FacebookManager.ReauthorizationSucceeded();
+		// The permission dialog opens and the call returns; the user grants the permissions on a later frame.
+		GameObject dialog = new GameObject("Facebook permission dialog");
+		UnityEngine.Object.DontDestroyOnLoad(dialog);
+		dialog.AddComponent<FacebookPermissionDialog>().Open(permissions, defaultAudience);
 	}
 
 	public static void logout()
 	{
 		Facebook.instance.SignOut();
 		Debug.Log("FacebookAndroid: signed out");
+	}
+}
+
+internal class FacebookPermissionDialog : MonoBehaviour
+{
+	private string[] permissions;
+	private FacebookSessionDefaultAudience audience;
+
+	internal void Open(string[] requested, FacebookSessionDefaultAudience defaultAudience)
+	{
+		permissions = requested;
+		audience = defaultAudience;
+	}
+
+	private void Update()
+	{
+		Destroy(gameObject);
+		Facebook fb = Facebook.instance;
+		if (fb.userId == null)
+		{
+			FacebookManager.ReauthorizationFailed("No open Facebook session");
+			return;
+		}
+		fb.Grant(permissions);
+		Debug.Log("FacebookAndroid: granted " + string.Join(", ", permissions) + " (audience " + audience + ")");
+		FacebookManager.ReauthorizationSucceeded();
 	}
 }
 
