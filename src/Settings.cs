@@ -55,15 +55,11 @@ public class Settings : MonoSingleton<Settings>, ISaveable {
 	}
 	
 	/// <summary>
-	/// Values are reset only when their key exists; otherwise the field keeps its current value.
+	/// Values go back to the defaults whether or not their key was saved yet.
 	/// </summary>
 	public void ResetData() {
-		if(MonoSingleton<PersistanceManager>.Instance.HasKey("FBConnectDismissed")) {
-			fbDismissed = false;
-		}
+		fbDismissed = false;
 		
-		if(MonoSingleton<PersistanceManager>.Instance.HasKey("FBConnectRemind")) {
-			fbRemind = true;
-		}
+		fbRemind = true;
 	}
 }

@@ -188,7 +188,7 @@ namespace MelriTix {
 
     #region Effects
     public void ChangeVolume(float volume) {
-      mainSource.volume = volume;
+      mainSource.volume = audioEnabled ? volume : 0f;
     }
 
     public void AddHighPassFilter() {
