@@ -167,7 +167,7 @@ namespace Game.Tests
 			Assert.EndsWith("ns=" + score + "&ln=First Flight", (string)post.Parameters["newscore"]);
 			Assert.Null(post.Error);
 			// The score waits for the publish permission that it asks for.
-			Assert.True(GameRun.Log.FindIndex(line => line.Contains("granted publish_actions")) < GameRun.Log.FindIndex(line => line.Contains("astroshark:get")));
+			Assert.True(GameRun.Log.FindIndex(line => line.Contains("granted publish_actions")) < GameRun.Log.FindIndex(line => line.Contains(post.Path)));
 
 			Assert.True(GameRun.Press("replayButton"));
 			GameRun.Wait(3);
