@@ -254,7 +254,8 @@ public class Astro : MonoBehaviour
             {
                 // The camera's y position is used as the depth, so the touch is projected onto the
                 // gameplay plane at y = 0 under a top-down camera.
-                touchPosition = MonoSingleton<GameController>.Instance.GameCamera.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, MonoSingleton<GameController>.Instance.GameCamera.transform.position.y));
+                Vector3 pointerPosition = Input.touches.Length > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition;
+                touchPosition = MonoSingleton<GameController>.Instance.GameCamera.ScreenToWorldPoint(new Vector3(pointerPosition.x, pointerPosition.y, MonoSingleton<GameController>.Instance.GameCamera.transform.position.y));
 
                 planetColliders = Physics.OverlapSphere(touchPosition, attractionRadius, 1 << LayerMask.NameToLayer("Planets"));
 

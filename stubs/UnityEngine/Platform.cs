@@ -68,6 +68,7 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && upFrame == Time.frameCount; }
+		public static Vector3 mousePosition { get { return pointer; } }
 		public static bool GetKeyDown(KeyCode key) { int f; return keyFrames.TryGetValue(key, out f) && f == Time.frameCount; }
 		public static Touch[] touches { get { return held ? new[] { GetTouch(0) } : new Touch[0]; } }
 		public static Touch GetTouch(int index)
