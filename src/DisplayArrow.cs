@@ -269,11 +269,11 @@ public class DisplayArrow : MonoBehaviour
 	//Enable the mine radar
 	private void EnableRadar()
 	{
-		if(Vector3.Distance(pursuer.transform.position, GameController.Instance.Hero.transform.position) < radarMinDistance)
+		if(pursuer && Vector3.Distance(pursuer.transform.position, GameController.Instance.Hero.transform.position) < radarMinDistance)
 		{
 			// The radar fires only when the pursuer lies within radarAngle degrees behind the
 			// hero.
-			if(Vector3.Angle(GameController.Instance.Hero.transform.position - pursuer.transform.position, -GameController.Instance.Hero.transform.forward) <= radarAngle)
+			if(Vector3.Angle(pursuer.transform.position - GameController.Instance.Hero.transform.position, -GameController.Instance.Hero.transform.forward) <= radarAngle)
 			{
 				// This runs every frame while the condition holds, so a new pulse tween is started
 				// each frame.

@@ -471,5 +471,30 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("2IsUnlocked"));
 			Assert.True(GameRun.Press("nextLevelButton"));
 		}
+
+		[Fact]
+		public void AMissileArrowBlinksItsRadarForARocketCloseBehindTheHeroAndNotForOneAhead()
+		{
+			GameRun.Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 1;
+			GameController.Instance.SpawnAIOnlyPursuer();
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
+			GameRun.Wait(0.1f);
+			PackedSprite icon = ((GameObject)Placeholders.Get(rocket.Arrow, "icon")).GetComponent<PackedSprite>();
+			foreach (int side in new[] { 1, -1 })
+			{
+				// 400 units off, out of sight and inside the radar's range.
+				rocket.transform.position = Hero.transform.position + Hero.transform.forward * side * 400;
+				GameRun.Wait(0.05f);
+				float alpha = 1;
+				for (int i = 0; i < 15; i++)
+				{
+					Host.Step();
+					alpha = Mathf.Min(alpha, icon.Color.a);
+				}
+				Assert.Equal(side < 0, alpha < 1);
+			}
+		}
 	}
 }
