@@ -25,6 +25,7 @@ public class Mine : MonoBehaviour
 	//BOOLEANS
 	private bool isArmed;
 	private bool isDud;	
+	private bool isExploding;
 
 	public float Diameter
 	{
@@ -63,8 +64,15 @@ public class Mine : MonoBehaviour
 		{
 			if(isArmed && col.CompareTag("Rocket"))
 			{
-				cachedCollider.radius = colliderSize;
-				StartCoroutine("ExpandScale");
+				// The first rocket sets off the blast and stops the countdown to a dud; the
+				// rockets after it only die in the blast.
+				if(!isExploding)
+				{
+					isExploding = true;
+					StopCoroutine("BlinkMine");
+					cachedCollider.radius = colliderSize;
+					StartCoroutine("ExpandScale");
+				}
 				Pursuer p = col.gameObject.GetComponent<Pursuer>();
 				p.Die(Pursuer.CauseOfDeath.Mine);
 			}

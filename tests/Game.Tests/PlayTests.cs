@@ -496,5 +496,33 @@ namespace Game.Tests
 				Assert.Equal(side < 0, alpha < 1);
 			}
 		}
+
+		[Fact]
+		public void AnArmedMineBlastsOnceHoweverManyRocketsRunIntoIt()
+		{
+			GameRun.Play(1);
+			Mine mine = System.Array.Find(Object.FindObjectsOfType<Mine>(), m => m.transform.position.y == 5);
+			Vector3 heroWas = Hero.transform.position;
+			Hero.transform.position = new Vector3(mine.transform.position.x, heroWas.y, mine.transform.position.z);
+			GameRun.Wait(0.1f);
+			Hero.transform.position = heroWas;
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 2;
+			GameController.Instance.SpawnAIOnlyPursuer();
+			GameController.Instance.SpawnAIOnlyPursuer();
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			foreach (Pursuer rocket in Object.FindObjectsOfType<Pursuer>())
+			{
+				rocket.transform.position = new Vector3(mine.transform.position.x, rocket.transform.position.y, mine.transform.position.z);
+			}
+			// The blast grows by 1.25 a step up to twice its armed size, which takes its reach to 55 units.
+			float reach = 0;
+			for (int i = 0; i < 60 && mine != null; i++)
+			{
+				reach = Mathf.Max(reach, ((SphereCollider)mine.collider).radius);
+				Host.Step();
+			}
+			Assert.True(mine == null);
+			Assert.InRange(reach, 50f, 56f);
+		}
 	}
 }
