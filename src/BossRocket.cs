@@ -663,11 +663,12 @@ public class BossRocket : MonoBehaviour {
     /// </summary>
     public void HitWhileFrozen()
     {
-        // Cancels the running freeze and starts a thaw; wasHit stays true until that thaw ends, so
-        // the boss cannot be hit again meanwhile.
+        // Cancels the running freeze or thaw and starts a thaw; wasHit stays true until that thaw
+        // ends, so the boss cannot be hit again meanwhile.
         wasHit = true;
         isFrozen = false;
         StopCoroutine("FreezeRocket");
+        StopCoroutine("Unfreeze");
         StartCoroutine("Unfreeze");
 
         MonoSingleton<EventManager>.Instance.Enqueue("BossRocketHit");
