@@ -225,7 +225,7 @@ public class Pursuer : MonoBehaviour
 
                 if (arrow != null)
                 {
-                    Destroy(arrow); 
+                    Destroy(arrow.gameObject); 
                 }
             }
             else
@@ -254,7 +254,7 @@ public class Pursuer : MonoBehaviour
 
                 if (arrow != null)
                 {
-                    Destroy(arrow);
+                    Destroy(arrow.gameObject);
                 }
             }
             else
