@@ -334,9 +334,7 @@ public class DisplayArrow : MonoBehaviour
 	{
 		if(pursuer)
 		{
-			// Vector2.Dot drops the z component of these Vector3s, so only x is compared on the
-			// x-z plane.
-			float dot = Vector2.Dot((pursuer.transform.position - GameController.Instance.Hero.transform.position).normalized, 
+			float dot = Vector3.Dot((pursuer.transform.position - GameController.Instance.Hero.transform.position).normalized, 
 			                        GameController.Instance.Hero.transform.forward.normalized);
 			
 			if (dot <= 0.0f)
@@ -373,7 +371,7 @@ public class DisplayArrow : MonoBehaviour
 		{
 			if(pursuer)
 			{
-				float dot = Vector2.Dot((pursuer.transform.position - GameController.Instance.Hero.transform.position).normalized, 
+				float dot = Vector3.Dot((pursuer.transform.position - GameController.Instance.Hero.transform.position).normalized, 
 				                        GameController.Instance.Hero.transform.forward.normalized);
 				
 				if (dot <= 0.0f)
