@@ -107,7 +107,7 @@ public class PursuerAI : Steering {
 				force = Vehicle.GetSeekVector(target,false);	
 			}
 	
-			Debug.DrawLine(Vehicle.Position,force,Color.blue);
+			Debug.DrawRay(Vehicle.Position,force,Color.blue);
 
 			Debug.DrawLine(Quarry.Position,target,Color.cyan);
 			Debug.DrawRay(target,Vector3.up * 4f,Color.cyan);
