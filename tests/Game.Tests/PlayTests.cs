@@ -471,5 +471,58 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("2IsUnlocked"));
 			Assert.True(GameRun.Press("nextLevelButton"));
 		}
+
+		[Fact]
+		public void AMissileArrowBlinksItsRadarForARocketCloseBehindTheHeroAndNotForOneAhead()
+		{
+			GameRun.Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 1;
+			GameController.Instance.SpawnAIOnlyPursuer();
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Pursuer rocket = Object.FindObjectOfType<Pursuer>();
+			GameRun.Wait(0.1f);
+			PackedSprite icon = ((GameObject)Placeholders.Get(rocket.Arrow, "icon")).GetComponent<PackedSprite>();
+			foreach (int side in new[] { 1, -1 })
+			{
+				// 400 units off, out of sight and inside the radar's range.
+				rocket.transform.position = Hero.transform.position + Hero.transform.forward * side * 400;
+				GameRun.Wait(0.05f);
+				float alpha = 1;
+				for (int i = 0; i < 15; i++)
+				{
+					Host.Step();
+					alpha = Mathf.Min(alpha, icon.Color.a);
+				}
+				Assert.Equal(side < 0, alpha < 1);
+			}
+		}
+
+		[Fact]
+		public void AnArmedMineBlastsOnceHoweverManyRocketsRunIntoIt()
+		{
+			GameRun.Play(1);
+			Mine mine = System.Array.Find(Object.FindObjectsOfType<Mine>(), m => m.transform.position.y == 5);
+			Vector3 heroWas = Hero.transform.position;
+			Hero.transform.position = new Vector3(mine.transform.position.x, heroWas.y, mine.transform.position.z);
+			GameRun.Wait(0.1f);
+			Hero.transform.position = heroWas;
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 2;
+			GameController.Instance.SpawnAIOnlyPursuer();
+			GameController.Instance.SpawnAIOnlyPursuer();
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			foreach (Pursuer rocket in Object.FindObjectsOfType<Pursuer>())
+			{
+				rocket.transform.position = new Vector3(mine.transform.position.x, rocket.transform.position.y, mine.transform.position.z);
+			}
+			// The blast grows by 1.25 a step up to twice its armed size, which takes its reach to 55 units.
+			float reach = 0;
+			for (int i = 0; i < 60 && mine != null; i++)
+			{
+				reach = Mathf.Max(reach, ((SphereCollider)mine.collider).radius);
+				Host.Step();
+			}
+			Assert.True(mine == null);
+			Assert.InRange(reach, 50f, 56f);
+		}
 	}
 }
