@@ -74,7 +74,7 @@ public class Tutorial : Level
 		
 		// Removes any earlier "Tap Planets" entry first, because Dictionary.Add throws on a
 		// duplicate key if the tutorial is initialised again. The later steps use Add without this
-		// check.
+		// check, as GameOver clears the entries.
 		tutorialStepsParams.Add("Tap Planets", (MonoSingleton<GameController>.Instance.TimePlayed - timeOfLastStep).ToString());
 		timeOfLastStep = MonoSingleton<GameController>.Instance.TimePlayed;
 		
@@ -205,7 +205,7 @@ public class Tutorial : Level
 			else if(circleMesh.degrees >= 360)
 			{
 				orbitIcon = true;
-				Destroy(circleMesh);
+				Destroy(circleMesh.gameObject);
 				messageText.Data = MonoSingleton<LocalisationManager>.Instance.GetLocalisedText("tutorial_Message5");
 				currentState = TUTORIAL_STATE.None;
 				Invoke("StartNavigationTutorial", 2.5f);
@@ -225,11 +225,9 @@ public class Tutorial : Level
 	 
 	private void StartNavigationTutorial()
 	{
-		// The text is built from navigationDir before it is reset to Right, so it uses whatever
-		// value the field holds at that moment.
+		navigationDir = DIRECTION.Right;
 		messageText.Data = MonoSingleton<LocalisationManager>.Instance.GetLocalisedText("tutorial_Message6", navigationDir.ToString().ToLower());
 		currentState = TUTORIAL_STATE.Direction;
-		navigationDir = DIRECTION.Right;
 		
 		tutorialStepsParams.Add("Navigate Planets", (MonoSingleton<GameController>.Instance.TimePlayed - timeOfLastStep).ToString());
 		timeOfLastStep = MonoSingleton<GameController>.Instance.TimePlayed;
@@ -326,6 +324,7 @@ public class Tutorial : Level
 		else if(targetPlanet != null && targetPlanet.GetComponent<Planet>() == currentFocus)
 		{
 			iTween.StopByName(targetPlanet, "bouncetarget");
+			targetPlanet.GetComponent<Planet>().DisableGlow();
 			targetPlanet.GetComponent<Planet>().IsTutorialTarget = false;
 			targetPlanet = null;
 			
@@ -435,6 +434,7 @@ public class Tutorial : Level
 		currentState = TUTORIAL_STATE.None;
 		planetsAttracted = 0;
 		tutorialStarted = false;
+		tutorialStepsParams.Clear();
 		if(arrow != null)
 		{
 			Destroy(arrow.gameObject);

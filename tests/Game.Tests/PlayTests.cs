@@ -150,22 +150,36 @@ namespace Game.Tests
 		public void TheTutorialAdvancesOnTapsOrbitAndDirectionsAndMovesOnToLevelOne()
 		{
 			GameRun.Play(0, false);
-			Assert.True(GameRun.Press("startButton"));
-			GameRun.Wait(0.7f);
-			Assert.Equal(Step(1), TutorialText());
-
-			// Three planets tapped, then one held for a full orbit.
-			for (int n = 2; n <= 4; n++)
+			// Played up to the orbit step, then replayed from the pause menu: it starts over and runs through.
+			for (int run = 0; run < 2; run++)
 			{
-				Planet last = Hero.OrbitFocus;
-				Until(() => TutorialText() == Step(n), 8, () =>
+				if (run == 1)
 				{
 					GameRun.Do("release");
-					GameRun.Wait(0.2f);
-					HoldNearest(p => p != last);
-					GameRun.Wait(0.4f);
-				});
+					Assert.True(GameRun.Press("pauseButton"));
+					GameRun.Wait(1);
+					Assert.True(GameRun.Press("PauseView/replayButton"));
+					GameRun.Wait(2);
+				}
+				Assert.True(GameRun.Press("startButton"));
+				GameRun.Wait(0.7f);
+				Assert.Equal(Step(1), TutorialText());
+
+				// Three planets tapped, then one held for a full orbit.
+				for (int n = 2; n <= 4; n++)
+				{
+					Planet last = Hero.OrbitFocus;
+					Until(() => TutorialText() == Step(n), 8, () =>
+					{
+						GameRun.Do("release");
+						GameRun.Wait(0.2f);
+						HoldNearest(p => p != last);
+						GameRun.Wait(0.4f);
+					});
+				}
+				GameRun.Wait(0.2f);
 			}
+			GameObject ring = ((Component)Placeholders.Get(LevelManager.Instance.CurrentLevel, "circleMesh")).gameObject;
 			Planet third = Hero.OrbitFocus;
 			Until(() => TutorialText() == Step(5), 12, () =>
 			{
@@ -176,6 +190,8 @@ namespace Game.Tests
 					HoldNearest(p => p != third);
 				}
 			});
+			// The orbit's ring goes with its step.
+			Assert.True(ring == null);
 			GameRun.Do("release");
 
 			// Right, up and left: each marked planet is flown to and hooked; without one the hero hops on.
@@ -217,6 +233,7 @@ namespace Game.Tests
 			Assert.Equal(1, LevelManager.Instance.CurrentLevelIndex);
 			Assert.True(ViewManager.Instance.MissionsView.IsDisplaying);
 			Assert.True(LevelManager.Instance.Levels[1].IsUnlocked);
+			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
 		}
 
 		/// <summary>Puts a planet of the level's extra type at the boss, where they meet.</summary>
