@@ -52,16 +52,16 @@ public class GhostPlanetsMission : Mission
 
         // Ghosting the same planet twice counts once; args[0] must be 0 to 2 or the array index
         // throws.
-        if (!ghostPlanets[index])
+        bool isNewPlanet = !ghostPlanets[index];
+        if (isNewPlanet)
         {
             nrOfPlanets++;
         }
 
         ghostPlanets[index] = true;
 
-        // After all three are ghosted, every later event adds one again until the tracking is
-        // cleared, so progress is not limited to once per run.
-        if (nrOfPlanets >= 3)
+        // The third planet ghosted adds one, once per run until the tracking is cleared.
+        if (isNewPlanet && nrOfPlanets == 3)
         {
             ValueCollected++;
             CheckMissionCompletion();

@@ -56,13 +56,12 @@ public class SurviveXRocketsForXTime : Mission {
 	}
 	
 	/// <summary>
-	/// Checks completion, and resets the rocket count after scoring.
+	/// Checks completion; the rocket count goes on following the live rockets.
 	/// </summary>
 	private void RocketsTimeMission() {
 		countDownTimer = null;
 		ValueCollected ++;
 		CheckMissionCompletion ();
-		nrOfRockets = 0;
 	}
 	
 }

@@ -432,20 +432,38 @@ namespace Game.Tests
 			Assert.False(missions[1].HasCompleted);
 			GameRun.Wait(45);
 			Assert.True(missions[1].HasCompleted);
-			// Survive 2 rockets for 3 seconds: the countdown starts with the second rocket, and a
-			// rocket lost on the way stops it.
+			// Survive 2 rockets for 3 seconds, twice: the countdown starts with the second rocket, and a
+			// rocket lost on the way stops it; the count goes on following the rockets after a countdown.
 			Mission survive = new GameObject("survive").AddComponent<SurviveXRocketsForXTime>().Set("eventId", "SurviveRockets",
-				"missionId", "survive", "valueRequired", 1, "rocketsRequired", 2, "countDownTime", 3f);
+				"missionId", "survive", "valueRequired", 2, "rocketsRequired", 2, "countDownTime", 3f);
 			survive.IsActive = true;
 			Host.Step();
 			events.Enqueue("SurviveRockets");
 			events.Enqueue("SurviveRockets");
 			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
 			GameRun.Wait(4);
-			Assert.False(survive.HasCompleted);
+			Assert.Equal(0, survive.ValueCollected);
+			events.Enqueue("SurviveRockets");
+			GameRun.Wait(4);
+			Assert.Equal(1, survive.ValueCollected);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
+			events.Enqueue("SurviveRockets");
 			events.Enqueue("SurviveRockets");
 			GameRun.Wait(4);
 			Assert.True(survive.HasCompleted);
+			// Through all three ghost planets: one a run, however many ghosts follow.
+			Mission ghosts = new GameObject("ghosts").AddComponent<GhostPlanetsMission>().Set("eventId", "GoThroughGhostPlanets",
+				"missionId", "ghosts", "valueRequired", 2);
+			ghosts.IsActive = true;
+			Host.Step();
+			foreach (int colour in new[] { 0, 1, 2, 0, 1 })
+			{
+				events.Enqueue("GoThroughGhostPlanets", colour);
+			}
+			GameRun.Wait(0.1f);
+			Assert.Equal(1, ghosts.ValueCollected);
+			Assert.False(ghosts.HasCompleted);
 
 			// Finish with 2 rockets on your tail (level 3) reads the rockets on screen at the finish;
 			// finish within 180 seconds (level 10) the time played.
