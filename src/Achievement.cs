@@ -101,9 +101,9 @@ public class Achievement : MonoBehaviour, ISaveable
 
     void Start ()
     {
-        // Exactly is judged only at level completion, since the count could still change during
-        // the level.
-        if ( numReqType == NumReqType.Exactly )
+        // Exactly and LessThan are judged only at level completion, since the count could still
+        // change during the level.
+        if ( numReqType != NumReqType.MoreThan )
             MonoSingleton<EventManager>.Instance.AddHandler( "LevelComplete", HandleExactlyEvent );
         MonoSingleton<EventManager>.Instance.AddHandler( eventId, HandleAchievementEvent );
 	}
@@ -119,9 +119,9 @@ public class Achievement : MonoBehaviour, ISaveable
 
     protected virtual void HandleExactlyEvent( string eventId, params object[] args )
     {
-        // A level index of 0 is skipped, so an exact count there never completes.
-        if ( !IsCompleted && MonoSingleton<LevelManager>.Instance.CurrentLevelIndex != 0 && numReqType == NumReqType.Exactly )
-            IsCompleted = ( numCollected == numRequired );
+        // A level index of 0 is skipped, so an exact or less-than count there never completes.
+        if ( !IsCompleted && MonoSingleton<LevelManager>.Instance.CurrentLevelIndex != 0 && numReqType != NumReqType.MoreThan )
+            IsCompleted = ( numReqType == NumReqType.Exactly ? numCollected == numRequired : numCollected < numRequired );
     }
 
     protected void CheckAchievementCompletion()
@@ -132,12 +132,8 @@ public class Achievement : MonoBehaviour, ISaveable
                 IsCompleted = ( numCollected >= numRequired );
                 return;
             case NumReqType.LessThan:
-                // LessThan can complete on the very first event when 0 < numRequired. Each event
-                // only raises the count.
-                IsCompleted = ( numCollected < numRequired );
-                return;
             case NumReqType.Exactly:
-                // Exactly is decided in HandleExactlyEvent and never here.
+                // LessThan and Exactly are decided in HandleExactlyEvent and never here.
                 break;
             default:
                 return;

@@ -506,5 +506,24 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("2IsUnlocked"));
 			Assert.True(GameRun.Press("nextLevelButton"));
 		}
+
+		[Fact]
+		public void ALessThanAchievementIsJudgedWhenTheLevelCompletes()
+		{
+			GameRun.Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Achievement few = new GameObject("few").AddComponent<Achievement>().Set("achievementId", "few", "eventId", "HitPlanet",
+				"numRequired", 2, "numReqType", Achievement.NumReqType.LessThan);
+			Achievement none = new GameObject("none").AddComponent<Achievement>().Set("achievementId", "none", "eventId", "HitPlanet",
+				"numRequired", 1, "numReqType", Achievement.NumReqType.LessThan);
+			Host.Step();
+			EventManager.Instance.Enqueue("HitPlanet", Vector3.zero);
+			GameRun.Wait(0.1f);
+			Assert.False(few.IsCompleted);
+			GameRun.Do("debug-complete");
+			GameRun.Wait(0.5f);
+			Assert.True(few.IsCompleted);
+			Assert.False(none.IsCompleted);
+		}
 	}
 }
