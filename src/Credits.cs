@@ -126,7 +126,7 @@ public class CreditsView : View
 	
 	protected override void HideTransitionBegan ()
 	{
-		base.HideTransitionComplete();
+		base.HideTransitionBegan();
 		quitButton.gameObject.SetActive(false);
 	}
 	

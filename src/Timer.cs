@@ -176,10 +176,8 @@ public class Timer
                     }
                 }
             }
-            else
+            else if (isStarted)
             {
-                // Update never checks Started, so while the owner keeps calling it after the
-                // countdown ends, this branch and OnTimerStopped repeat on every call.
                 countdownDone = true;
                 StopTimer();
             }
