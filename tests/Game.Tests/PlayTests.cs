@@ -150,22 +150,36 @@ namespace Game.Tests
 		public void TheTutorialAdvancesOnTapsOrbitAndDirectionsAndMovesOnToLevelOne()
 		{
 			GameRun.Play(0, false);
-			Assert.True(GameRun.Press("startButton"));
-			GameRun.Wait(0.7f);
-			Assert.Equal(Step(1), TutorialText());
-
-			// Three planets tapped, then one held for a full orbit.
-			for (int n = 2; n <= 4; n++)
+			// Played up to the orbit step, then replayed from the pause menu: it starts over and runs through.
+			for (int run = 0; run < 2; run++)
 			{
-				Planet last = Hero.OrbitFocus;
-				Until(() => TutorialText() == Step(n), 8, () =>
+				if (run == 1)
 				{
 					GameRun.Do("release");
-					GameRun.Wait(0.2f);
-					HoldNearest(p => p != last);
-					GameRun.Wait(0.4f);
-				});
+					Assert.True(GameRun.Press("pauseButton"));
+					GameRun.Wait(1);
+					Assert.True(GameRun.Press("PauseView/replayButton"));
+					GameRun.Wait(2);
+				}
+				Assert.True(GameRun.Press("startButton"));
+				GameRun.Wait(0.7f);
+				Assert.Equal(Step(1), TutorialText());
+
+				// Three planets tapped, then one held for a full orbit.
+				for (int n = 2; n <= 4; n++)
+				{
+					Planet last = Hero.OrbitFocus;
+					Until(() => TutorialText() == Step(n), 8, () =>
+					{
+						GameRun.Do("release");
+						GameRun.Wait(0.2f);
+						HoldNearest(p => p != last);
+						GameRun.Wait(0.4f);
+					});
+				}
+				GameRun.Wait(0.2f);
 			}
+			GameObject ring = ((Component)Placeholders.Get(LevelManager.Instance.CurrentLevel, "circleMesh")).gameObject;
 			Planet third = Hero.OrbitFocus;
 			Until(() => TutorialText() == Step(5), 12, () =>
 			{
@@ -176,6 +190,8 @@ namespace Game.Tests
 					HoldNearest(p => p != third);
 				}
 			});
+			// The orbit's ring goes with its step.
+			Assert.True(ring == null);
 			GameRun.Do("release");
 
 			// Right, up and left: each marked planet is flown to and hooked; without one the hero hops on.
@@ -217,6 +233,7 @@ namespace Game.Tests
 			Assert.Equal(1, LevelManager.Instance.CurrentLevelIndex);
 			Assert.True(ViewManager.Instance.MissionsView.IsDisplaying);
 			Assert.True(LevelManager.Instance.Levels[1].IsUnlocked);
+			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
 		}
 
 		/// <summary>Puts a planet of the level's extra type at the boss, where they meet.</summary>
@@ -415,20 +432,38 @@ namespace Game.Tests
 			Assert.False(missions[1].HasCompleted);
 			GameRun.Wait(45);
 			Assert.True(missions[1].HasCompleted);
-			// Survive 2 rockets for 3 seconds: the countdown starts with the second rocket, and a
-			// rocket lost on the way stops it.
+			// Survive 2 rockets for 3 seconds, twice: the countdown starts with the second rocket, and a
+			// rocket lost on the way stops it; the count goes on following the rockets after a countdown.
 			Mission survive = new GameObject("survive").AddComponent<SurviveXRocketsForXTime>().Set("eventId", "SurviveRockets",
-				"missionId", "survive", "valueRequired", 1, "rocketsRequired", 2, "countDownTime", 3f);
+				"missionId", "survive", "valueRequired", 2, "rocketsRequired", 2, "countDownTime", 3f);
 			survive.IsActive = true;
 			Host.Step();
 			events.Enqueue("SurviveRockets");
 			events.Enqueue("SurviveRockets");
 			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
 			GameRun.Wait(4);
-			Assert.False(survive.HasCompleted);
+			Assert.Equal(0, survive.ValueCollected);
+			events.Enqueue("SurviveRockets");
+			GameRun.Wait(4);
+			Assert.Equal(1, survive.ValueCollected);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
+			events.Enqueue("RocketDestroyed", Pursuer.CauseOfDeath.Meteor, Vector3.zero);
+			events.Enqueue("SurviveRockets");
 			events.Enqueue("SurviveRockets");
 			GameRun.Wait(4);
 			Assert.True(survive.HasCompleted);
+			// Through all three ghost planets: one a run, however many ghosts follow.
+			Mission ghosts = new GameObject("ghosts").AddComponent<GhostPlanetsMission>().Set("eventId", "GoThroughGhostPlanets",
+				"missionId", "ghosts", "valueRequired", 2);
+			ghosts.IsActive = true;
+			Host.Step();
+			foreach (int colour in new[] { 0, 1, 2, 0, 1 })
+			{
+				events.Enqueue("GoThroughGhostPlanets", colour);
+			}
+			GameRun.Wait(0.1f);
+			Assert.Equal(1, ghosts.ValueCollected);
+			Assert.False(ghosts.HasCompleted);
 
 			// Finish with 2 rockets on your tail (level 3) reads the rockets on screen at the finish;
 			// finish within 180 seconds (level 10) the time played.
@@ -523,6 +558,25 @@ namespace Game.Tests
 			}
 			Assert.True(mine == null);
 			Assert.InRange(reach, 50f, 56f);
+		}
+
+		[Fact]
+		public void ALessThanAchievementIsJudgedWhenTheLevelCompletes()
+		{
+			GameRun.Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Achievement few = new GameObject("few").AddComponent<Achievement>().Set("achievementId", "few", "eventId", "HitPlanet",
+				"numRequired", 2, "numReqType", Achievement.NumReqType.LessThan);
+			Achievement none = new GameObject("none").AddComponent<Achievement>().Set("achievementId", "none", "eventId", "HitPlanet",
+				"numRequired", 1, "numReqType", Achievement.NumReqType.LessThan);
+			Host.Step();
+			EventManager.Instance.Enqueue("HitPlanet", Vector3.zero);
+			GameRun.Wait(0.1f);
+			Assert.False(few.IsCompleted);
+			GameRun.Do("debug-complete");
+			GameRun.Wait(0.5f);
+			Assert.True(few.IsCompleted);
+			Assert.False(none.IsCompleted);
 		}
 	}
 }
