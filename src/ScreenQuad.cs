@@ -144,7 +144,8 @@ public class ScreenQuad : MonoBehaviour {
  
 		mesh_filter = this.gameObject.GetComponent ("MeshFilter") as MeshFilter;
  
-		// A new mesh replaces any earlier one each time this is called.
+		// A new mesh replaces any earlier one each time this is called; the earlier one is destroyed.
+		DestroyImmediate (mesh_filter.sharedMesh);
 		mesh_filter.sharedMesh = new Mesh ();
  
 		mesh_filter.sharedMesh.vertices = vertices;

@@ -68,11 +68,11 @@ public class View : MonoBehaviour
         }
         else
         {
-            // When the subclass returns null, the fallback empty transition is wired to the hide
-            // handlers, not the display ones.
+            // When the subclass returns null, a fallback empty transition carries the display
+            // handlers.
             newT = Transition.Null();
-            newT.TransitionBegan += HideTransitionBegan;
-            newT.TransitionComplete += HideTransitionComplete;
+            newT.TransitionBegan += DisplayTransitionBegan;
+            newT.TransitionComplete += DisplayTransitionComplete;
         }
             
         return newT; 

@@ -249,17 +249,16 @@ public class ViewManager : MonoSingleton<ViewManager>
         // A missing background object makes this a silent no-op rather than an iTween error.
         if (background)
         {
-            // The "fast" branch uses the longer 1.0 second tween and the other uses 0.3 seconds,
-            // so callers get the opposite of what the flag name suggests.
+            // The "fast" branch uses a 0.3 second tween and the other 1.0 second.
             if (fast)
             {
                 // Both tweens ignore time scale so the fade still runs while gameplay is paused at
                 // time scale zero.
-                iTween.ColorTo(background, iTween.Hash("color", color, "time", 1.0f, "ignoretimescale", true));
+                iTween.ColorTo(background, iTween.Hash("color", color, "time", 0.3f, "ignoretimescale", true));
             }
             else
             {
-                iTween.ColorTo(background, iTween.Hash("color", color, "time", 0.3f, "ignoretimescale", true));
+                iTween.ColorTo(background, iTween.Hash("color", color, "time", 1.0f, "ignoretimescale", true));
             }
         }
     }
