@@ -155,9 +155,8 @@ public class SettingsMenu : MonoBehaviour {
 			if (OnSettingsMenuOpening != null)
 			{
 				OnSettingsMenuOpening();
-				// This analytics event is sent only when OnSettingsMenuOpening has a listener.
-				MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened");
 			}
+			MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened");
 		}
 		else 
 		{
@@ -225,7 +224,7 @@ public class SettingsMenu : MonoBehaviour {
 	// Extensions
 	public void CloseSettingsMenu()
 	{
-		if (isTransitioning) return;
+		if (isTransitioning || !settingsMenuOpen) return;
 		HandleSettingsButtonPressed(button);
 	}
 	

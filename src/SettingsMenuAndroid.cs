@@ -160,11 +160,8 @@ public class SettingsMenuAndroid : MonoBehaviour {
 				
 				if(OnSettingsMenuOpening != null){
 					OnSettingsMenuOpening();
-					
-					// Tracked only when something listens to OnSettingsMenuOpening; with no
-					// subscriber the open event is not sent.
-					MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened", false);
 				}
+				MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened", false);
 
 			} else {
 				settingsMenuOpen = false;
@@ -225,10 +222,10 @@ public class SettingsMenuAndroid : MonoBehaviour {
 	
 	/// <summary>
 	/// Goes through the press handler so closing also restores map scrolling and buttons; it
-	/// toggles, so calling it while the menu is closed opens it.
+	/// does nothing while the menu is closed.
 	/// </summary>
 	public void CloseSettingsMenu(){
-		if(!isTransitioning){
+		if(!isTransitioning && settingsMenuOpen){
 			HandleSettingsButtonPressed(button);
 		}
 	}
@@ -278,6 +275,7 @@ public class SettingsMenuAndroid : MonoBehaviour {
 	/// opens.
 	/// </summary>
 	IEnumerator OpenUnit9AppsWebsite(){
+		leftApp = false;
 		if(MonoSingleton<SocialPlatformsManager>.Instance.LoggedInToFacebook) {
 			Application.OpenURL("fb://profile/100000000000000");
 		}

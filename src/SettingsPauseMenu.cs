@@ -185,8 +185,8 @@ public class SettingsPauseMenu : MonoBehaviour
                 if (OnSettingsMenuOpening != null)
                 {
                     OnSettingsMenuOpening();
-                    MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened");
                 }
+                MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened");
             }
             else            
             {
@@ -263,11 +263,11 @@ public class SettingsPauseMenu : MonoBehaviour
 
     /// <summary>
     /// This goes through the same toggle as the menu button, so map scrolling and events stay
-    /// paired. It toggles whichever state is current.
+    /// paired. It does nothing while the menu is closed.
     /// </summary>
     public void CloseSettingsMenu()
     {
-        if (isTransitioning == false)
+        if (isTransitioning == false && settingsMenuOpen == true)
         {
             HandleSettingsButtonPressed(button);
         }
@@ -357,13 +357,14 @@ public class SettingsPauseMenu : MonoBehaviour
 
     private IEnumerator OpenUnit9AppsWebsite()
     {
+        leftApp = false;
         if(MonoSingleton<SocialPlatformsManager>.Instance.LoggedInToFacebook)
         {
             Application.OpenURL("fb://profile/000000000000000");
         }
 
         // If the app was paused within this second, the profile link is taken to have opened, and
-        // the web page is skipped. The flag is cleared once it has been read.
+        // the web page is skipped. The flag is cleared before the link, so only this attempt counts.
         yield return new WaitForSeconds(1);
 
         if(leftApp)

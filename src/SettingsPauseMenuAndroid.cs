@@ -177,14 +177,11 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 				UpdateButtonsState();
 				ShowMenu();
 	
-				// Opening analytics is only sent when something is subscribed to
-				// OnSettingsMenuOpening.
 				if (OnSettingsMenuOpening != null) 
 				{
 					OnSettingsMenuOpening();
-					
-					MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened");
 				}
+				MonoSingleton<AnalyticsManager>.Instance.TrackEvent("Settings Menu Opened");
 			}
 			else
 			{
@@ -255,11 +252,11 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Goes through the toggle handler, so calling this while the menu is closed opens it instead.
+	/// Goes through the toggle handler; it does nothing while the menu is closed.
 	/// </summary>
 	public void CloseSettingsMenu()
 	{
-		if (!isTransitioning)
+		if (!isTransitioning && settingsMenuOpen)
 		{
 			HandleSettingsButtonPressed(button);
 		}
@@ -342,10 +339,12 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 	
 	/// <summary>
 	/// Tries the native profile link when logged in, waits one frame, and falls back to the web
-	/// page only if no pause was seen; leftApp is cleared so the next press checks afresh.
+	/// page only if no pause was seen since the press; leftApp is cleared first, so only this
+	/// attempt counts.
 	/// </summary>
 	IEnumerator OpenUnit9AppsWebsite()
 	{
+		leftApp = false;
 		if (MonoSingleton<SocialPlatformsManager>.Instance.LoggedInToFacebook)
 		{
 			Application.OpenURL("fb://profile/000000000000000");

@@ -247,5 +247,53 @@ namespace Game.Tests
 			Assert.False(exit.renderer.enabled);
 			Assert.True(((UIScrollList)Placeholders.Get(MapController.Instance, "mapList")).touchScroll);
 		}
+
+		[Fact]
+		public void SettingsMenusCloseOnlyWhenOpenAndTheStudioPageOpensAfterAnEarlierPause()
+		{
+			// On the map: both platforms' menus, after a trip to the background.
+			GameRun.Start();
+			MapView map = Object.FindObjectOfType<MapView>();
+			map.SettingsIphoneMenu.gameObject.SetActive(true);
+			GameRun.Do("background");
+			GameRun.Do("foreground");
+			GameRun.Wait(1);
+			map.SettingsAndroidMenu.CloseSettingsMenu();
+			map.SettingsIphoneMenu.CloseSettingsMenu();
+			GameRun.Wait(1);
+			Assert.False(map.SettingsAndroidMenu.SettingsMenuOpen || map.SettingsIphoneMenu.SettingsMenuOpen);
+			Assert.True(((UIScrollList)Placeholders.Get(MapController.Instance, "mapList")).touchScroll);
+			Assert.True(GameRun.Press("SettingsButton"));
+			GameRun.Wait(1);
+			Assert.True(GameRun.Press("SettingsButton/SettingsStudio"));
+			GameRun.Wait(1.1f);
+			Assert.True(GameRun.Logged("Opening URL: https://www.facebook.com/sampledeveloper"));
+
+			// On the pause view, which the trip to the background opens.
+			PlayLevel1();
+			PauseView pause = Object.FindObjectOfType<PauseView>();
+			pause.SettingsIphoneMenu.gameObject.SetActive(true);
+			GameRun.Do("background");
+			GameRun.Do("foreground");
+			GameRun.Wait(1);
+			pause.SettingsAndroidMenu.CloseSettingsMenu();
+			pause.SettingsIphoneMenu.CloseSettingsMenu();
+			GameRun.Wait(1);
+			Assert.False(pause.SettingsAndroidMenu.SettingsMenuOpen || pause.SettingsIphoneMenu.SettingsMenuOpen);
+			Assert.True(GameRun.Press("PauseView/SettingsButton"));
+			GameRun.Wait(1);
+			Assert.True(GameRun.Press("SettingsButton/SettingsStudio"));
+			GameRun.Wait(0.1f);
+			Assert.True(GameRun.Logged("Opening URL: https://www.facebook.com/examplestudioapps"));
+			// The other platform's menu waits a second of game time, so its page opens once play resumes.
+			GameRun.Do("key escape");
+			GameRun.Wait(1);
+			Assert.True(GameRun.Press("SettingsButtonOther"));
+			GameRun.Wait(1);
+			Assert.True(GameRun.Press("SettingsButtonOther/SettingsStudio"));
+			Assert.True(GameRun.Press("resumeButton"));
+			GameRun.Wait(1.1f);
+			Assert.True(GameRun.Logged("Opening URL: https://www.facebook.com/exampleapps"));
+		}
 	}
 }
