@@ -76,7 +76,7 @@ public class EventFeedbackView : View
 
             Transition equestrian = Transition.T(iTween.MoveTo,
                                                      gameObject,
-                                                     iTween.Hash("z", transform.position.z + 32.0f,
+                                                     iTween.Hash("z", displayPosition + 32.0f,
                                                                  "time", 1.0f));
 
             // Slides in over 1 s, holds for 2 s, then slides out over 1 s.

@@ -59,14 +59,13 @@ public class LevelCompleteView : View {
 
     /// <summary>
     /// Set by the "NewHighScore" event and read only when StartTransitions builds the chain, so the
-    /// event has to arrive before the display transition begins. Nothing in this class sets it back
-    /// to false except Start.
+    /// event has to arrive before the display transition begins. It is cleared once read, so the
+    /// badge shows for that display only.
     /// </summary>
     bool displayHighScore;
 
     /// <summary>
-    /// Once cleared, TallyUpScoreByAmount returns null, so on any later display the score tally is
-    /// not built again and the score stays at "0000000".
+    /// Set again each time the view is displayed, so each display builds its score tally once.
     /// </summary>
     private bool tallyUpFirstTime = true;
 
@@ -180,6 +179,7 @@ public class LevelCompleteView : View {
         // grow-and-fade-in transition starts from nothing every time.
         this.score.Text = "0000000";
         this.score.SetCharacterSize(0.0f);
+        this.tallyUpFirstTime = true;
 
         this.score.SetColor(new Color(this.score.Color.r, this.score.Color.g, this.score.Color.b, 0.0f));
         this.StartTransitions();
@@ -265,6 +265,7 @@ public class LevelCompleteView : View {
         GameObject highScoreGlitter = null;
         Transition highScoreT = null;
         if (this.displayHighScore) {
+            this.displayHighScore = false;
             if (MonoSingleton<SoundManager>.IsInitialized) {
                 MonoSingleton<SoundManager>.Instance.PlayWithDelay(MonoSingleton<SoundManager>.Instance.NewHighscore, 1.0f);
             }
@@ -387,8 +388,7 @@ public class LevelCompleteView : View {
 
         var startTransitions = Transition.S(backgroundsTransition, titleTransition);
         startTransitions.TransitionComplete += () => {
-            // TallyUpScoreByAmount's argument is not used, and it returns null after the first
-            // display.
+            // TallyUpScoreByAmount's argument is not used.
             var starScoreAlphaTallyUpChain = Transition.P(scoreAlphAndScaleUp, TallyUpScoreByAmount(0.0f));
 
             starScoreAlphaTallyUpChain.TransitionComplete += () => {

@@ -127,6 +127,7 @@ public class MissionsView : View
 	protected override void DisplayTransitionBegan()
 	{
 		base.DisplayTransitionBegan();
+		startButton.controlIsEnabled = true;
 		
 		// Change texture on background large box
 		MonoSingleton<ViewManager>.Instance.SetBackgroundMaterial();

@@ -67,6 +67,11 @@ namespace Game.Tests
 			Assert.Equal(View.DisplayState.Displayed, DisplayState("MainView"));
 			Assert.True(Active(Object.FindObjectOfType<MainView>(), "pauseButton"));
 			Assert.NotNull(GameController.Instance.Hero);
+
+			// Shown again on the same scene, its Start takes a press again.
+			ViewManager.Instance.SwitchToMissionsView();
+			GameRun.Wait(2);
+			Assert.True(GameRun.Press("startButton"));
 		}
 
 		[Fact]
@@ -152,14 +157,26 @@ namespace Game.Tests
 		public void LevelCompleteViewReplaysGoesOnOrGoesToTheMenu()
 		{
 			PlayLevel1();
+			LevelManager.Instance.CurrentLevel.CurrentScore.Data = 120;
 			GameRun.Do("debug-complete");
 			GameRun.Wait(8);
 			LevelCompleteView view = Object.FindObjectOfType<LevelCompleteView>();
+			SpriteText score = (SpriteText)Placeholders.Get(view, "score");
+			GameObject best = (GameObject)Placeholders.Get(view, "newHighScore");
 			Assert.Equal(View.DisplayState.Displayed, view.CurrentDisplayState);
 			Assert.False(Active(view, "nextLevelButton"));
 			GameRun.Wait(5);
 			Assert.True(Active(view, "nextLevelButton") && Active(view, "replayButton") && Active(view, "mainMenuButton"));
 			Assert.True(LevelManager.Instance.GetLevel(2).IsUnlocked);
+			Assert.Equal("0000120", score.Text);
+			Assert.True(best.renderer.enabled);
+
+			// Shown a second time with no new best: the score is tallied again and the badge stays off.
+			view.GetHideTransition().BeginTransition();
+			view.GetDisplayTransition().BeginTransition();
+			GameRun.Wait(13);
+			Assert.Equal("0000120", score.Text);
+			Assert.False(best.renderer.enabled);
 
 			Assert.True(GameRun.Press("replayButton"));
 			WaitForScene("Main");
@@ -246,6 +263,23 @@ namespace Game.Tests
 			Assert.Equal(View.DisplayState.Hidden, popup.CurrentDisplayState);
 			Assert.False(exit.renderer.enabled);
 			Assert.True(((UIScrollList)Placeholders.Get(MapController.Instance, "mapList")).touchScroll);
+		}
+
+		[Fact]
+		public void TheMissionBannerSlidesInAndBackToItsStart()
+		{
+			PlayLevel1();
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			Transform banner = Object.FindObjectOfType<EventFeedbackView>().transform;
+			float start = banner.position.z;
+			for (int i = 0; i < 5; i++)
+			{
+				EventManager.Instance.Enqueue("HitPlanet", Vector3.zero);
+			}
+			GameRun.Wait(1.5f);
+			Assert.Equal(start - 32f, banner.position.z, 1);
+			GameRun.Wait(3);
+			Assert.Equal(start, banner.position.z, 1);
 		}
 
 		[Fact]
