@@ -128,6 +128,7 @@ public class MissionsView : View
 	{
 		base.DisplayTransitionBegan();
 		startButton.controlIsEnabled = true;
+		missionsContainer.gameObject.SetActive(true);
 		
 		// Change texture on background large box
 		MonoSingleton<ViewManager>.Instance.SetBackgroundMaterial();

@@ -68,9 +68,11 @@ namespace Game.Tests
 			Assert.True(Active(Object.FindObjectOfType<MainView>(), "pauseButton"));
 			Assert.NotNull(GameController.Instance.Hero);
 
-			// Shown again on the same scene, its Start takes a press again.
+			// Shown again on the same scene, it shows its missions and its Start takes a press again.
+			missions = (MissionsContainer)Placeholders.Get(Object.FindObjectOfType<MissionsView>(), "missionsContainer");
 			ViewManager.Instance.SwitchToMissionsView();
 			GameRun.Wait(2);
+			Assert.True(missions.gameObject.activeInHierarchy && missions.MissionItems[2].MissionText.renderer.enabled);
 			Assert.True(GameRun.Press("startButton"));
 		}
 
