@@ -127,6 +127,8 @@ public class MissionsView : View
 	protected override void DisplayTransitionBegan()
 	{
 		base.DisplayTransitionBegan();
+		startButton.controlIsEnabled = true;
+		missionsContainer.gameObject.SetActive(true);
 		
 		// Change texture on background large box
 		MonoSingleton<ViewManager>.Instance.SetBackgroundMaterial();
