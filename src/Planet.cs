@@ -608,7 +608,7 @@ public class Planet : MonoBehaviour
     public void InitialiseDeadlyPlanetAnimation()
     {
         // The warning overlay is created only once and then reused. Ghost planets never get one,
-        // so for them the else branch needs an overlay to already exist.
+        // so for them only the flag is set.
         if (deadlyPlanet == null && !CompareTag ("GhostPlanet")) {
           deadlyPlanet = Instantiate (deadlyPlanetPrefab) as GameObject;
           deadlyPlanet.transform.parent = transform;
@@ -619,11 +619,13 @@ public class Planet : MonoBehaviour
           // gives a 75-wide overlay.
           deadlyPlanetSprite.SetSize (initialSize.x + 0.5f * Radius, initialSize.y + 0.5f * Radius);
           ResetDeadlyPlanetColor ();
-        } else {
+        } else if (deadlyPlanet != null) {
           deadlyPlanet.SetActive(true);
         }
         deadLyPlanetAnimation = true;
-        StartCoroutine("StartDeadlyPlanetAnimation");
+        if (deadlyPlanet != null) {
+          StartCoroutine("StartDeadlyPlanetAnimation");
+        }
     }
 
     /// <summary>
@@ -638,12 +640,17 @@ public class Planet : MonoBehaviour
         float alpha = tempColor.a;
 
         // While the planet is not yet attracted, alpha steps by 0.01 per tick in the direction of
-        // animationSign, clamped to 0..1. Once it is attracted, alpha is held at a solid 1.
+        // animationSign, clamped to 0..1, and turns back at either end. Once it is attracted, alpha
+        // is held at a solid 1.
         if(isPlanetAttracted == false)
         {
             // Lerp with t of 1 just returns alpha + animationSign * 0.01.
             alpha = Mathf.Lerp(alpha, alpha + (animationSign * 0.01f), 1f);
             alpha = Mathf.Clamp(alpha, 0f, 1f);
+            if(alpha == 0f || alpha == 1f)
+            {
+                animationSign = -animationSign;
+            }
             tempColor.a = alpha;
             spriteColor = new Color(spriteColor.r + 0.01f, spriteColor.g + 0.01f, spriteColor.b + 0.01f);
             deadlyPlanetSprite.SetColor(tempColor);
@@ -692,9 +699,9 @@ public class Planet : MonoBehaviour
                 deadlyPlanetSprite.SetColor(tempColor);
             }
             yield return new WaitForSeconds(.01f);
-            // The overlay is hidden only once alpha is clamped to exactly 0; otherwise the fade
-            // repeats.
-            if(alpha == 0f)
+            // The overlay is hidden only once alpha is clamped to exactly 0 and the warning is
+            // still off; otherwise the fade repeats, and stops if the warning is back on.
+            if(alpha == 0f && !deadLyPlanetAnimation)
             {
                 ResetDeadlyPlanetColor();
                 deadlyPlanet.SetActive(false);

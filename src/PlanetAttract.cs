@@ -56,12 +56,18 @@ public class PlanetAttract : Planet
     private float orbitDuration = 1f;
 
     /// <summary>
+    /// The size the attraction wave starts from.
+    /// </summary>
+    private Vector2 glowSize;
+
+    /// <summary>
     /// Start this instance.
     /// </summary>
     protected override void Start()
     {
         base.Start();
         attractionGlow.renderer.enabled = false;
+        glowSize = new Vector2(attractionGlow.width, attractionGlow.height);
         ResetAttraction();
         planetsLayer = LayerMask.NameToLayer("Planets");
         pickupsLayer = LayerMask.NameToLayer("Pickups");
@@ -82,10 +88,6 @@ public class PlanetAttract : Planet
                 int layer = col.gameObject.layer;
                 if(layer == planetsLayer || layer == pickupsLayer)
                 {
-                    // The target is closestDistance * dir, a point scaled from the offset vector
-                    // rather than a spot at closestDistance from the pulsar.
-                    Vector3 dir = transform.position - col.transform.position;
-
                     if(col.gameObject != gameObject && col.gameObject != null)
                     {
                         if(layer == planetsLayer)
@@ -109,9 +111,10 @@ public class PlanetAttract : Planet
                                 if(waveActivated == false)
                                 {
                                     waveActivated = true;
+                                    attractionGlow.SetSize(glowSize.x, glowSize.y);
                                     attractionGlow.renderer.enabled = true;
                                     EventManager.Instance.Enqueue("PulsarAttract");
-                                    StartCoroutine(StartAttractionWave());
+                                    StartCoroutine("StartAttractionWave");
                                 }
                             }
                             else if(!tempPlanet.DeadLyPlanetAnimation)
@@ -126,7 +129,7 @@ public class PlanetAttract : Planet
                               DeployHook(transform, col.gameObject.transform);
                             }
                         }
-                        col.gameObject.transform.position = Vector3.MoveTowards(col.gameObject.transform.position, closestDistance * dir, speed * Time.fixedDeltaTime);
+                        col.gameObject.transform.position = Vector3.MoveTowards(col.gameObject.transform.position, transform.position, speed * Time.fixedDeltaTime);
                         // Once any object gets within closestDistance of the pulsar, attraction
                         // stops for every object.
                         if(Vector3.Distance(col.gameObject.transform.position, this.gameObject.transform.position) < closestDistance)
@@ -177,6 +180,7 @@ public class PlanetAttract : Planet
         base.OnPlanetRelease();
         SoundManager.Instance.StopClip(attractionSound);
         StopCoroutine("StartAttractionWave");
+        attractionGlow.renderer.enabled = false;
         waveActivated = false;
         ResetAttraction();
         ResetAttractedPlanets();
@@ -233,7 +237,7 @@ public class PlanetAttract : Planet
         }
         else
         {
-            StartCoroutine(StartAttractionWave());
+            StartCoroutine("StartAttractionWave");
         }
     }
 

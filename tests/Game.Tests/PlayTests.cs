@@ -471,5 +471,44 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("2IsUnlocked"));
 			Assert.True(GameRun.Press("nextLevelButton"));
 		}
+	
+
+		[Fact]
+		public void APulsarWarnsThePlanetsInRangeWithABlinkingOverlayAndPullsThemToItself()
+		{
+			GameRun.Play(10);
+			Level level = LevelManager.Instance.CurrentLevel;
+			level.NrOfRockets = 0;
+			Hero.collider.enabled = false;
+			GameController.Instance.Universe.StopPlanetGeneration();
+			GameRun.Do("hold 5 5");
+			GameRun.Wait(0.1f);
+			GameRun.Do("release");
+			GameRun.Wait(1.5f);
+			// Far from the world's origin, a pulsar with a planet and a ghost planet in its range (the mines, which it pulls too, kept out).
+			Hero.transform.position = new Vector3(3000, Hero.transform.position.y, 0);
+			GameRun.Wait(1);
+			Vector3 at = Hero.transform.position + Hero.transform.forward * 60;
+			at.y = 0;
+			foreach (Mine mine in Object.FindObjectsOfType<Mine>())
+			{
+				mine.collider.enabled = false;
+			}
+			Planet pulsar = (Planet)Object.Instantiate(level.ExtraPlanetTypes[1], at, Quaternion.identity);
+			Planet planet = (Planet)Object.Instantiate(level.CommonPlanetTypes[0], at + new Vector3(0, 0, 100), Quaternion.identity);
+			Object.Instantiate(level.ExtraPlanetTypes[2], at + new Vector3(0, 0, -100), Quaternion.identity);
+			GameRun.Wait(0.1f);
+			Hold(pulsar);
+			GameRun.Wait(0.1f);
+			Assert.Same(pulsar, Hero.OrbitFocus);
+			Vector3 from = planet.transform.position;
+			GameRun.Wait(0.3f);
+			// Warned, before the pull turns deadly: the overlay fades in, and the planet heads for the pulsar.
+			Assert.True(((GameObject)Placeholders.Get(planet, "deadlyPlanet")).GetComponent<PackedSprite>().Color.a > 0.1f);
+			Vector3 moved = planet.transform.position - from;
+			Assert.True(moved.magnitude > 5);
+			Assert.True(Vector3.Angle(moved, pulsar.transform.position - from) < 3);
+			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
+		}
 	}
 }
