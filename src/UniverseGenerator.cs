@@ -112,9 +112,9 @@ public class UniverseGenerator : MonoBehaviour
 	
 	public void CleanUpPlanets()
 	{
-		// The generators are coroutines, so CancelInvoke does not stop a running pass; a pass
-		// still in flight may add planets after the list is cleared.
-		CancelInvoke("GeneratePlanets"); // stop generating planets
+		// The generators are coroutines: the flag stops new passes and StopCoroutine the running ones.
+		generatePlanets = false; // stop generating planets
+		StopCoroutine("GeneratePlanets");
 	
 		// free up all planets
 		for(int i = 0;i < planets.Count;i++)
@@ -126,7 +126,8 @@ public class UniverseGenerator : MonoBehaviour
 	
 	public void CleanUpMines()
 	{
-		CancelInvoke("GenerateMines");
+		generateMines = false;
+		StopCoroutine("GenerateMines");
 		
 		for(int i = 0; i < mines.Count; i++)
 		{
@@ -272,12 +273,12 @@ public class UniverseGenerator : MonoBehaviour
 		{
 			GameObject go = mines[i].gameObject;
 			
-			// A mine is culled once it is more than a buffer beyond any screen edge, measured in
-			// world units from the viewport edges on the ground plane.
-			if(go.transform.position.x < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0, 0.5f, GameController.Instance.GameCamera.transform.position.y)).x - bufferWidth || go.transform.position.x >
-			   GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(1, 0.5f, GameController.Instance.GameCamera.transform.position.y)).x + bufferWidth ||
-			   go.transform.position.z > GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, 1, GameController.Instance.GameCamera.transform.position.y)).z  + bufferHeight ||
-			   go.transform.position.z < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, 0, GameController.Instance.GameCamera.transform.position.y)).z  - bufferHeight)
+			// A mine is culled once it is more than a buffer beyond any screen edge: the buffer is in
+			// pixels, so it is taken as a share of the viewport, as where mines are spawned.
+			if(go.transform.position.x < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(-(bufferWidth/width), 0.5f, GameController.Instance.GameCamera.transform.position.y)).x || go.transform.position.x >
+			   GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(1 + bufferWidth/width, 0.5f, GameController.Instance.GameCamera.transform.position.y)).x ||
+			   go.transform.position.z > GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, 1 + bufferHeight/height, GameController.Instance.GameCamera.transform.position.y)).z ||
+			   go.transform.position.z < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, -(bufferHeight/height), GameController.Instance.GameCamera.transform.position.y)).z)
 			{
 				minesToRemove.Add(mines[i]);
 				// Waiting a frame per match spreads culling across frames, but the camera can move
@@ -308,10 +309,10 @@ public class UniverseGenerator : MonoBehaviour
 		{	
 			GameObject go = planets[i].gameObject;
 			
-			if(go.transform.position.x < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0, 0.5f, GameController.Instance.GameCamera.transform.position.y)).x - bufferWidth || go.transform.position.x >
-			   GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(1, 0.5f, GameController.Instance.GameCamera.transform.position.y)).x + bufferWidth ||
-			   go.transform.position.z > GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, 1, GameController.Instance.GameCamera.transform.position.y)).z  + bufferHeight ||
-			   go.transform.position.z < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, 0, GameController.Instance.GameCamera.transform.position.y)).z  - bufferHeight)
+			if(go.transform.position.x < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(-(bufferWidth/width), 0.5f, GameController.Instance.GameCamera.transform.position.y)).x || go.transform.position.x >
+			   GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(1 + bufferWidth/width, 0.5f, GameController.Instance.GameCamera.transform.position.y)).x ||
+			   go.transform.position.z > GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, 1 + bufferHeight/height, GameController.Instance.GameCamera.transform.position.y)).z ||
+			   go.transform.position.z < GameController.Instance.GameCamera.ViewportToWorldPoint(new Vector3(0.5f, -(bufferHeight/height), GameController.Instance.GameCamera.transform.position.y)).z)
 			{ 
 				// Points of interest are never culled. The frame wait below still happens for
 				// them.
@@ -394,8 +395,12 @@ public class UniverseGenerator : MonoBehaviour
 	
 	public void RemovePlanet(Planet planetToRemove)
 	{
-		planets.Remove(planetToRemove);
-		Destroy(planetToRemove.gameObject);
+		// As with mines, a planet already destroyed (by CleanUpPlanets) is skipped.
+		if(planetToRemove)
+		{
+			planets.Remove(planetToRemove);
+			Destroy(planetToRemove.gameObject);
+		}
 	}
 	
 	public void RemoveMine(Mine mineToRemove, bool destroyImmediately)

@@ -510,5 +510,34 @@ namespace Game.Tests
 			Assert.True(Vector3.Angle(moved, pulsar.transform.position - from) < 3);
 			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
 		}
+
+		[Fact]
+		public void PlanetsAreKeptToHalfAScreenAroundTheViewAndCleanUpStopsPlanetsAndMinesForGood()
+		{
+			GameRun.Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			GameRun.Do("hold 5 5");
+			GameRun.Wait(0.1f);
+			GameRun.Do("release");
+			GameRun.Wait(3);
+			// Spawned within half a screen of the view, and culled once further off (the target planet aside).
+			Camera camera = GameController.Instance.GameCamera;
+			List<Planet> planets = new List<Planet>(Object.FindObjectsOfType<Planet>());
+			planets.RemoveAll(p => p.isPOI);
+			Assert.NotEmpty(planets);
+			foreach (Planet p in planets)
+			{
+				Vector3 v = camera.WorldToViewportPoint(p.transform.position);
+				Assert.InRange(v.x, -0.65f, 1.65f);
+				Assert.InRange(v.y, -0.65f, 1.65f);
+			}
+
+			UniverseGenerator universe = GameController.Instance.Universe;
+			universe.CleanUpPlanets();
+			universe.CleanUpMines();
+			GameRun.Wait(1);
+			Assert.Empty(Object.FindObjectsOfType<Planet>());
+			Assert.Empty(Object.FindObjectsOfType<Mine>());
+		}
 	}
 }
