@@ -128,7 +128,7 @@ public class ScoreController : MonoSingleton<ScoreController> {
       // Each new bubble stacks behind the newest still-alive one; the first one starts 7.5 units
       // left of the main score.
       if (scoreViews.Count != 0) {
-        if (scoreViews[scoreViews.Count - 1].gameObject != null) {
+        if (scoreViews[scoreViews.Count - 1]) {
           lastScoreViewPos = scoreViews[scoreViews.Count - 1].gameObject.transform.position;
         }
       } else {
@@ -157,7 +157,7 @@ public class ScoreController : MonoSingleton<ScoreController> {
           "scale", Vector3.zero,
           "time", 0.5f,
           "ignoretimescale", true,
-          "easytype", iTween.EaseType.easeOutElastic));
+          "easetype", iTween.EaseType.easeOutElastic));
         Transition moveTo = Transition.T(iTween.MoveTo, temp.gameObject, iTween.Hash(
         		"z", mainScorePos.position.z,
         		"time", 0.5f,
