@@ -578,5 +578,72 @@ namespace Game.Tests
 			Assert.True(few.IsCompleted);
 			Assert.False(none.IsCompleted);
 		}
+
+		[Fact]
+		public void APulsarWarnsThePlanetsInRangeWithABlinkingOverlayAndPullsThemToItself()
+		{
+			GameRun.Play(10);
+			Level level = LevelManager.Instance.CurrentLevel;
+			level.NrOfRockets = 0;
+			Hero.collider.enabled = false;
+			GameController.Instance.Universe.StopPlanetGeneration();
+			GameRun.Do("hold 5 5");
+			GameRun.Wait(0.1f);
+			GameRun.Do("release");
+			GameRun.Wait(1.5f);
+			// Far from the world's origin, a pulsar with a planet and a ghost planet in its range (the mines, which it pulls too, kept out).
+			Hero.transform.position = new Vector3(3000, Hero.transform.position.y, 0);
+			GameRun.Wait(1);
+			Vector3 at = Hero.transform.position + Hero.transform.forward * 60;
+			at.y = 0;
+			foreach (Mine mine in Object.FindObjectsOfType<Mine>())
+			{
+				mine.collider.enabled = false;
+			}
+			Planet pulsar = (Planet)Object.Instantiate(level.ExtraPlanetTypes[1], at, Quaternion.identity);
+			Planet planet = (Planet)Object.Instantiate(level.CommonPlanetTypes[0], at + new Vector3(0, 0, 100), Quaternion.identity);
+			Object.Instantiate(level.ExtraPlanetTypes[2], at + new Vector3(0, 0, -100), Quaternion.identity);
+			GameRun.Wait(0.1f);
+			Hold(pulsar);
+			GameRun.Wait(0.1f);
+			Assert.Same(pulsar, Hero.OrbitFocus);
+			Vector3 from = planet.transform.position;
+			GameRun.Wait(0.3f);
+			// Warned, before the pull turns deadly: the overlay fades in, and the planet heads for the pulsar.
+			Assert.True(((GameObject)Placeholders.Get(planet, "deadlyPlanet")).GetComponent<PackedSprite>().Color.a > 0.1f);
+			Vector3 moved = planet.transform.position - from;
+			Assert.True(moved.magnitude > 5);
+			Assert.True(Vector3.Angle(moved, pulsar.transform.position - from) < 3);
+			Assert.DoesNotContain(GameRun.Log, line => line.StartsWith("Exception"));
+		}
+
+		[Fact]
+		public void PlanetsAreKeptToHalfAScreenAroundTheViewAndCleanUpStopsPlanetsAndMinesForGood()
+		{
+			GameRun.Play(1);
+			LevelManager.Instance.CurrentLevel.NrOfRockets = 0;
+			GameRun.Do("hold 5 5");
+			GameRun.Wait(0.1f);
+			GameRun.Do("release");
+			GameRun.Wait(3);
+			// Spawned within half a screen of the view, and culled once further off (the target planet aside).
+			Camera camera = GameController.Instance.GameCamera;
+			List<Planet> planets = new List<Planet>(Object.FindObjectsOfType<Planet>());
+			planets.RemoveAll(p => p.isPOI);
+			Assert.NotEmpty(planets);
+			foreach (Planet p in planets)
+			{
+				Vector3 v = camera.WorldToViewportPoint(p.transform.position);
+				Assert.InRange(v.x, -0.65f, 1.65f);
+				Assert.InRange(v.y, -0.65f, 1.65f);
+			}
+
+			UniverseGenerator universe = GameController.Instance.Universe;
+			universe.CleanUpPlanets();
+			universe.CleanUpMines();
+			GameRun.Wait(1);
+			Assert.Empty(Object.FindObjectsOfType<Planet>());
+			Assert.Empty(Object.FindObjectsOfType<Mine>());
+		}
 	}
 }
