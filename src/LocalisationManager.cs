@@ -48,8 +48,8 @@ public class LocalisationManager : MonoSingleton<LocalisationManager> {
 		// Recurses until it reaches string elements; a string element's children are not searched.
 		if(node.TagName == "string")
 		{
-			Dictionary<string,string> col = node.Attributes;
-			string name = col["name"];
+			Dictionary<string,string> attributes = node.Attributes;
+			string name = attributes["name"];
 			// Dictionary.Add throws on a duplicate name, and the indexer throws if an element has
 			// no name attribute.
 			strings.Add(name, node.Value);
