@@ -116,9 +116,9 @@ namespace MelriTix {
     }
     
     public void FadeoutClip(AudioClip clip) {
-      AudioSource temp = GetAudioSourceByClip(clip);
-      if (temp != null) {
-        temp.gameObject.AddComponent<FadeOutSound>();
+      AudioSource source = GetAudioSourceByClip(clip);
+      if (source != null) {
+        source.gameObject.AddComponent<FadeOutSound>();
       }
     }
 
@@ -192,8 +192,8 @@ namespace MelriTix {
     }
 
     public void AddHighPassFilter() {
-      AudioHighPassFilter temp = mainSource.transform.gameObject.AddComponent<AudioHighPassFilter>();
-      temp.highpassResonaceQ = 5f;
+      AudioHighPassFilter filter = mainSource.transform.gameObject.AddComponent<AudioHighPassFilter>();
+      filter.highpassResonaceQ = 5f;
     }
     
     public void RemoveHighPassFilter() {
@@ -203,9 +203,9 @@ namespace MelriTix {
 
     AudioSource GetAudioSourceByClip(AudioClip clip) {
       if (GameObject.Find("Audio: " + clip.name)) {
-        AudioSource temp = GameObject.Find("Audio: " + clip.name).GetComponent<AudioSource>();
-        if (temp != null) {
-          return temp;
+        AudioSource source = GameObject.Find("Audio: " + clip.name).GetComponent<AudioSource>();
+        if (source != null) {
+          return source;
         }
       }
       return null;
