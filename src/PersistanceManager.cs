@@ -3,11 +3,11 @@ using System.Collections.Generic;
 
 public class PersistanceManager : MonoSingleton<PersistanceManager>{
     
-	private List<ISaveable> registerPersistences;
+	private List<ISaveable> registeredPersistences;
 	
 	private void Awake() {
         Instance = this;
-		registerPersistences = new List<ISaveable>();
+		registeredPersistences = new List<ISaveable>();
     }
 	
 	/// <summary>
@@ -21,7 +21,7 @@ public class PersistanceManager : MonoSingleton<PersistanceManager>{
 	
 	public void SaveData()
     {
-		foreach(var item in registerPersistences) {
+		foreach(var item in registeredPersistences) {
 			item.Save();
 		}
 		
@@ -30,7 +30,7 @@ public class PersistanceManager : MonoSingleton<PersistanceManager>{
 
     public void LoadData()
     {
-		foreach(var item in registerPersistences) {
+		foreach(var item in registeredPersistences) {
 			item.Load();
 		}
     }
@@ -40,7 +40,7 @@ public class PersistanceManager : MonoSingleton<PersistanceManager>{
     /// </summary>
     public void ResetSaveData()
     {
-		foreach(var item in registerPersistences) {
+		foreach(var item in registeredPersistences) {
 			item.ResetData();
 		}
 		
@@ -55,7 +55,7 @@ public class PersistanceManager : MonoSingleton<PersistanceManager>{
     }
 	
 	public void RegisterPersistence(ISaveable persistence) {
-		registerPersistences.Add(persistence);
+		registeredPersistences.Add(persistence);
 	}
 	
 	public void SetBool(string key, bool val) {
