@@ -205,8 +205,7 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 	
 	private void IssueWritePermissions(System.Action post) {
 		
-		List<object> sessionPermissions = new List<object>();
-		sessionPermissions = FacebookAndroid.getSessionPermissions();
+		List<object> sessionPermissions = FacebookAndroid.getSessionPermissions();
 		
 		foreach(object cPerm in sessionPermissions) 
 		{

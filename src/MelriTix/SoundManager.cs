@@ -169,7 +169,7 @@ namespace MelriTix {
     }
     
     public void ToggleAudio() {
-    	audioEnabled = audioEnabled ^ true;
+    	audioEnabled = !audioEnabled;
     	if (audioEnabled) {
     		// Unmuting restores only the music, to 0.5, whatever volume it was started at.
     		mainSource.volume = 0.5f;
