@@ -74,13 +74,13 @@ public class EventFeedbackView : View
                 glitter.Play();
             };
 
-            Transition equestrian = Transition.T(iTween.MoveTo,
+            Transition moveBack = Transition.T(iTween.MoveTo,
                                                      gameObject,
                                                      iTween.Hash("z", displayPosition + 32.0f,
                                                                  "time", 1.0f));
 
             // Slides in over 1 s, holds for 2 s, then slides out over 1 s.
-            Transition sequence = Transition.S(move, Transition.W(2.0f), equestrian);
+            Transition sequence = Transition.S(move, Transition.W(2.0f), moveBack);
             sequence.TransitionComplete += () =>
             {
                 star.PlayAnim("Inactive");
