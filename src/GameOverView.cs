@@ -114,26 +114,26 @@ public class GameOverView : View
                                                              "time", animationTime,
                                                              "ignoretimescale", true,
                                                              "easetype", iTween.EaseType.easeOutBack));
-        // This transition animates failTitle, while failTitleTransition animates score and fills
+        // This transition animates failTitle, while scoreTransition animates score and fills
         // it with the "failTitle" text. Keep each callback paired with its target.
-        Transition scoreTitle = Transition.T(iTween.ScaleFrom,
+        Transition failTitleTransition = Transition.T(iTween.ScaleFrom,
                                           failTitle.gameObject,
                                           iTween.Hash("scale", new Vector3(1.2f, 1.2f, 1.2f),
                                                            "time", animationTime,
                                                            "ignoretimescale", true,
                                                            "easetype", iTween.EaseType.easeOutBack));
-        scoreTitle.TransitionBegan += () => 
+        failTitleTransition.TransitionBegan += () => 
         {
             failTitle.gameObject.SetActive(true);
         };
           
-        Transition failTitleTransition = Transition.T(iTween.ScaleFrom,
+        Transition scoreTransition = Transition.T(iTween.ScaleFrom,
                                                score.gameObject,
                                                iTween.Hash("scale", new Vector3(1.2f, 1.2f, 1.2f),
                                                                 "time", animationTime,
                                                                 "ignoretimescale", true,
                                                                 "easetype", iTween.EaseType.easeOutBack));
-        failTitleTransition.TransitionBegan += () => 
+        scoreTransition.TransitionBegan += () => 
         {
             score.Text = LocalisationManager.Instance.GetLocalisedText("failTitle").ToUpper();
 
@@ -192,7 +192,7 @@ public class GameOverView : View
         // the buttons after the helmet. Each scale step takes 0.15 s.
         Transition mainModals = Transition.P(failModal, scoreModal);
         
-        Transition UITransition = Transition.P(scoreTitle, failTitleTransition, helmetT);
+        Transition UITransition = Transition.P(failTitleTransition, scoreTransition, helmetT);
             
         mainModals.TransitionBegan += () => 
         {
