@@ -45,8 +45,8 @@ public class MapView : View {
     private SettingsMenuAndroid settingsAndroidMenu;
 
     private float socialShownPositionZ;
-    private Vector3 fbLoginHiddenOffset;
-    private Vector3 fbSkipHiddenOffset;
+    private Vector3 fbLoginHiddenPosition;
+    private Vector3 fbSkipHiddenPosition;
 
     /// <summary>
     /// The social buttons are hidden by moving them this many units back along z from their shown
@@ -197,8 +197,8 @@ public class MapView : View {
         this.socialShownPositionZ = fbLogin.transform.position.z;
         // The hidden positions are taken from the shown positions, so CachePositions has to run
         // before HideButtons moves the buttons.
-        this.fbLoginHiddenOffset = fbLogin.transform.position - new Vector3(0, 0, socialHiddenOffset);
-        this.fbSkipHiddenOffset = fbSkip.transform.position - new Vector3(0, 0, socialHiddenOffset);
+        this.fbLoginHiddenPosition = fbLogin.transform.position - new Vector3(0, 0, socialHiddenOffset);
+        this.fbSkipHiddenPosition = fbSkip.transform.position - new Vector3(0, 0, socialHiddenOffset);
     }
 
     private void HandleUnlockButtonPressed(IUIObject obj) {
@@ -315,8 +315,8 @@ public class MapView : View {
     }
 
     private void HideButtons() {
-        this.fbLoginButton.transform.position = this.fbLoginHiddenOffset;
-        this.fbSkipButton.transform.position = this.fbSkipHiddenOffset;
+        this.fbLoginButton.transform.position = this.fbLoginHiddenPosition;
+        this.fbSkipButton.transform.position = this.fbSkipHiddenPosition;
     }
 
     private void OnApplicationResume() {
