@@ -502,10 +502,10 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 		
 		// Sound has no slide target, so a plain wait of the hide time carries its fade and
 		// deactivation.
-		Transition settingsSlideOut1 = Transition.W(settingsHideTime, true);
-		settingsSlideOut1.Data = buttonGOs[0];
+		Transition settingsSlideOut = Transition.W(settingsHideTime, true);
+		settingsSlideOut.Data = buttonGOs[0];
 		soundButton.HideText();
-		settingsSlideOut1.TransitionBeganWithData += delegate(object o) {
+		settingsSlideOut.TransitionBeganWithData += delegate(object o) {
 			GameObject button = (GameObject)o;
 
 			iTween.ValueTo(button, iTween.Hash(
@@ -520,16 +520,16 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 				},
 				"ignoretimescale", true));
 		};
-		settingsSlideOut1.TransitionCompleteWithData += delegate(object o) {
+		settingsSlideOut.TransitionCompleteWithData += delegate(object o) {
 			GameObject button = (GameObject)o;
 			
 			button.SetActive(false);
 		};
 		
-		Transition settingsSlideOut = Transition.T(iTween.MoveTo, buttonGOs[1], iTween.Hash("position", cachedButtonPositions[0], "time", settingsHideTime, "ignoretimescale", true));
-		settingsSlideOut.Data = buttonGOs[1];
+		Transition facebookSlideOut = Transition.T(iTween.MoveTo, buttonGOs[1], iTween.Hash("position", cachedButtonPositions[0], "time", settingsHideTime, "ignoretimescale", true));
+		facebookSlideOut.Data = buttonGOs[1];
 		facebookButton.HideText();
-		settingsSlideOut.TransitionBeganWithData += delegate(object o) {
+		facebookSlideOut.TransitionBeganWithData += delegate(object o) {
 			GameObject button = (GameObject)o;
 			
 			button.SetActive(true);
@@ -546,16 +546,16 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 				"ignoretimescale", true));
 				
 		};
-		settingsSlideOut.TransitionCompleteWithData += delegate(object o) {
+		facebookSlideOut.TransitionCompleteWithData += delegate(object o) {
 			GameObject button = (GameObject)o;
 			
 			button.SetActive(false);
 		};
 		
-		Transition facebookSlideOut = Transition.T(iTween.MoveTo, buttonGOs[2], iTween.Hash("position", cachedButtonPositions[1], "time", settingsHideTime, "ignoretimescale", true));
-		facebookSlideOut.Data = buttonGOs[2];
+		Transition unit9AppsSlideOut = Transition.T(iTween.MoveTo, buttonGOs[2], iTween.Hash("position", cachedButtonPositions[1], "time", settingsHideTime, "ignoretimescale", true));
+		unit9AppsSlideOut.Data = buttonGOs[2];
 		unit9Button.HideText();
-		facebookSlideOut.TransitionBeganWithData += delegate(object o) {
+		unit9AppsSlideOut.TransitionBeganWithData += delegate(object o) {
 			GameObject button = (GameObject)o;
 			
 			button.SetActive(true);
@@ -571,7 +571,7 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 				},
 				"ignoretimescale", true));
 		};
-		facebookSlideOut.TransitionCompleteWithData += delegate(object o) {
+		unit9AppsSlideOut.TransitionCompleteWithData += delegate(object o) {
 			GameObject button = (GameObject)o;
 			
 			button.SetActive(false);
@@ -580,7 +580,7 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 		// The leading wait lets the label fades (textFadeDuration) finish before any button moves.
 		Transition result = Transition.S(Transition.W(textFadeDuration, true), Transition.Stagger(settingsHideTime 
 			- settingsHideTime / 3, true, 
-			facebookSlideOut, settingsSlideOut, settingsSlideOut1));
+			unit9AppsSlideOut, facebookSlideOut, settingsSlideOut));
 		
 		result.TransitionBegan += () => {
 			isTransitioning = true;
