@@ -112,9 +112,9 @@ public class MapController : MonoSingleton<MapController> {
       }       
     }
 
-	public void DisableButtons(bool hide){
+	public void EnableButtons(bool enable){
 		for (int i = 0, l = levelSelectButtons.Length; i < l;  i++){
-			levelSelectButtons[i].controlIsEnabled = hide;
+			levelSelectButtons[i].controlIsEnabled = enable;
 		}
 	}
 		

@@ -146,7 +146,7 @@ public class SettingsMenu : MonoBehaviour {
 			// Map scrolling and map buttons are locked while the menu is open and released on
 			// close. The two branches must stay paired.
 			MonoSingleton<MapController>.Instance.IsScrollable = false;
-			MonoSingleton<MapController>.Instance.DisableButtons(false);
+			MonoSingleton<MapController>.Instance.EnableButtons(false);
 			ShowMenu();
 			// Refreshes the Facebook name and the sound label each time the menu opens, because
 			// audio may have changed elsewhere.
@@ -162,7 +162,7 @@ public class SettingsMenu : MonoBehaviour {
 		{
 			settingsMenuOpen = false;
 			MonoSingleton<MapController>.Instance.IsScrollable = true;
-			MonoSingleton<MapController>.Instance.DisableButtons(true);
+			MonoSingleton<MapController>.Instance.EnableButtons(true);
 			HideMenu();
 			
 			if (OnSettingsMenuClosing != null)

@@ -153,7 +153,7 @@ public class SettingsMenuAndroid : MonoBehaviour {
 				MonoSingleton<MapController>.Instance.IsScrollable = false;
 				// The map is locked while the menu is open and unlocked again on close, so both
 				// branches must stay paired.
-				MonoSingleton<MapController>.Instance.DisableButtons(false);
+				MonoSingleton<MapController>.Instance.EnableButtons(false);
 				
 				ShowMenu();
 				UpdateButtonsState();
@@ -167,7 +167,7 @@ public class SettingsMenuAndroid : MonoBehaviour {
 				settingsMenuOpen = false;
 				
 				MonoSingleton<MapController>.Instance.IsScrollable = true;
-				MonoSingleton<MapController>.Instance.DisableButtons(true);
+				MonoSingleton<MapController>.Instance.EnableButtons(true);
 				
 				HideMenu();
 				

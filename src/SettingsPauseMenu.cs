@@ -172,7 +172,7 @@ public class SettingsPauseMenu : MonoBehaviour
                 if (MonoSingleton<MapController>.IsInitialized)
                 {
                     MonoSingleton<MapController>.Instance.IsScrollable = false;
-                    MonoSingleton<MapController>.Instance.DisableButtons(false);
+                    MonoSingleton<MapController>.Instance.EnableButtons(false);
                 }
 
                 // The labels and icon are refreshed before the show starts. They are refreshed
@@ -196,7 +196,7 @@ public class SettingsPauseMenu : MonoBehaviour
                 if (MonoSingleton<MapController>.IsInitialized)
                 {
                     MonoSingleton<MapController>.Instance.IsScrollable = true;
-                    MonoSingleton<MapController>.Instance.DisableButtons(true);
+                    MonoSingleton<MapController>.Instance.EnableButtons(true);
                 }
                 
                 HideMenu();

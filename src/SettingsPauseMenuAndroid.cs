@@ -172,7 +172,7 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 				if (MonoSingleton<MapController>.IsInitialized)
 				{
 					MonoSingleton<MapController>.Instance.IsScrollable = false;
-					MonoSingleton<MapController>.Instance.DisableButtons(false);
+					MonoSingleton<MapController>.Instance.EnableButtons(false);
 				}
 				UpdateButtonsState();
 				ShowMenu();
@@ -189,7 +189,7 @@ public class SettingsPauseMenuAndroid : MonoBehaviour
 				if (MonoSingleton<MapController>.IsInitialized)
 				{
 					MonoSingleton<MapController>.Instance.IsScrollable = true;
-					MonoSingleton<MapController>.Instance.DisableButtons(true);
+					MonoSingleton<MapController>.Instance.EnableButtons(true);
 				}
 				HideMenu();
 	
