@@ -238,10 +238,10 @@ public class MapController : MonoSingleton<MapController> {
 	    }
     }
     
-    void SetCurrentLevel(IUIListObject ptr) {
+    void SetCurrentLevel(IUIListObject item) {
     	// Called when the list snaps to a planet; the snapped item index is used directly as the
     	// level index and the planets index.
-    	LevelManager.Instance.CurrentLevelIndex = ptr.Index;
+    	LevelManager.Instance.CurrentLevelIndex = item.Index;
       mapView.UpdateInfo();
       
    
