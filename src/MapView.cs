@@ -296,21 +296,19 @@ public class MapView : View {
 
         // Waits 1 s, then brings the login button and then the skip button back to the shown z,
         // 0.3 s apart.
-        var t = Transition.S(Transition.W(1),
+        return Transition.S(Transition.W(1),
                             Transition.Stagger(0.3f,
                                                Transition.T(iTween.MoveTo, this.fbLoginButton.gameObject, iTween.Hash("z", this.socialShownPositionZ, "time", 0.4f, "ignoretimescale", true)),
                                                Transition.T(iTween.MoveTo, this.fbSkipButton.gameObject, iTween.Hash("z", this.socialShownPositionZ, "time", 0.4f, "ignoretimescale", true))));
-        return t;
 
     }
 
     private Transition GetHideSocialButtonsTransition() {
 
         // Hides in the reverse order to showing: skip first, then login.
-        var t = Transition.Stagger(0.3f,
+        return Transition.Stagger(0.3f,
                                     Transition.T(iTween.MoveTo, this.fbSkipButton.gameObject, iTween.Hash("z", this.socialShownPositionZ - this.socialHiddenOffset, "time", 0.4f, "ignoretimescale", true)),
                                     Transition.T(iTween.MoveTo, this.fbLoginButton.gameObject, iTween.Hash("z", this.socialShownPositionZ - this.socialHiddenOffset, "time", 0.4f, "ignoretimescale", true)));
-        return t;
 
     }
 

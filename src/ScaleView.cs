@@ -24,16 +24,14 @@ public class ScaleView : View
 	{
 		// Display runs the base step first and then the scale tween, so renderers are enabled
 		// before the view grows from its hidden scale.
-		Transition t = Transition.S( base.GetInternalDisplayTransition(), Transition.T( iTween.ScaleTo, gameObject, iTween.Hash( "scale", displayScale, "time", displayTime, "easeType", displayEaseType, "ignoretimescale", true, "islocal", true ) ) ) ;
-		return t;
+		return Transition.S( base.GetInternalDisplayTransition(), Transition.T( iTween.ScaleTo, gameObject, iTween.Hash( "scale", displayScale, "time", displayTime, "easeType", displayEaseType, "ignoretimescale", true, "islocal", true ) ) ) ;
 	}
 	
 	protected override Transition GetInternalHideTransition()
 	{
 		// Hide is the reverse order: scale down first, then the base step, so renderers are only
 		// disabled once the shrink has finished.
-		Transition t = Transition.S( Transition.T( iTween.ScaleTo, gameObject, iTween.Hash( "scale", hideScale, "time", hideTime, "easeType", hideEaseType, "ignoretimescale", true, "islocal", true ) ), base.GetInternalHideTransition() );
-		return t;
+		return Transition.S( Transition.T( iTween.ScaleTo, gameObject, iTween.Hash( "scale", hideScale, "time", hideTime, "easeType", hideEaseType, "ignoretimescale", true, "islocal", true ) ), base.GetInternalHideTransition() );
 	}
 	
 	protected override void DisplayTransitionComplete()

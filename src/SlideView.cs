@@ -21,22 +21,19 @@ public class SlideView : View
 	protected override void Awake()
 	{
 		base.Awake();
-		Vector3 position = transform.localPosition;
-		displayedPosition = position;
+		displayedPosition = transform.localPosition;
 		// For example, displayed (0,0,0) with offset (0,-10,0) hides at (0,-10,0).
 		hiddenPosition = displayedPosition + hiddenOffset;
 	}
 	
 	protected override Transition GetInternalDisplayTransition()
 	{
-		Transition t = Transition.S( base.GetInternalDisplayTransition(), Transition.T( iTween.MoveTo, gameObject, iTween.Hash( "position", displayedPosition, "time", time, "easeType", easeType, "ignoretimescale", true, "islocal", true ) ) ) ;
-		return t;
+		return Transition.S( base.GetInternalDisplayTransition(), Transition.T( iTween.MoveTo, gameObject, iTween.Hash( "position", displayedPosition, "time", time, "easeType", easeType, "ignoretimescale", true, "islocal", true ) ) ) ;
 	}
 	
 	protected override Transition GetInternalHideTransition()
 	{
-		Transition t = Transition.S( Transition.T( iTween.MoveTo, gameObject, iTween.Hash( "position", hiddenPosition, "time", time, "easeType", easeType, "ignoretimescale", true, "islocal", true ) ), base.GetInternalHideTransition() );
-		return t;
+		return Transition.S( Transition.T( iTween.MoveTo, gameObject, iTween.Hash( "position", hiddenPosition, "time", time, "easeType", easeType, "ignoretimescale", true, "islocal", true ) ), base.GetInternalHideTransition() );
 	}
 	
 	protected override void DisplayTransitionComplete()
