@@ -158,7 +158,7 @@ public class GameOverView : View
         };
         
         // Floats the helmet 5 units along z and back in a loop, one second each way.
-        Transition helmetFlyx = Transition.T(iTween.MoveTo,
+        Transition helmetFly = Transition.T(iTween.MoveTo,
                                                helmet,
                                                iTween.Hash("z", helmet.transform.position.z + 5.0f,
                                                                 "time", 1.0f,
@@ -179,7 +179,7 @@ public class GameOverView : View
 			        s.SetColor(new Color(s.Color.r, s.Color.g, s.Color.b, (float)x));
 			    }
 			})));
-		Transition helmetT = Transition.P(helmetAlpha, helmetFlyx);
+		Transition helmetT = Transition.P(helmetAlpha, helmetFly);
         // Buttons become active here, before their scale-in. The began callback of buttonsT sets
         // them active again.
         helmetT.TransitionComplete += () => 
