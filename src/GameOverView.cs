@@ -114,26 +114,26 @@ public class GameOverView : View
                                                              "time", animationTime,
                                                              "ignoretimescale", true,
                                                              "easetype", iTween.EaseType.easeOutBack));
-        // This transition animates failTitle, while failTitleTransition animates score and fills
+        // This transition animates failTitle, while scoreTransition animates score and fills
         // it with the "failTitle" text. Keep each callback paired with its target.
-        Transition scoreTitle = Transition.T(iTween.ScaleFrom,
+        Transition failTitleTransition = Transition.T(iTween.ScaleFrom,
                                           failTitle.gameObject,
                                           iTween.Hash("scale", new Vector3(1.2f, 1.2f, 1.2f),
                                                            "time", animationTime,
                                                            "ignoretimescale", true,
                                                            "easetype", iTween.EaseType.easeOutBack));
-        scoreTitle.TransitionBegan += () => 
+        failTitleTransition.TransitionBegan += () => 
         {
             failTitle.gameObject.SetActive(true);
         };
           
-        Transition failTitleTransition = Transition.T(iTween.ScaleFrom,
+        Transition scoreTransition = Transition.T(iTween.ScaleFrom,
                                                score.gameObject,
                                                iTween.Hash("scale", new Vector3(1.2f, 1.2f, 1.2f),
                                                                 "time", animationTime,
                                                                 "ignoretimescale", true,
                                                                 "easetype", iTween.EaseType.easeOutBack));
-        failTitleTransition.TransitionBegan += () => 
+        scoreTransition.TransitionBegan += () => 
         {
             score.Text = LocalisationManager.Instance.GetLocalisedText("failTitle").ToUpper();
 
@@ -158,7 +158,7 @@ public class GameOverView : View
         };
         
         // Floats the helmet 5 units along z and back in a loop, one second each way.
-        Transition helmetFlyx = Transition.T(iTween.MoveTo,
+        Transition helmetFly = Transition.T(iTween.MoveTo,
                                                helmet,
                                                iTween.Hash("z", helmet.transform.position.z + 5.0f,
                                                                 "time", 1.0f,
@@ -179,7 +179,7 @@ public class GameOverView : View
 			        s.SetColor(new Color(s.Color.r, s.Color.g, s.Color.b, (float)x));
 			    }
 			})));
-		Transition helmetT = Transition.P(helmetAlpha, helmetFlyx);
+		Transition helmetT = Transition.P(helmetAlpha, helmetFly);
         // Buttons become active here, before their scale-in. The began callback of buttonsT sets
         // them active again.
         helmetT.TransitionComplete += () => 
@@ -192,7 +192,7 @@ public class GameOverView : View
         // the buttons after the helmet. Each scale step takes 0.15 s.
         Transition mainModals = Transition.P(failModal, scoreModal);
         
-        Transition UITransition = Transition.P(scoreTitle, failTitleTransition, helmetT);
+        Transition UITransition = Transition.P(failTitleTransition, scoreTransition, helmetT);
             
         mainModals.TransitionBegan += () => 
         {

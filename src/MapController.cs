@@ -112,9 +112,9 @@ public class MapController : MonoSingleton<MapController> {
       }       
     }
 
-	public void DisableButtons(bool hide){
+	public void EnableButtons(bool enable){
 		for (int i = 0, l = levelSelectButtons.Length; i < l;  i++){
-			levelSelectButtons[i].controlIsEnabled = hide;
+			levelSelectButtons[i].controlIsEnabled = enable;
 		}
 	}
 		
@@ -238,10 +238,10 @@ public class MapController : MonoSingleton<MapController> {
 	    }
     }
     
-    void SetCurrentLevel(IUIListObject ptr) {
+    void SetCurrentLevel(IUIListObject item) {
     	// Called when the list snaps to a planet; the snapped item index is used directly as the
     	// level index and the planets index.
-    	LevelManager.Instance.CurrentLevelIndex = ptr.Index;
+    	LevelManager.Instance.CurrentLevelIndex = item.Index;
       mapView.UpdateInfo();
       
    

@@ -45,8 +45,8 @@ public class MapView : View {
     private SettingsMenuAndroid settingsAndroidMenu;
 
     private float socialShownPositionZ;
-    private Vector3 fbLoginHiddenOffset;
-    private Vector3 fbSkipHiddenOffset;
+    private Vector3 fbLoginHiddenPosition;
+    private Vector3 fbSkipHiddenPosition;
 
     /// <summary>
     /// The social buttons are hidden by moving them this many units back along z from their shown
@@ -197,8 +197,8 @@ public class MapView : View {
         this.socialShownPositionZ = fbLogin.transform.position.z;
         // The hidden positions are taken from the shown positions, so CachePositions has to run
         // before HideButtons moves the buttons.
-        this.fbLoginHiddenOffset = fbLogin.transform.position - new Vector3(0, 0, socialHiddenOffset);
-        this.fbSkipHiddenOffset = fbSkip.transform.position - new Vector3(0, 0, socialHiddenOffset);
+        this.fbLoginHiddenPosition = fbLogin.transform.position - new Vector3(0, 0, socialHiddenOffset);
+        this.fbSkipHiddenPosition = fbSkip.transform.position - new Vector3(0, 0, socialHiddenOffset);
     }
 
     private void HandleUnlockButtonPressed(IUIObject obj) {
@@ -296,27 +296,25 @@ public class MapView : View {
 
         // Waits 1 s, then brings the login button and then the skip button back to the shown z,
         // 0.3 s apart.
-        var t = Transition.S(Transition.W(1),
+        return Transition.S(Transition.W(1),
                             Transition.Stagger(0.3f,
                                                Transition.T(iTween.MoveTo, this.fbLoginButton.gameObject, iTween.Hash("z", this.socialShownPositionZ, "time", 0.4f, "ignoretimescale", true)),
                                                Transition.T(iTween.MoveTo, this.fbSkipButton.gameObject, iTween.Hash("z", this.socialShownPositionZ, "time", 0.4f, "ignoretimescale", true))));
-        return t;
 
     }
 
     private Transition GetHideSocialButtonsTransition() {
 
         // Hides in the reverse order to showing: skip first, then login.
-        var t = Transition.Stagger(0.3f,
+        return Transition.Stagger(0.3f,
                                     Transition.T(iTween.MoveTo, this.fbSkipButton.gameObject, iTween.Hash("z", this.socialShownPositionZ - this.socialHiddenOffset, "time", 0.4f, "ignoretimescale", true)),
                                     Transition.T(iTween.MoveTo, this.fbLoginButton.gameObject, iTween.Hash("z", this.socialShownPositionZ - this.socialHiddenOffset, "time", 0.4f, "ignoretimescale", true)));
-        return t;
 
     }
 
     private void HideButtons() {
-        this.fbLoginButton.transform.position = this.fbLoginHiddenOffset;
-        this.fbSkipButton.transform.position = this.fbSkipHiddenOffset;
+        this.fbLoginButton.transform.position = this.fbLoginHiddenPosition;
+        this.fbSkipButton.transform.position = this.fbSkipHiddenPosition;
     }
 
     private void OnApplicationResume() {
