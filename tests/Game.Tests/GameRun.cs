@@ -49,8 +49,10 @@ namespace Game.Tests
 			PlayerPrefs.Save();
 			Start(true);
 			Do("scroll " + level);
-			// The game seeds its random numbers from the clock; a fixed seed makes the level repeatable.
+			// The game seeds its random numbers from the clock, again as the level starts; a fixed seed
+			// each time makes the level repeatable.
 			Random.seed = 7;
+			EventManager.Instance.AddHandler("GameStarted", (eventId, args) => Random.seed = 7);
 		}
 
 		/// <summary>Opens the level from the map, pressing its missions screen's Start unless told not to.</summary>
