@@ -192,7 +192,7 @@ public class Tutorial : Level
 	{
 		// planetsAttracted keeps counting past the tap step, so a value above 3 means the hero has
 		// moved to a new planet since the orbit step began.
-		if(planetsAttracted > 3 && MonoSingleton<GameController>.Instance.Hero != null && MonoSingleton<GameController>.Instance.Hero.OrbitFocus != null)
+		if(planetsAttracted > planetsAttractedToComplete && MonoSingleton<GameController>.Instance.Hero != null && MonoSingleton<GameController>.Instance.Hero.OrbitFocus != null)
 		{
 			if(lastFocusedPlanet != MonoSingleton<GameController>.Instance.Hero.OrbitFocus)
 			{
