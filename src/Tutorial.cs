@@ -197,10 +197,10 @@ public class Tutorial : Level
 			if(lastFocusedPlanet != MonoSingleton<GameController>.Instance.Hero.OrbitFocus)
 			{
 				lastFocusedPlanet = MonoSingleton<GameController>.Instance.Hero.OrbitFocus;
-				Vector3 scale = (lastFocusedPlanet).transform.position;
-				scale.y--;
+				Vector3 circlePosition = (lastFocusedPlanet).transform.position;
+				circlePosition.y--;
 				circleMesh.outerRadius = (2.5f * lastFocusedPlanet.Radius);
-				circleMesh.transform.localPosition = scale;
+				circleMesh.transform.localPosition = circlePosition;
 			}
 			else if(circleMesh.degrees >= 360)
 			{
