@@ -15,7 +15,7 @@ public class Tutorial : Level
 	
 	private ModelData<string> messageText = new ModelData<string>();
 	private int planetsAttracted = 0;
-	private int currentPlanetsAttracted = 0;
+	private int previousPlanetsAttracted = 0;
 	private int planetsAttractedToComplete = 3;
 	private Planet currentFocus;
 	private Planet lastFocusedPlanet;
@@ -386,9 +386,9 @@ public class Tutorial : Level
 			// check current planet focus is updated
 			if(MonoSingleton<GameController>.Instance.Hero != null && MonoSingleton<GameController>.Instance.Hero.IsOrbiting == true)
 			{
-				// currentPlanetsAttracted holds the count from before this frame, so the
+				// previousPlanetsAttracted holds the count from before this frame, so the
 				// CountPlanets case runs only on frames where the focus changed.
-				currentPlanetsAttracted = planetsAttracted;
+				previousPlanetsAttracted = planetsAttracted;
 				if( currentFocus !=  MonoSingleton<GameController>.Instance.Hero.OrbitFocus)
 				{
 					planetsAttracted++;
@@ -407,7 +407,7 @@ public class Tutorial : Level
 			switch(currentState)
 			{
 				case TUTORIAL_STATE.CountPlanets:
-					if(currentPlanetsAttracted != planetsAttracted)
+					if(previousPlanetsAttracted != planetsAttracted)
 					{
 						CountPlanetsTapped();
 					}			
