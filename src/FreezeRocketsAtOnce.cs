@@ -14,7 +14,7 @@ public class FreezeRocketsAtOnce : Mission
     /// <summary>
     /// Temporary number.
     /// </summary>
-    private int tempNr;
+    private int nrOfFrozenRockets;
     
     /// <summary>
     /// Start this instance.
@@ -43,7 +43,7 @@ public class FreezeRocketsAtOnce : Mission
     /// <param name="args">Arguments.</param>
     protected override void HandleMissionEvent(string eventId, object[] args)
     {
-        tempNr++;
+        nrOfFrozenRockets++;
     }
     
     /// <summary>
@@ -53,12 +53,12 @@ public class FreezeRocketsAtOnce : Mission
     {
         // Only a wave of at least numberRequired frozen rockets counts, e.g. 4 frozen against 3
         // required adds one.
-        if (tempNr >= numberRequired)
+        if (nrOfFrozenRockets >= numberRequired)
         {
             ValueCollected++;
             CheckMissionCompletion();
         }
-        tempNr = 0;
+        nrOfFrozenRockets = 0;
     }
     
     /// <summary>
