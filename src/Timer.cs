@@ -198,9 +198,7 @@ public class Timer
 
     public float GetTimeFloat()
     {
-        float t = timePassed - lastStartTime;
-
-        return t;
+        return timePassed - lastStartTime;
     }
 
     /// <summary>
