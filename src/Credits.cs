@@ -172,13 +172,13 @@ public class Credits : Level {
 		if(!searchForPlanet) {
 			Vector3 heroPosition = MonoSingleton<GameController>.Instance.Hero.transform.position;
 			Collider[] planetHit = Physics.OverlapSphere (heroPosition, attractionRadius, planetsLayer);
-			float nearestPlanet = Mathf.Infinity;
+			float nearestDistance = Mathf.Infinity;
 			
 			foreach (Collider item in planetHit){
 				var distanceToPlanet = Vector3.Distance (heroPosition, item.transform.position);
-				if (distanceToPlanet < nearestPlanet){
+				if (distanceToPlanet < nearestDistance){
 					selectedPlanet = item.gameObject.GetComponent<Planet>();
-					nearestPlanet = distanceToPlanet;
+					nearestDistance = distanceToPlanet;
 				}
 			}
 			
