@@ -16,7 +16,7 @@ public class XEventsWithinTimeAch : Achievement
         {
             countDownTimer = new Timer();
             countDownTimer.StartCountdown( true, countDownTime );
-            countDownTimer.OnTimerStopped += HandleEventOccured;
+            countDownTimer.OnTimerStopped += CountdownDone;
         }
     }
 
@@ -26,7 +26,7 @@ public class XEventsWithinTimeAch : Achievement
             countDownTimer.Update();
     }
 
-    protected void HandleEventOccured()
+    protected void CountdownDone()
     {
         // Clearing the timer lets the next event open a new window.
         countDownTimer = null;
