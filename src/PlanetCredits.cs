@@ -62,7 +62,7 @@ public class PlanetCredits : Planet
     /// </summary>
     private void Update()
     {
-        float originalAnimalMag = animalMag;
+        float signedAnimalMag = animalMag;
         if(transform.renderer.isVisible
             && animal
             && animal.rigidbody)
@@ -72,13 +72,13 @@ public class PlanetCredits : Planet
             // jitters between the bounds.
             if(animal.transform.localPosition.y > 10f)
             {
-                originalAnimalMag = -animalMag;
+                signedAnimalMag = -animalMag;
             }
             else if(animal.transform.localPosition.y < 0f)
             {
-                originalAnimalMag = animalMag;
+                signedAnimalMag = animalMag;
             }
-            animal.rigidbody.AddForce(new Vector3(direction, 0f, direction) * originalAnimalMag, ForceMode.Acceleration);
+            animal.rigidbody.AddForce(new Vector3(direction, 0f, direction) * signedAnimalMag, ForceMode.Acceleration);
         }
     }
 
