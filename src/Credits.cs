@@ -105,12 +105,12 @@ public class Credits : Level {
 		// Runs only after the credits flag is set and a hero exists.
 		if(MonoSingleton<GameController>.IsInitialized&&creditsStarted) {
 			if(MonoSingleton<GameController>.Instance.Hero){ 
-				Rigidbody hero = MonoSingleton<GameController>.Instance.Hero.gameObject.rigidbody;
-				Vector3 heroV = hero.velocity;
+				Rigidbody heroBody = MonoSingleton<GameController>.Instance.Hero.gameObject.rigidbody;
+				Vector3 heroV = heroBody.velocity;
 				
 				orbitFocus = MonoSingleton<GameController>.Instance.Hero.OrbitFocus;
 				if(orbitFocus != null){
-					Vector3 deltaFocus = orbitFocus.transform.position - hero.transform.position;
+					Vector3 deltaFocus = orbitFocus.transform.position - heroBody.transform.position;
 					float distance = deltaFocus.magnitude;
 					
 					// Tangent of the orbit in the horizontal plane, used to find the two exit
@@ -121,11 +121,11 @@ public class Credits : Level {
 					
 					Vector3 farExit = orbitFocus.transform.position - orbitTangent1 * orbitFocus.Radius * 2;
 					
-					Vector3 exitVector = nearExit - hero.transform.position;
-					Vector3 farExitVector = farExit - hero.transform.position;
+					Vector3 exitVector = nearExit - heroBody.transform.position;
+					Vector3 farExitVector = farExit - heroBody.transform.position;
 					
 					// Picks the exit that lies more along the hero's current velocity.
-					if(Vector3.Dot (exitVector, hero.velocity) > Vector3.Dot (farExitVector, hero.velocity)) {
+					if(Vector3.Dot (exitVector, heroBody.velocity) > Vector3.Dot (farExitVector, heroBody.velocity)) {
 						deltaFocus = exitVector;
 					}else {
 						deltaFocus = farExitVector;
@@ -135,7 +135,7 @@ public class Credits : Level {
 					distance = deltaFocus.magnitude;
 					deltaFocus.Normalize ();
 					
-					deltaFocus += hero.velocity.normalized;
+					deltaFocus += heroBody.velocity.normalized;
 					deltaFocus.Normalize ();
 					
 				}else {
@@ -143,18 +143,18 @@ public class Credits : Level {
 					searchForPlanet = false;
 				}
 				
-				if(hero.velocity != Vector3.zero) {
-					hero.transform.forward = hero.velocity.normalized;
+				if(heroBody.velocity != Vector3.zero) {
+					heroBody.transform.forward = heroBody.velocity.normalized;
 				}
 				
 				// Keeps the hero's speed at exactly 70, since the lower and upper limits are
 				// equal.
 				if(heroV.magnitude < speedLimit) {
-					Vector3 newVelocity = hero.velocity.normalized*speedLimit;
-                	hero.velocity = newVelocity;
+					Vector3 newVelocity = heroBody.velocity.normalized*speedLimit;
+                	heroBody.velocity = newVelocity;
 				}else if(heroV.magnitude > maxSpeed) {
-					Vector3 newVelocity = hero.velocity.normalized*maxSpeed;
-                	hero.velocity = newVelocity;
+					Vector3 newVelocity = heroBody.velocity.normalized*maxSpeed;
+                	heroBody.velocity = newVelocity;
 				}
 			
 				// Releases the planet after half a second of orbit.
