@@ -15,7 +15,7 @@ public class Tutorial : Level
 	
 	private ModelData<string> messageText = new ModelData<string>();
 	private int planetsAttracted = 0;
-	private int currentPlanetsAttracted = 0;
+	private int previousPlanetsAttracted = 0;
 	private int planetsAttractedToComplete = 3;
 	private Planet currentFocus;
 	private Planet lastFocusedPlanet;
@@ -192,15 +192,15 @@ public class Tutorial : Level
 	{
 		// planetsAttracted keeps counting past the tap step, so a value above 3 means the hero has
 		// moved to a new planet since the orbit step began.
-		if(planetsAttracted > 3 && MonoSingleton<GameController>.Instance.Hero != null && MonoSingleton<GameController>.Instance.Hero.OrbitFocus != null)
+		if(planetsAttracted > planetsAttractedToComplete && MonoSingleton<GameController>.Instance.Hero != null && MonoSingleton<GameController>.Instance.Hero.OrbitFocus != null)
 		{
 			if(lastFocusedPlanet != MonoSingleton<GameController>.Instance.Hero.OrbitFocus)
 			{
 				lastFocusedPlanet = MonoSingleton<GameController>.Instance.Hero.OrbitFocus;
-				Vector3 scale = (lastFocusedPlanet).transform.position;
-				scale.y--;
+				Vector3 circlePosition = (lastFocusedPlanet).transform.position;
+				circlePosition.y--;
 				circleMesh.outerRadius = (2.5f * lastFocusedPlanet.Radius);
-				circleMesh.transform.localPosition = scale;
+				circleMesh.transform.localPosition = circlePosition;
 			}
 			else if(circleMesh.degrees >= 360)
 			{
@@ -386,9 +386,9 @@ public class Tutorial : Level
 			// check current planet focus is updated
 			if(MonoSingleton<GameController>.Instance.Hero != null && MonoSingleton<GameController>.Instance.Hero.IsOrbiting == true)
 			{
-				// currentPlanetsAttracted holds the count from before this frame, so the
+				// previousPlanetsAttracted holds the count from before this frame, so the
 				// CountPlanets case runs only on frames where the focus changed.
-				currentPlanetsAttracted = planetsAttracted;
+				previousPlanetsAttracted = planetsAttracted;
 				if( currentFocus !=  MonoSingleton<GameController>.Instance.Hero.OrbitFocus)
 				{
 					planetsAttracted++;
@@ -407,7 +407,7 @@ public class Tutorial : Level
 			switch(currentState)
 			{
 				case TUTORIAL_STATE.CountPlanets:
-					if(currentPlanetsAttracted != planetsAttracted)
+					if(previousPlanetsAttracted != planetsAttracted)
 					{
 						CountPlanetsTapped();
 					}			
