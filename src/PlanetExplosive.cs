@@ -18,7 +18,7 @@ public class PlanetExplosive : Planet{
 		explosionGlow.renderer.enabled = true;
 
 		// The glow starts at half its authored size so the first pulse grows from a smaller disc.
-		Vector2 tempSize = new Vector2( (float)explosionGlow.width,(float)explosionGlow.height);
+		Vector2 tempSize = new Vector2( explosionGlow.width,explosionGlow.height);
 		explosionGlow.SetSize(tempSize.x/2, tempSize.y/2);
 		explosionTime = 0.0f;
 		rocketsLayer = LayerMask.NameToLayer("Rocket");
@@ -29,7 +29,7 @@ public class PlanetExplosive : Planet{
 
 
 	IEnumerator IncreaseExplosion(){
-		Vector2 tempSize = new Vector2( (float)explosionGlow.width,(float)explosionGlow.height);
+		Vector2 tempSize = new Vector2( explosionGlow.width,explosionGlow.height);
 		// Each step changes the width by 10% times sign, and Lerp at 0.1 applies a tenth of that,
 		// so about 1% per step: a 200-wide glow grows by 2.
 		float blastExpansionRate = sign * tempSize.x * 0.1f;

@@ -62,7 +62,7 @@ public class PlanetGhost : Planet
 		DisablePlanet();
 	}
 	public IEnumerator ShrinkAsset(){
-		Vector2 size = new Vector2( (float)cachedPackedSprite.width,(float)cachedPackedSprite.height);
+		Vector2 size = new Vector2( cachedPackedSprite.width,cachedPackedSprite.height);
 		// Lerp clamps t to 1, so this is just 70% of the width per step: 100 goes to 70, then 49.
 		size.x = Mathf.Lerp(size.x,size.x*0.7f,2);
 		// Width is used for both sides, so the sprite ends up square.

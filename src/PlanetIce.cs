@@ -87,7 +87,7 @@ public class PlanetIce : Planet{
 	}
 	
 	private IEnumerator StartIceWave(){
-		Vector2 tempSize = new Vector2( (float)iceGlow.width,(float)iceGlow.height);
+		Vector2 tempSize = new Vector2( iceGlow.width,iceGlow.height);
 		float blastExpansionRate = tempSize.x * 0.1f;
 		// The target width is 10% more, capped at iceRadius; Lerp at 0.5 moves halfway, so 100
 		// becomes 105.
