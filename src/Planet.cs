@@ -81,7 +81,7 @@ public class Planet : MonoBehaviour
     /// <summary>
     /// Plays a blinking animation if true.
     /// </summary>
-    private bool deadLyPlanetAnimation;
+    private bool deadlyPlanetAnimation;
 
     /// <summary>
     /// The planet crumble particle effect.
@@ -195,15 +195,15 @@ public class Planet : MonoBehaviour
     /// Gets or sets deadly planet animation.
     /// </summary>
     /// <value>The deadly planet animation.</value>
-    public bool DeadLyPlanetAnimation
+    public bool DeadlyPlanetAnimation
     {
         get
         {
-            return deadLyPlanetAnimation;
+            return deadlyPlanetAnimation;
         }
         set
         {
-            deadLyPlanetAnimation = value;
+            deadlyPlanetAnimation = value;
         }
     }
 
@@ -317,7 +317,7 @@ public class Planet : MonoBehaviour
 
         // An attraction hook is parented under the attracted planet. It must be destroyed here, or
         // it would outlive the hidden planet.
-        if(isPlanetAttracted || deadLyPlanetAnimation)
+        if(isPlanetAttracted || deadlyPlanetAnimation)
         {
             DestroyHook();
         }
@@ -426,7 +426,7 @@ public class Planet : MonoBehaviour
         {
             GameController.Instance.Hero.Die(Astro.CauseOfDeath.DeadlyPlanet);
         }
-        else if(deadLyPlanetAnimation)
+        else if(deadlyPlanetAnimation)
         {
             DestroyHook();
         }
@@ -622,7 +622,7 @@ public class Planet : MonoBehaviour
         } else if (deadlyPlanet != null) {
           deadlyPlanet.SetActive(true);
         }
-        deadLyPlanetAnimation = true;
+        deadlyPlanetAnimation = true;
         if (deadlyPlanet != null) {
           StartCoroutine("StartDeadlyPlanetAnimation");
         }
@@ -674,7 +674,7 @@ public class Planet : MonoBehaviour
     {
         // The fade-out is cancelled when the warning is turned back on or the hero has died, and
         // alpha is reset to 0.
-        if(deadLyPlanetAnimation || !GameController.Instance.Hero.IsAlive)
+        if(deadlyPlanetAnimation || !GameController.Instance.Hero.IsAlive)
         {
             StopCoroutine("RevertDeadlyPlanetAnimation");
             ResetDeadlyPlanetColor();
@@ -701,7 +701,7 @@ public class Planet : MonoBehaviour
             yield return new WaitForSeconds(.01f);
             // The overlay is hidden only once alpha is clamped to exactly 0 and the warning is
             // still off; otherwise the fade repeats, and stops if the warning is back on.
-            if(alpha == 0f && !deadLyPlanetAnimation)
+            if(alpha == 0f && !deadlyPlanetAnimation)
             {
                 ResetDeadlyPlanetColor();
                 deadlyPlanet.SetActive(false);
@@ -731,7 +731,7 @@ public class Planet : MonoBehaviour
     /// </summary>
     public void StopDeadlyPlanetAnimation()
     {
-        deadLyPlanetAnimation = false;
+        deadlyPlanetAnimation = false;
         StopCoroutine("StartDeadlyPlanetAnimation");
         StartCoroutine("RevertDeadlyPlanetAnimation");
     }

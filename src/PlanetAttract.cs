@@ -117,14 +117,14 @@ public class PlanetAttract : Planet
                                     StartCoroutine("StartAttractionWave");
                                 }
                             }
-                            else if(!tempPlanet.DeadLyPlanetAnimation)
+                            else if(!tempPlanet.DeadlyPlanetAnimation)
                             {
                               // Other pulsars are only flagged as warned, without the overlay
                               // animation.
                               if (!tempPlanet.CompareTag ("AttractionPlanet")) {
                                 tempPlanet.InitialiseDeadlyPlanetAnimation();
                               } else {
-                                tempPlanet.DeadLyPlanetAnimation = true;
+                                tempPlanet.DeadlyPlanetAnimation = true;
                               }
                               DeployHook(transform, col.gameObject.transform);
                             }
