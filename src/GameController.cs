@@ -147,7 +147,7 @@ public class GameController : MonoSingleton<GameController>
 	public string GameOverMessage
 	{ get; set; }
 
-	public int NumOfPursues
+	public int NumOfPursuers
 	{
 		get
 		{ return pursuers.Count; }

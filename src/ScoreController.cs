@@ -10,7 +10,7 @@ public class ScoreController : MonoSingleton<ScoreController> {
 		/// </summary>
 		public bool isComboState {
 			get {
-				return GameController.Instance.NumOfPursues >= numOfRocketsReqToStartBonus;
+				return GameController.Instance.NumOfPursuers >= numOfRocketsReqToStartBonus;
 			}
 		}
 	
@@ -82,7 +82,7 @@ public class ScoreController : MonoSingleton<ScoreController> {
     
     private void CalculateCombo() {
       if (isComboState) {
-        SpawnScoreFeedback(GameController.Instance.NumOfPursues * rocketComboFactor, "ComboAwarded");
+        SpawnScoreFeedback(GameController.Instance.NumOfPursuers * rocketComboFactor, "ComboAwarded");
       }
     }
     
