@@ -3,7 +3,7 @@ public class CompleteAllMissionsAch : Achievement
     protected override void HandleAchievementEvent( string eventId, params object[] args )
     {
         // Events are counted only once every mission is done.
-        if ( MonoSingleton<LevelManager>.Instance.AreAllMisssionsCompleted )
+        if ( MonoSingleton<LevelManager>.Instance.AreAllMissionsCompleted )
             base.HandleAchievementEvent( eventId, args );
     }
 }

@@ -85,7 +85,7 @@ public class LevelManager : MonoSingleton<LevelManager>, ISaveable
 		}
 	}
 
-	public bool AreAllMisssionsCompleted
+	public bool AreAllMissionsCompleted
 	{
 		get
 		{ return NumOfMissions == NumOfMissionsCompleted; }
