@@ -42,7 +42,7 @@ public class DisplayArrow : MonoBehaviour
 	
 	private float offset = 15;
 	private float pulseMaxScale = 0.5f;
-	private float pusleScaleTime = 0.4f;
+	private float pulseScaleTime = 0.4f;
 	private float resetScaleTime = 1.2f;
 	//------Properties-------
 	public ARROWTYPE ArrowType
@@ -341,7 +341,7 @@ public class DisplayArrow : MonoBehaviour
 			{
 				iTween.ScaleTo(transform.gameObject, 
 				               iTween.Hash("scale", new Vector3(originalScale.x+pulseMaxScale, originalScale.y, originalScale.z+pulseMaxScale),
-				               "time", pusleScaleTime,
+				               "time", pulseScaleTime,
 				               "looptype", iTween.LoopType.pingPong,
 				               "islocal", true));
 				return;
@@ -362,7 +362,7 @@ public class DisplayArrow : MonoBehaviour
 		{
 			iTween.ScaleTo(transform.gameObject, 
 			               		iTween.Hash("scale", new Vector3(originalScale.x+pulseMaxScale+0.3f, originalScale.y, originalScale.z+pulseMaxScale+0.3f),
-			               		"time", pusleScaleTime,
+			               		"time", pulseScaleTime,
 			               		"looptype", iTween.LoopType.pingPong,
 			               		"islocal", true));
 			return;
@@ -378,7 +378,7 @@ public class DisplayArrow : MonoBehaviour
 				{
 					iTween.ScaleTo(transform.gameObject, 
 					               		iTween.Hash("scale", new Vector3(originalScale.x+pulseMaxScale, originalScale.y, originalScale.z+pulseMaxScale),
-					               		"time", pusleScaleTime,
+					               		"time", pulseScaleTime,
 					               		"looptype", iTween.LoopType.pingPong,
 					               		"islocal", true));
 					return;
