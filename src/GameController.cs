@@ -48,7 +48,7 @@ public class GameController : MonoSingleton<GameController>
 	static bool isRestart = false;
 
 	Vector3 heroStartOffset = new Vector3 (-100.0f, 1.0f, 0.0f);
-	Vector3 pursuerStartOffset = new Vector3 (-200.0f, 0.0f, 0.0f);
+	Vector3 cometStartOffset = new Vector3 (-200.0f, 0.0f, 0.0f);
 	float cameraDefaultY = 40.0f;
 	float cameraDamping = 8.0f;
 
@@ -385,7 +385,7 @@ public class GameController : MonoSingleton<GameController>
 	void SpawnComet()
 	{
 		// Comets start at the fixed world point (-200, 0, 0), not relative to the hero.
-		Comet currentComet = (Comet) Instantiate (cometPrefab, pursuerStartOffset, Quaternion.identity);
+		Comet currentComet = (Comet) Instantiate (cometPrefab, cometStartOffset, Quaternion.identity);
 		cometsList.Add (currentComet);
 
 		currentComet.Invoke("StartComet", 1.0f);
