@@ -321,7 +321,7 @@ public class GameController : MonoSingleton<GameController>
 
 		// Level index 11 still gets rockets from the timer's custom interval; only mines and this
 		// first delayed rocket are skipped.
-		if (MonoSingleton<LevelManager>.Instance.CurrentLevelIndex != 11) {
+		if (MonoSingleton<LevelManager>.Instance.CurrentLevelIndex != (int)LevelManager.Level.BossLevel) {
 			universe.StartMineGeneration();
 			Invoke ("SpawnAIOnlyPursuer", MonoSingleton<LevelManager>.Instance.CurrentLevel.RocketSpawnDelay);
 		}
