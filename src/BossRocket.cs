@@ -126,7 +126,7 @@ public class BossRocket : MonoBehaviour {
             case ROCKETSTATE.None:
                 EnablePursuer();
                 DisableShield();
-                currentLife = 9;
+                currentLife = totalLife;
                 rocketState = ROCKETSTATE.Phase1;
                 break;
             case ROCKETSTATE.Phase1:
