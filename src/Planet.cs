@@ -61,7 +61,7 @@ public class Planet : MonoBehaviour
     /// <summary>
     /// The time of the latest orbit focus update.
     /// </summary>
-    private float orbitFocusDuration;
+    private float latestOrbitFocusTime;
 
     /// <summary>
     /// The time at which the planet was selected.
@@ -167,11 +167,11 @@ public class Planet : MonoBehaviour
             // Elapsed time since selection: the latest StartPlanetTimer stamp minus the first one.
             // Example: selected at 10.0 and refreshed at 12.5 gives 2.5. After a release it is 0
             // minus the old selection time, so it goes negative until the next StartPlanetTimer.
-            return orbitFocusDuration - planetSelectedTime;
+            return latestOrbitFocusTime - planetSelectedTime;
         }
         set
         {
-            orbitFocusDuration = value;
+            latestOrbitFocusTime = value;
         }
     }
 
@@ -358,7 +358,7 @@ public class Planet : MonoBehaviour
     /// </summary>
     public void StartPlanetTimer()
     {
-        orbitFocusDuration = Time.time;
+        latestOrbitFocusTime = Time.time;
         // Only the first call after a release records the selection time. Later calls just advance
         // the end stamp, so OrbitFocusDuration keeps growing while the planet stays selected.
         if(!planetSelectedTimeSet)
