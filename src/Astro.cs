@@ -447,16 +447,16 @@ public class Astro : MonoBehaviour
                 {
                     directionToPlanet = distToChoiceB;
                     animationIndex = 2;
-                    float positionXA = Mathf.Lerp(trailSprite.transform.localPosition.x, turningRight.x, turningSpeed * Time.fixedDeltaTime);
-                    trailSprite.transform.localPosition = new Vector3(positionXA, turningRight.y, turningRight.z);
+                    float rightPositionX = Mathf.Lerp(trailSprite.transform.localPosition.x, turningRight.x, turningSpeed * Time.fixedDeltaTime);
+                    trailSprite.transform.localPosition = new Vector3(rightPositionX, turningRight.y, turningRight.z);
                 }
                 else
                 {
                     directionToPlanet = distToChoiceA;
                     perpToDirectionToPlanet = -perpToDirectionToPlanet;
                     animationIndex = 1;
-                    float positionX = Mathf.Lerp(trailSprite.transform.localPosition.x, turningLeft.x, turningSpeed * Time.fixedDeltaTime);
-                    trailSprite.transform.localPosition = new Vector3(positionX, turningLeft.y, turningLeft.z);
+                    float leftPositionX = Mathf.Lerp(trailSprite.transform.localPosition.x, turningLeft.x, turningSpeed * Time.fixedDeltaTime);
+                    trailSprite.transform.localPosition = new Vector3(leftPositionX, turningLeft.y, turningLeft.z);
                 }
 
                 distanceToClosestPlanet = directionToPlanet.magnitude;
