@@ -199,13 +199,13 @@ public class DisplayArrow : MonoBehaviour
 	//---------Internals---------
 	private void ScaleSprite()
 	{
-		float d = Vector2.Distance(playerScreenPos, pursuerScreenPos);
+		float distance = Vector2.Distance(playerScreenPos, pursuerScreenPos);
 		
 		// Scale falls as distance grows past minArrowDistance. For example, with min 800 and max
-		// 2000, d = 1400 gives 1 - 600/2000 = 0.7; the clamp holds it between 0.6 and 1.
-		float s = 1 - (d - minArrowDistance)/maxArrowDistance;
+		// 2000, distance = 1400 gives 1 - 600/2000 = 0.7; the clamp holds it between 0.6 and 1.
+		float scale = 1 - (distance - minArrowDistance)/maxArrowDistance;
 		
-		s = Mathf.Clamp(s, 0.6f, 1.0f);
+		scale = Mathf.Clamp(scale, 0.6f, 1.0f);
 		
 		Vector3 direction = Vector3.zero;
 		if(pursuer)
@@ -218,7 +218,7 @@ public class DisplayArrow : MonoBehaviour
 		arrow.transform.rotation = Quaternion.Euler(new Vector3(0, angle, 0));
 
 		
-		spriteSize = new Vector2(initialSize.x * s, initialSize.y * s);
+		spriteSize = new Vector2(initialSize.x * scale, initialSize.y * scale);
 		
 		Vector3 offset = Vector3.zero;
 		
@@ -234,7 +234,7 @@ public class DisplayArrow : MonoBehaviour
 		{
 			// The ring fills in proportion to current distance over the starting distance, capped
 			// at a full circle.
-			circleMesh.degrees = Mathf.Clamp(360 * (d / maxArrowDistance), 0, 360);
+			circleMesh.degrees = Mathf.Clamp(360 * (distance / maxArrowDistance), 0, 360);
 			circleMesh.outerRadius = iconSprite.width/2.1f;
 			circleMesh.innerRadius = circleMesh.outerRadius + 1.1f;
 			circleMesh.transform.localPosition = offset;
