@@ -87,39 +87,39 @@ public class ScoreController : MonoSingleton<ScoreController> {
     }
     
     private void HandleRocketDestroyed(string eventId, params object[] args) {
-			int temp = 0;
+			int points = 0;
 			// Rockets cleared at game over or that hit the hero score nothing, and unlisted causes
 			// return without a bubble.
 			if ((int)args[0] != (int)Pursuer.CauseOfDeath.GameOver 
 			    && (int)args[0] != (int)default(Pursuer.CauseOfDeath)) {
 		        switch ((Pursuer.CauseOfDeath)((int)args[0])) {
 		          case Pursuer.CauseOfDeath.Mine: 	
-		            temp += rocketHitMineBonus;
+		            points += rocketHitMineBonus;
 		            break;  
 		          case Pursuer.CauseOfDeath.Meteor:
-		            temp += rocketHitMeteor;
+		            points += rocketHitMeteor;
 		            break;
 		          case Pursuer.CauseOfDeath.DeadlyExplosion:
 		            // DeadlyExplosion is scored with the ghost planet value.
-		            temp += rocketHitGhostPlanet;
+		            points += rocketHitGhostPlanet;
 		            break;
 		          case Pursuer.CauseOfDeath.DeadlyPlanet:
-		            temp += rocketHitDeadlyPlanet;
+		            points += rocketHitDeadlyPlanet;
 		            break;
 		          case Pursuer.CauseOfDeath.Sun:
-		            temp += rocketHitSun;
+		            points += rocketHitSun;
 		            break;
 		          case Pursuer.CauseOfDeath.Debris:
-		            temp += rocketHitDebris;
+		            points += rocketHitDebris;
 		            break;
 		          case Pursuer.CauseOfDeath.Froze:
-		          	temp += shatterRocket;
+		          	points += shatterRocket;
 		            break;
 		            
 		          default: 
 		            return;
 			    }
-		      SpawnScoreFeedback(temp, "RocketDestroyed");
+		      SpawnScoreFeedback(points, "RocketDestroyed");
 		    }
     }
 
@@ -137,28 +137,28 @@ public class ScoreController : MonoSingleton<ScoreController> {
         }
       }
 
-      ScoreFeedback temp = (ScoreFeedback)Instantiate(
+      ScoreFeedback scoreFeedback = (ScoreFeedback)Instantiate(
         scoreFeedbackPrefab,
         lastScoreViewPos + new Vector3(0, 0, -scoreFeedbackPrefab.ScoreSprite.height - heightOff), 
         Quaternion.identity);
         
       // Points are added to the score only by ProcessScoreFeedback, after the bubble reaches the
       // main score or its sequence is interrupted.
-      if (temp && mainScorePos) {        
-        temp.SetIconSprite(iconName);
-        temp.ScoreBubbleText.Text = score.ToString();
-        scoreViews.Add(temp);
+      if (scoreFeedback && mainScorePos) {        
+        scoreFeedback.SetIconSprite(iconName);
+        scoreFeedback.ScoreBubbleText.Text = score.ToString();
+        scoreViews.Add(scoreFeedback);
         
-        Transition scale = Transition.T(iTween.ScaleFrom, temp.gameObject, iTween.Hash(
+        Transition scale = Transition.T(iTween.ScaleFrom, scoreFeedback.gameObject, iTween.Hash(
           "scale", Vector3.zero,
           "time", 1.2f,
           "ignoretimescale", true));
-        Transition scaleDown = Transition.T(iTween.ScaleTo, temp.gameObject, iTween.Hash(
+        Transition scaleDown = Transition.T(iTween.ScaleTo, scoreFeedback.gameObject, iTween.Hash(
           "scale", Vector3.zero,
           "time", 0.5f,
           "ignoretimescale", true,
           "easetype", iTween.EaseType.easeOutElastic));
-        Transition moveTo = Transition.T(iTween.MoveTo, temp.gameObject, iTween.Hash(
+        Transition moveTo = Transition.T(iTween.MoveTo, scoreFeedback.gameObject, iTween.Hash(
         		"z", mainScorePos.position.z,
         		"time", 0.5f,
          		"ignoretimescale", true));
@@ -169,16 +169,16 @@ public class ScoreController : MonoSingleton<ScoreController> {
         seq.BeginTransition();
 
         move.TransitionComplete += delegate {
-          ProcessScoreFeedback(score, temp);
+          ProcessScoreFeedback(score, scoreFeedback);
         };
         
         seq.TransitionInterrupted += delegate {
-        	ProcessScoreFeedback(score, temp);
+        	ProcessScoreFeedback(score, scoreFeedback);
         };
 
         // Fallback: the bubble is removed after 5 s even if neither callback ran, and then its
         // points are never added.
-        Destroy(temp.gameObject, 5f);
+        Destroy(scoreFeedback.gameObject, 5f);
       }
     }
     
@@ -199,10 +199,10 @@ public class ScoreController : MonoSingleton<ScoreController> {
     }
 
     private void HandleLevelComplete(string eventId, params object[] args) {
-      Level temp = LevelManager.Instance.CurrentLevel;
+      Level level = LevelManager.Instance.CurrentLevel;
       // The best score is raised only when strictly beaten; a tie raises no NewHighScore event.
-      if (temp.CurrentScore.Data > temp.BestScore.Data) {
-      	temp.BestScore.Data = temp.CurrentScore.Data;
+      if (level.CurrentScore.Data > level.BestScore.Data) {
+      	level.BestScore.Data = level.CurrentScore.Data;
       	EventManager.Instance.Enqueue("NewHighScore");
       }
 
