@@ -14,9 +14,9 @@ public static class MathHelper
     /// </summary>
     public static float Vector2DistanceSquared(Vector2 value1, Vector2 value2)
     {
-        float num = value1.x - value2.x;
-        float num2 = value1.y - value2.y;
-        return num * num + num2 * num2;
+        float deltaX = value1.x - value2.x;
+        float deltaY = value1.y - value2.y;
+        return deltaX * deltaX + deltaY * deltaY;
     }
     #endregion Public Methods
 }
