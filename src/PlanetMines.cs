@@ -26,15 +26,15 @@ public class PlanetMines : Planet{
 	{
 		if(GameController.Instance.Universe.AreMinesLeft())
 		{
-			float i = 0;
+			float angle = 0;
 			// q runs over the integers 0 to 5 (below about 5.28), so six mines one radian apart,
 			// not evenly spaced.
 			for(int q=0; q< 2*Mathf.PI - 1; q++){ 
-				i = q;
+				angle = q;
 				Vector3 minePos = Vector3.zero;
 				// Mines sit 2.7 radii from the center on the x/z plane, with y left at zero.
-				minePos.x = transform.position.x + 2.7f * radius * Mathf.Cos(i );
-				minePos.z = transform.position.z + 2.7f * radius * Mathf.Sin(i );
+				minePos.x = transform.position.x + 2.7f * radius * Mathf.Cos(angle );
+				minePos.z = transform.position.z + 2.7f * radius * Mathf.Sin(angle );
 				Mine mineObject = (Mine)Instantiate(minePrefab);
 				mineObject.transform.parent = GameController.Instance.Universe.transform;
 				mineObject.transform.position = minePos;
