@@ -220,13 +220,13 @@ public class DisplayArrow : MonoBehaviour
 		
 		spriteSize = new Vector2(initialSize.x * scale, initialSize.y * scale);
 		
-		Vector3 offset = Vector3.zero;
+		Vector3 iconOffset = Vector3.zero;
 		
 		// When the icon shrinks, it shifts along the pointing direction by half the lost size, so
 		// it stays against the arrow tip.
-		offset.x = direction.normalized.x * ((initialSize.x - spriteSize.x) / 2);
-		offset.z = direction.normalized.z * ((initialSize.y - spriteSize.y) / 2);
-		iconSprite.offset = offset;
+		iconOffset.x = direction.normalized.x * ((initialSize.x - spriteSize.x) / 2);
+		iconOffset.z = direction.normalized.z * ((initialSize.y - spriteSize.y) / 2);
+		iconSprite.offset = iconOffset;
 
 		iconSprite.SetSize(spriteSize.x, spriteSize.y);		
 
@@ -237,7 +237,7 @@ public class DisplayArrow : MonoBehaviour
 			circleMesh.degrees = Mathf.Clamp(360 * (distance / maxArrowDistance), 0, 360);
 			circleMesh.outerRadius = iconSprite.width/2.1f;
 			circleMesh.innerRadius = circleMesh.outerRadius + 1.1f;
-			circleMesh.transform.localPosition = offset;
+			circleMesh.transform.localPosition = iconOffset;
 			circleMesh.UpdateMesh();
 		}
 	}
