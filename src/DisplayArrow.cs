@@ -27,7 +27,7 @@ public class DisplayArrow : MonoBehaviour
 	private Vector3		spriteSize;
 	private Vector3		initialSize;
 	private Vector3		originalScale;
-	private Transform		playerPos;
+	private Transform		playerTransform;
 	private Vector3		playerScreenPos;
 	private Vector3		pursuerScreenPos;
 	private GameObject	pursuer;
@@ -95,11 +95,11 @@ public class DisplayArrow : MonoBehaviour
 
 		if(GameController.Instance.Hero != null)
 		{
-			playerPos = GameController.Instance.Hero.transform;	
+			playerTransform = GameController.Instance.Hero.transform;	
 		}
-		if(playerPos)
+		if(playerTransform)
 		{
-			playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerPos.position);
+			playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerTransform.position);
 		}
 		
 		if(pursuer)
@@ -137,9 +137,9 @@ public class DisplayArrow : MonoBehaviour
 	{	
 		if(GameController.Instance.Hero != null && GameController.Instance.Hero.IsAlive)
 		{	
-			if(playerPos) // player position
+			if(playerTransform) // player position
 			{
-				playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerPos.position);
+				playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerTransform.position);
 			}
 			
 			//	planets screen position
@@ -210,7 +210,7 @@ public class DisplayArrow : MonoBehaviour
 		Vector3 direction = Vector3.zero;
 		if(pursuer)
 		{
-			direction = (pursuer.transform.position - playerPos.position);
+			direction = (pursuer.transform.position - playerTransform.position);
 		}
 		// Atan2(x, z) gives the heading measured from +z toward +x, which is the yaw Euler angle
 		// about y.
