@@ -37,17 +37,17 @@ public class Comet : MonoBehaviour {
 
     void RandomPosition()
     {
-        bool problemPositon = true;
+        bool problemPosition = true;
         // Loops until a roll lands in one of the side bands: outside the screen by more than
         // kOutsideBounds on one axis while within the screen on the other.
-        while (problemPositon)
+        while (problemPosition)
         {
             screenPos = new Vector3(Random.Range(-kOutsideBounds * 2, Screen.width + kOutsideBounds * 2),
                 Random.Range(-kOutsideBounds * 2, Screen.height + kOutsideBounds * 2), 0);
 
             if (((screenPos.x < -kOutsideBounds) || (screenPos.x > Screen.width + kOutsideBounds)) && ((screenPos.y >= 0) && (screenPos.y <= Screen.height)) || ((screenPos.y < -kOutsideBounds) || (screenPos.y > Screen.height + kOutsideBounds)) && ((screenPos.x >= 0) && (screenPos.x <= Screen.width)))
             {
-                problemPositon = false;
+                problemPosition = false;
                 Vector3 worldPos = GameController.Instance.GameCamera.ScreenToWorldPoint(screenPos);
                 transform.position = worldPos;
             }
