@@ -53,7 +53,7 @@ public class BossRocket : MonoBehaviour {
     private int totalNrOfRockets = 9;                                       // Nr of missiles in total
     private float speedFactor = 0.5f;                                       // Factor used to approach speedthreshold in update()
 
-    private bool outsideScreen = true;                                      // The boss is outside the screen
+    private bool notYetOnScreen = true;                                     // The boss is outside the screen
     
     private float freezeTime = 4f;                                          // For boss rockets
 
@@ -386,7 +386,7 @@ public class BossRocket : MonoBehaviour {
                     posOnScreen.y > Screen.height)
                 {
                     outside = true;
-                    if (outsideScreen)
+                    if (notYetOnScreen)
                     {
                         // While it has never been on screen, MaxSpeed converges on speedThreshold
                         // + 30 (210) at a rate of 5 per second.
@@ -397,11 +397,11 @@ public class BossRocket : MonoBehaviour {
                 else
                 {
                     outside = false;
-                    // outsideScreen is a one-shot flag. On first appearance the speed snaps to 10
+                    // notYetOnScreen is a one-shot flag. On first appearance the speed snaps to 10
                     // below the hero's MaxSpeed so the hero gets a head start.
-                    if (outsideScreen)
+                    if (notYetOnScreen)
                     {
-                        outsideScreen = false;
+                        notYetOnScreen = false;
                         objectVehicle.MaxSpeed = MonoSingleton<GameController>.Instance.Hero.MaxSpeed - 10;
                     }
                     objectVehicle.MaxSpeed = Mathf.Lerp(objectVehicle.MaxSpeed, speedThreshold,

@@ -33,7 +33,7 @@ public class Pursuer : MonoBehaviour
     private int speedThreshold = 110;                           // How fast the rocket approaches when it is off screen
     private float speedFactor = 0.1f;                           // Factor that is used for approaching speed
 
-    private bool outsideScreen = true;                          // The rocket is outside the screen
+    private bool notYetOnScreen = true;                         // The rocket is outside the screen
     private bool outside = true;                                // The rocket is outside the screen
     private bool isMiss = true;                                 // The rocket missed the astro on its journey => used for score & combo
 
@@ -275,7 +275,7 @@ public class Pursuer : MonoBehaviour
             if (posOnScreen.x < 0 || posOnScreen.x > Screen.width || posOnScreen.y < 0 || posOnScreen.y > Screen.height)
             {
                 outside = true;
-                if (outsideScreen)
+                if (notYetOnScreen)
                 {
                     // While never yet seen, MaxSpeed converges on speedThreshold + 30 (140) at 5
                     // per second so the rocket catches up off-screen.
@@ -285,11 +285,11 @@ public class Pursuer : MonoBehaviour
             else
             {
                 outside = false;
-                if (outsideScreen)
+                if (notYetOnScreen)
                 {
                     // One-shot: on first entering the screen the speed snaps to 10 below the
                     // hero's MaxSpeed, then eases toward speedThreshold at speedFactor per second.
-                    outsideScreen = false;
+                    notYetOnScreen = false;
                     objectVehicle.MaxSpeed = MonoSingleton<GameController>.Instance.Hero.MaxSpeed - 10;
                 }
                 objectVehicle.MaxSpeed = Mathf.Lerp(objectVehicle.MaxSpeed, speedThreshold, speedFactor * Time.fixedDeltaTime);
