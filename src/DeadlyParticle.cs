@@ -14,11 +14,11 @@ public class DeadlyParticle : MonoBehaviour
 	bool					isStarted;
 
 
-	public void SetProperties(Transform tar, Color planetColor)
+	public void SetProperties(Transform newTarget, Color planetColor)
 	{    	  	
 		particleEffect.Play();
 		particleEffect.startColor = planetColor;
-		target = tar;
+		target = newTarget;
 		
 		isStarted = true;
 	}
