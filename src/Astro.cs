@@ -27,7 +27,7 @@ public class Astro : MonoBehaviour
     /// This is the hue the trail moves toward near maxSpeed; initialHue is the hue it returns to
     /// below that.
     /// </summary>
-    private float hueValue = 320f;
+    private float maxSpeedHue = 320f;
     private float initialHue = 360f;
 
     private Vector3 initialPos;
@@ -511,7 +511,7 @@ public class Astro : MonoBehaviour
             // of 120.
             if (rigidbody.velocity.magnitude >= maxSpeed - 15f)
             {
-                hue = Mathf.Lerp(hue, hueValue, Time.deltaTime * lerpFactor);
+                hue = Mathf.Lerp(hue, maxSpeedHue, Time.deltaTime * lerpFactor);
             }
             else
             {
