@@ -27,7 +27,7 @@ public class Astro : MonoBehaviour
     /// This is the hue the trail moves toward near maxSpeed; initialHue is the hue it returns to
     /// below that.
     /// </summary>
-    private float hueValue = 320f;
+    private float maxSpeedHue = 320f;
     private float initialHue = 360f;
 
     private Vector3 initialPos;
@@ -447,16 +447,16 @@ public class Astro : MonoBehaviour
                 {
                     directionToPlanet = distToChoiceB;
                     animationIndex = 2;
-                    float positionXA = Mathf.Lerp(trailSprite.transform.localPosition.x, turningRight.x, turningSpeed * Time.fixedDeltaTime);
-                    trailSprite.transform.localPosition = new Vector3(positionXA, turningRight.y, turningRight.z);
+                    float rightPositionX = Mathf.Lerp(trailSprite.transform.localPosition.x, turningRight.x, turningSpeed * Time.fixedDeltaTime);
+                    trailSprite.transform.localPosition = new Vector3(rightPositionX, turningRight.y, turningRight.z);
                 }
                 else
                 {
                     directionToPlanet = distToChoiceA;
                     perpToDirectionToPlanet = -perpToDirectionToPlanet;
                     animationIndex = 1;
-                    float positionX = Mathf.Lerp(trailSprite.transform.localPosition.x, turningLeft.x, turningSpeed * Time.fixedDeltaTime);
-                    trailSprite.transform.localPosition = new Vector3(positionX, turningLeft.y, turningLeft.z);
+                    float leftPositionX = Mathf.Lerp(trailSprite.transform.localPosition.x, turningLeft.x, turningSpeed * Time.fixedDeltaTime);
+                    trailSprite.transform.localPosition = new Vector3(leftPositionX, turningLeft.y, turningLeft.z);
                 }
 
                 distanceToClosestPlanet = directionToPlanet.magnitude;
@@ -511,7 +511,7 @@ public class Astro : MonoBehaviour
             // of 120.
             if (rigidbody.velocity.magnitude >= maxSpeed - 15f)
             {
-                hue = Mathf.Lerp(hue, hueValue, Time.deltaTime * lerpFactor);
+                hue = Mathf.Lerp(hue, maxSpeedHue, Time.deltaTime * lerpFactor);
             }
             else
             {

@@ -27,7 +27,7 @@ public class DisplayArrow : MonoBehaviour
 	private Vector3		spriteSize;
 	private Vector3		initialSize;
 	private Vector3		originalScale;
-	private Transform		playerPos;
+	private Transform		playerTransform;
 	private Vector3		playerScreenPos;
 	private Vector3		pursuerScreenPos;
 	private GameObject	pursuer;
@@ -42,7 +42,7 @@ public class DisplayArrow : MonoBehaviour
 	
 	private float offset = 15;
 	private float pulseMaxScale = 0.5f;
-	private float pusleScaleTime = 0.4f;
+	private float pulseScaleTime = 0.4f;
 	private float resetScaleTime = 1.2f;
 	//------Properties-------
 	public ARROWTYPE ArrowType
@@ -95,11 +95,11 @@ public class DisplayArrow : MonoBehaviour
 
 		if(GameController.Instance.Hero != null)
 		{
-			playerPos = GameController.Instance.Hero.transform;	
+			playerTransform = GameController.Instance.Hero.transform;	
 		}
-		if(playerPos)
+		if(playerTransform)
 		{
-			playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerPos.position);
+			playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerTransform.position);
 		}
 		
 		if(pursuer)
@@ -137,9 +137,9 @@ public class DisplayArrow : MonoBehaviour
 	{	
 		if(GameController.Instance.Hero != null && GameController.Instance.Hero.IsAlive)
 		{	
-			if(playerPos) // player position
+			if(playerTransform) // player position
 			{
-				playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerPos.position);
+				playerScreenPos = GameController.Instance.GameCamera.WorldToScreenPoint(playerTransform.position);
 			}
 			
 			//	planets screen position
@@ -199,18 +199,18 @@ public class DisplayArrow : MonoBehaviour
 	//---------Internals---------
 	private void ScaleSprite()
 	{
-		float d = Vector2.Distance(playerScreenPos, pursuerScreenPos);
+		float distance = Vector2.Distance(playerScreenPos, pursuerScreenPos);
 		
 		// Scale falls as distance grows past minArrowDistance. For example, with min 800 and max
-		// 2000, d = 1400 gives 1 - 600/2000 = 0.7; the clamp holds it between 0.6 and 1.
-		float s = 1 - (d - minArrowDistance)/maxArrowDistance;
+		// 2000, distance = 1400 gives 1 - 600/2000 = 0.7; the clamp holds it between 0.6 and 1.
+		float scale = 1 - (distance - minArrowDistance)/maxArrowDistance;
 		
-		s = Mathf.Clamp(s, 0.6f, 1.0f);
+		scale = Mathf.Clamp(scale, 0.6f, 1.0f);
 		
 		Vector3 direction = Vector3.zero;
 		if(pursuer)
 		{
-			direction = (pursuer.transform.position - playerPos.position);
+			direction = (pursuer.transform.position - playerTransform.position);
 		}
 		// Atan2(x, z) gives the heading measured from +z toward +x, which is the yaw Euler angle
 		// about y.
@@ -218,15 +218,15 @@ public class DisplayArrow : MonoBehaviour
 		arrow.transform.rotation = Quaternion.Euler(new Vector3(0, angle, 0));
 
 		
-		spriteSize = new Vector2(initialSize.x * s, initialSize.y * s);
+		spriteSize = new Vector2(initialSize.x * scale, initialSize.y * scale);
 		
-		Vector3 offset = Vector3.zero;
+		Vector3 iconOffset = Vector3.zero;
 		
 		// When the icon shrinks, it shifts along the pointing direction by half the lost size, so
 		// it stays against the arrow tip.
-		offset.x = direction.normalized.x * ((initialSize.x - spriteSize.x) / 2);
-		offset.z = direction.normalized.z * ((initialSize.y - spriteSize.y) / 2);
-		iconSprite.offset = offset;
+		iconOffset.x = direction.normalized.x * ((initialSize.x - spriteSize.x) / 2);
+		iconOffset.z = direction.normalized.z * ((initialSize.y - spriteSize.y) / 2);
+		iconSprite.offset = iconOffset;
 
 		iconSprite.SetSize(spriteSize.x, spriteSize.y);		
 
@@ -234,10 +234,10 @@ public class DisplayArrow : MonoBehaviour
 		{
 			// The ring fills in proportion to current distance over the starting distance, capped
 			// at a full circle.
-			circleMesh.degrees = Mathf.Clamp(360 * (d / maxArrowDistance), 0, 360);
+			circleMesh.degrees = Mathf.Clamp(360 * (distance / maxArrowDistance), 0, 360);
 			circleMesh.outerRadius = iconSprite.width/2.1f;
 			circleMesh.innerRadius = circleMesh.outerRadius + 1.1f;
-			circleMesh.transform.localPosition = offset;
+			circleMesh.transform.localPosition = iconOffset;
 			circleMesh.UpdateMesh();
 		}
 	}
@@ -341,7 +341,7 @@ public class DisplayArrow : MonoBehaviour
 			{
 				iTween.ScaleTo(transform.gameObject, 
 				               iTween.Hash("scale", new Vector3(originalScale.x+pulseMaxScale, originalScale.y, originalScale.z+pulseMaxScale),
-				               "time", pusleScaleTime,
+				               "time", pulseScaleTime,
 				               "looptype", iTween.LoopType.pingPong,
 				               "islocal", true));
 				return;
@@ -362,7 +362,7 @@ public class DisplayArrow : MonoBehaviour
 		{
 			iTween.ScaleTo(transform.gameObject, 
 			               		iTween.Hash("scale", new Vector3(originalScale.x+pulseMaxScale+0.3f, originalScale.y, originalScale.z+pulseMaxScale+0.3f),
-			               		"time", pusleScaleTime,
+			               		"time", pulseScaleTime,
 			               		"looptype", iTween.LoopType.pingPong,
 			               		"islocal", true));
 			return;
@@ -378,7 +378,7 @@ public class DisplayArrow : MonoBehaviour
 				{
 					iTween.ScaleTo(transform.gameObject, 
 					               		iTween.Hash("scale", new Vector3(originalScale.x+pulseMaxScale, originalScale.y, originalScale.z+pulseMaxScale),
-					               		"time", pusleScaleTime,
+					               		"time", pulseScaleTime,
 					               		"looptype", iTween.LoopType.pingPong,
 					               		"islocal", true));
 					return;

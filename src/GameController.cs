@@ -48,7 +48,7 @@ public class GameController : MonoSingleton<GameController>
 	static bool isRestart = false;
 
 	Vector3 heroStartOffset = new Vector3 (-100.0f, 1.0f, 0.0f);
-	Vector3 pursuerStartOffset = new Vector3 (-200.0f, 0.0f, 0.0f);
+	Vector3 cometStartOffset = new Vector3 (-200.0f, 0.0f, 0.0f);
 	float cameraDefaultY = 40.0f;
 	float cameraDamping = 8.0f;
 
@@ -147,7 +147,7 @@ public class GameController : MonoSingleton<GameController>
 	public string GameOverMessage
 	{ get; set; }
 
-	public int NumOfPursues
+	public int NumOfPursuers
 	{
 		get
 		{ return pursuers.Count; }
@@ -321,7 +321,7 @@ public class GameController : MonoSingleton<GameController>
 
 		// Level index 11 still gets rockets from the timer's custom interval; only mines and this
 		// first delayed rocket are skipped.
-		if (MonoSingleton<LevelManager>.Instance.CurrentLevelIndex != 11) {
+		if (MonoSingleton<LevelManager>.Instance.CurrentLevelIndex != (int)LevelManager.Level.BossLevel) {
 			universe.StartMineGeneration();
 			Invoke ("SpawnAIOnlyPursuer", MonoSingleton<LevelManager>.Instance.CurrentLevel.RocketSpawnDelay);
 		}
@@ -385,7 +385,7 @@ public class GameController : MonoSingleton<GameController>
 	void SpawnComet()
 	{
 		// Comets start at the fixed world point (-200, 0, 0), not relative to the hero.
-		Comet currentComet = (Comet) Instantiate (cometPrefab, pursuerStartOffset, Quaternion.identity);
+		Comet currentComet = (Comet) Instantiate (cometPrefab, cometStartOffset, Quaternion.identity);
 		cometsList.Add (currentComet);
 
 		currentComet.Invoke("StartComet", 1.0f);
