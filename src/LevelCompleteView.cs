@@ -89,7 +89,7 @@ public class LevelCompleteView : View {
         // the player cannot leave the screen before the missions have played.
         this.DisplayButtons(false);
 
-        mainMenuButton.SetValueChangedDelegate(HandlMainMenuButtonPressed);
+        mainMenuButton.SetValueChangedDelegate(HandleMainMenuButtonPressed);
         replayButton.SetValueChangedDelegate(HandleReplayButtonPressed);
         nextLevelButton.SetValueChangedDelegate(HandleNextLevelPressed);
         base.Start();
@@ -101,7 +101,7 @@ public class LevelCompleteView : View {
     /* Private                                                                    */
     /*============================================================================*/
 
-    private void HandlMainMenuButtonPressed(IUIObject obj) {
+    private void HandleMainMenuButtonPressed(IUIObject obj) {
 
         ProcessViewAnalytics("Main Menu");
 
@@ -248,7 +248,7 @@ public class LevelCompleteView : View {
         };
 
         var characterSize = 15.0f;
-        var scoreAlphAndScaleUp = Transition.T(iTween.ValueTo, this.score.gameObject, iTween.Hash("from", 0.0f,
+        var scoreAlphaAndScaleUp = Transition.T(iTween.ValueTo, this.score.gameObject, iTween.Hash("from", 0.0f,
                                                                                                    "to", characterSize,
                                                                                                    "time", 0.5f,
                                                                                                    "ignoretimescale", true,
@@ -258,7 +258,7 @@ public class LevelCompleteView : View {
             // score is fully opaque only when it reaches full size.
             this.score.SetColor(new Color(this.score.Color.r, this.score.Color.g, this.score.Color.b, (float)x / characterSize));
         })));
-        scoreAlphAndScaleUp.TransitionBegan += () => {
+        scoreAlphaAndScaleUp.TransitionBegan += () => {
             this.score.gameObject.SetActive(true);
         };
 
@@ -389,7 +389,7 @@ public class LevelCompleteView : View {
         var startTransitions = Transition.S(backgroundsTransition, titleTransition);
         startTransitions.TransitionComplete += () => {
             // TallyUpScoreByAmount's argument is not used.
-            var starScoreAlphaTallyUpChain = Transition.P(scoreAlphAndScaleUp, TallyUpScoreByAmount(0.0f));
+            var starScoreAlphaTallyUpChain = Transition.P(scoreAlphaAndScaleUp, TallyUpScoreByAmount(0.0f));
 
             starScoreAlphaTallyUpChain.TransitionComplete += () => {
                 if (highScoreT) { // play only if highscore is true

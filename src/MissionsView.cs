@@ -257,12 +257,12 @@ public class MissionsView : View
 		};
 				
 		// Compund transitions
-		Transition bgTans = Transition.P(smallBackgroundBoxTrans, largeBackgroundBoxTrans, bottomBackgroundBoxTrans);
+		Transition bgTrans = Transition.P(smallBackgroundBoxTrans, largeBackgroundBoxTrans, bottomBackgroundBoxTrans);
 		// Only the first mission starts in parallel with title and score; the others follow
 		// through the chain above.
 		Transition UITransition = Transition.P(titleTrans, scoreTrans, missionTransitions[0]);
 		
-		bgTans.TransitionBegan += () => 
+		bgTrans.TransitionBegan += () => 
 		{
 			for(int i=0; i<3; i++)
 			{
@@ -272,11 +272,11 @@ public class MissionsView : View
 			}
 		};
 
-		bgTans.TransitionComplete += () => 
+		bgTrans.TransitionComplete += () => 
 		{
 			// UI pieces start only after all three background boxes finish scaling.
 			UITransition.BeginTransition();
 		};
-		bgTans.BeginTransition();
+		bgTrans.BeginTransition();
 	}
 }

@@ -340,10 +340,10 @@ public class PauseView : View
 		};
 				
 		// Compund transitions
-		Transition bgTans = Transition.P(smallBackgroundBoxTrans, largeBackgroundBoxTrans, bottomBackgroundBoxTrans);
+		Transition bgTrans = Transition.P(smallBackgroundBoxTrans, largeBackgroundBoxTrans, bottomBackgroundBoxTrans);
 		Transition UITransition = Transition.P(titleTrans, scoreTrans, missionTransitions[0]);
 		
-		bgTans.TransitionBegan += () => 
+		bgTrans.TransitionBegan += () => 
 		{
 			for(int i=0; i<3; i++)
 			{
@@ -351,7 +351,7 @@ public class PauseView : View
 			}
 		};
 
-		bgTans.TransitionComplete += () => 
+		bgTrans.TransitionComplete += () => 
 		{
 			UITransition.BeginTransition();
 		};
@@ -364,7 +364,7 @@ public class PauseView : View
 		}
 		else
 		{
-			bgTans.BeginTransition();
+			bgTrans.BeginTransition();
 		}
 	}
 
