@@ -86,7 +86,7 @@ public class CountdownMission : Mission
     /// Times the ellapsed in game.
     /// </summary>
     /// <returns>The ellapsed.</returns>
-    private int TimeEllapsed()
+    private int TimeElapsed()
     {
         // Shows whole seconds of session time, e.g. 59.9 shows as 59.
         return Mathf.FloorToInt(GameController.Instance.SessionTime);
@@ -100,7 +100,7 @@ public class CountdownMission : Mission
     {
         get
         {
-            return LocalisationManager.Instance.GetLocalisedText(MissionId, TimeEllapsed(), countDownTime, "\n");
+            return LocalisationManager.Instance.GetLocalisedText(MissionId, TimeElapsed(), countDownTime, "\n");
         }
     }
 

@@ -106,7 +106,7 @@ public class CountdownMissionWithEvent : Mission
     /// Times the ellapsed.
     /// </summary>
     /// <returns>The ellapsed.</returns>
-    private int TimeEllapsed()
+    private int TimeElapsed()
     {
         if(countDownTimer!=null)
             return Mathf.FloorToInt(countDownTimer.GetTimeFloat());
@@ -122,7 +122,7 @@ public class CountdownMissionWithEvent : Mission
     {
         get
         {
-            return LocalisationManager.Instance.GetLocalisedText(MissionId, TimeEllapsed(), countDownTime, "\n");
+            return LocalisationManager.Instance.GetLocalisedText(MissionId, TimeElapsed(), countDownTime, "\n");
         }
     }
     

@@ -69,14 +69,14 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 		FacebookManager.preLoginSucceededEvent += OnFacebookLogin;
 		FacebookManager.loginFailedEvent += OnFacebookLoginFailed;
 		FacebookManager.reauthorizationFailedEvent += OnFacebookReauthorizationFailed;
-		FacebookManager.reauthorizationSucceededEvent += OnFacebookReautorization;
+		FacebookManager.reauthorizationSucceededEvent += OnFacebookReauthorization;
 	}
 	
 	private void CleanFacebookEvents() {
 		FacebookManager.preLoginSucceededEvent -= OnFacebookLogin;
 		FacebookManager.loginFailedEvent -= OnFacebookLoginFailed;
 		FacebookManager.reauthorizationFailedEvent -= OnFacebookReauthorizationFailed;
-		FacebookManager.reauthorizationSucceededEvent -= OnFacebookReautorization;
+		FacebookManager.reauthorizationSucceededEvent -= OnFacebookReauthorization;
 	}
 	
 	private void OnFacebookLogin() {
@@ -94,7 +94,7 @@ public class SocialPlatformsManager : MonoSingleton<SocialPlatformsManager> {
 		Debug.Log("FACEBOOK>>>Reauthorization failed" + error);
 	}
 	
-	private void OnFacebookReautorization() {
+	private void OnFacebookReauthorization() {
 		Debug.Log("FACEBOOK>>>Reauthorization successful");
 		System.Action posts = postsAwaitingPermission;
 		postsAwaitingPermission = null;
